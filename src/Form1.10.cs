@@ -1,0 +1,14 @@
+using System.Windows.Forms;
+using System.IO.Ports;
+using Watbus.Protocol;
+using Watbus.Utilities;
+using Watlow.EZZone.Watbus;
+using ModbusEditor.Services;
+
+namespace ModbusEditor
+{
+    public partial class Form1 : Form
+    {
+
+    }
+}
