@@ -653,6 +653,11 @@ namespace ModbusEditor
         public bool MembersFound;
         public List<byte> InstanceList;
         public List<byte> MemberList;
+        /// <summary>
+        /// Position of the class among its device's classes when the on-line tree was built; the
+        /// member nodes carry it as ModbusGridInfo.ClassTreeIndex.
+        /// </summary>
+        public int WatbusClassTreeIndex;
 
         /// <summary>
         /// Both lists start empty so the detail timer treats a new class as needing its instance

@@ -1,7 +1,5 @@
 using System.Windows.Forms;
 using System.IO.Ports;
-using Watbus.Protocol;
-using Watbus.Utilities;
 using Watlow.EZZone.Watbus;
 using ModbusEditor.Services;
 

@@ -7,7 +7,6 @@ using System.Management;
 using System.Resources;
 using System.Threading;
 using System.Windows.Forms;
-using Watbus;
 
 namespace ModbusEditor
 {

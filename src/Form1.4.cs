@@ -9,7 +9,6 @@ using System.Threading;
 using Microsoft.Win32;
 using System.Management;
 using System.Reflection;
-using Watbus;
 using System.Linq;
 using System.Text;
 

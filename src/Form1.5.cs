@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Drawing;
 using System.IO;
-using Watbus;
 
 
 namespace ModbusEditor

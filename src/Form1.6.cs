@@ -9,10 +9,6 @@ using System.IO;
 using System.IO.Ports;
 using System.Linq;
 using System.Windows.Forms;
-using Watbus;
-using WatbusConnection;
-using WatbusConnection.Extensions;
-using ModbusEditor.Configuration;
 using Timer = System.Threading.Timer;
 using System.Management;
 

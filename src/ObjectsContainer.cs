@@ -176,7 +176,7 @@ namespace ModbusEditor
         public Int32 Int32Value;
 
         public string StringValue;
-        public Talvevan.EZZone.Watbus.Cmi CmiValue;
+        public Watlow.EZZone.Watbus.Cmi CmiValue;
 
         public string Access;
         public int NameID;

@@ -71,6 +71,11 @@ namespace ModbusEditor
         bool RequestGridClear = false;
         public string WaitString = "";
         /// <summary>
+        /// Units of the temperatures the name and instance reads ask for, from the caller's
+        /// "display units C" choice.
+        /// </summary>
+        eTemperatureUnits ReadUnits = eTemperatureUnits.eTemperatureUnits_Celsius;
+        /// <summary>
         /// Caches the last Modbus decoder record that GetModbusAddress matched. Repeated lookups
         /// for the same class then skip the list scan.
         /// </summary>
@@ -639,6 +644,7 @@ namespace ModbusEditor
             Trans.Instance = (byte )RequestList[0].InstanceId;
 
             Trans.Command = "ReadInstances";
+            Trans.TemperatureUnits = ReadUnits;
             Trans.ReadRandomRequestList = new List<Cmi>();
             Trans.ReadRandomAttributesList = new List<AttributeId>();
 
@@ -710,6 +716,7 @@ namespace ModbusEditor
             Trans.Member = 0;
             Trans.Instance = 0;
             Trans.Command = "ReadRandomInstances";
+            Trans.TemperatureUnits = ReadUnits;
             Trans.ReadRandomRequestList = new List<Cmi>();
             Trans.ReadRandomAttributesList = new List<AttributeId>();
 
@@ -768,8 +775,9 @@ namespace ModbusEditor
         /// nodes, batched as described below. The reply to the name request updates MemberNodeList
         /// node by node, in order.
         /// </summary>
-        public bool GetRandomNames(DeviceClass TargetDevice, List<Cmi> RequestList, List<AttributeId> AttributeList, ParameterClass Param, List<TreeNode> MemberNodeList)
+        public bool GetRandomNames(DeviceClass TargetDevice, List<Cmi> RequestList, List<AttributeId> AttributeList, ParameterClass Param, List<TreeNode> MemberNodeList, bool DisplayUnitsC)
         {
+            ReadUnits = DisplayUnitsC ? eTemperatureUnits.eTemperatureUnits_Celsius : eTemperatureUnits.eTemperatureUnits_Fahrenheit;
             List<TreeNode> AddList = new List<TreeNode>();
             List<Cmi> ReadList = new List<Cmi>();
             Transaction Trans;
@@ -897,8 +905,9 @@ namespace ModbusEditor
         /// With it false, that request is not sent. Instead, each instance node under MemberNode
         /// gets its own request, one instance per request.
         /// </summary>
-        public bool GetSingleNames(DeviceClass TargetDevice, Cmi Request, List<AttributeId> AttributeList, ParameterClass Param, TreeNode MemberNode,bool ReadInstance )
+        public bool GetSingleNames(DeviceClass TargetDevice, Cmi Request, List<AttributeId> AttributeList, ParameterClass Param, TreeNode MemberNode,bool ReadInstance, bool DisplayUnitsC)
         {
+            ReadUnits = DisplayUnitsC ? eTemperatureUnits.eTemperatureUnits_Celsius : eTemperatureUnits.eTemperatureUnits_Fahrenheit;
             Transaction Trans;
             
             List<TreeNode> AddList = new List<TreeNode>();
@@ -913,11 +922,13 @@ namespace ModbusEditor
             if (ReadInstance == false)
             {
                 Trans.Command = "ReadSingleNames";
+                Trans.TemperatureUnits = ReadUnits;
                 Trans.ReadCallback = new Callback(this.GetSingleNamesResponse);
             }
             else
             {
                 Trans.Command = "ReadSingleInstance";
+                Trans.TemperatureUnits = ReadUnits;
                 Trans.ReadCallback = new Callback(this.GetSingleInstanceResponse);
             }
             Trans.ReadRandomRequestList = new List<Cmi>();
@@ -1996,6 +2007,7 @@ namespace ModbusEditor
                 ClassNode = new TreeNode();
                 ClassNode.Tag = TreeNode.Tag;
                 ClassNode.Text = Data.Name + ":" + Data.ClassId.ToString();
+                Data.WatbusClassTreeIndex = cc;
 
           
                 TreeNode.Nodes.Add(ClassNode);
@@ -2070,6 +2082,7 @@ namespace ModbusEditor
 
 
                         ItemInfo.Class = Data.ClassId;
+                        ItemInfo.ClassTreeIndex = cc;
                         ItemInfo.Member = member;
                         ItemInfo.RefreshCount = 0;
                         ItemInfo.FormatInfo = "";
@@ -2181,6 +2194,7 @@ namespace ModbusEditor
             {
             
                 Device.DiscoveredClasses.Add(C);
+                C.WatbusClassTreeIndex = Device.DiscoveredClasses.Count - 1;
                 int x = 0;
 
                 //this might add an extra class to our list of classes SO add it to our device so we know about it.
@@ -2313,6 +2327,7 @@ namespace ModbusEditor
 
 
                         ItemInfo.Class = C.ClassId;
+                        ItemInfo.ClassTreeIndex = C.WatbusClassTreeIndex;
                         ItemInfo.Member = member;
                         ItemInfo.RefreshCount = 0;
                         ItemInfo.FormatInfo = "";

@@ -81,6 +81,10 @@ namespace ModbusEditor
         /// </summary>
         public Cmi CmiValue;
         /// <summary>
+        /// the units temperatures are read and written in (Celsius unless a reader asks otherwise)
+        /// </summary>
+        public eTemperatureUnits TemperatureUnits;
+        /// <summary>
         /// DateTime fields stay DateTime.MinValue and TimeSpan fields stay TimeSpan.Zero until
         /// something stamps them. AddToTxQueue stamps PutInQueueTime with local time.
         /// </summary>

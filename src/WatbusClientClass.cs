@@ -3,6 +3,11 @@ using System.Collections.Concurrent;
 
 namespace ModbusEditor
 {
+	/// <summary>
+	/// Called with a transaction once its reply is in.
+	/// </summary>
+	public delegate void Callback(Transaction Trans);
+
 	public class WatbusClientClass
 	{
 		public ConcurrentQueue<Transaction> TxQueue;

@@ -468,32 +468,32 @@ namespace ModbusEditor
 
                 case "ReadSingle":
                     // SingleValueResponse
-                    Connection.GetValue(Args.deviceType, Args.zone, T.Class, T.Instance, T.Member, eTemperatureUnits.eTemperatureUnits_Celsius, new GetSetValueResponse(this.GetValueResponse), T.UniqueId);
+                    Connection.GetValue(Args.deviceType, Args.zone, T.Class, T.Instance, T.Member, T.TemperatureUnits, new GetSetValueResponse(this.GetValueResponse), T.UniqueId);
                     break;
 
                 case "ReadSingleNames":
                     // SingleNamesValueResponse
-                    Connection.GetValue(Args.deviceType, Args.zone, T.Class, T.Instance, T.Member, eTemperatureUnits.eTemperatureUnits_Celsius, new GetAllAttributesResponse(this.ReadSingleNamesResponse), T.UniqueId);
+                    Connection.GetValue(Args.deviceType, Args.zone, T.Class, T.Instance, T.Member, T.TemperatureUnits, new GetAllAttributesResponse(this.ReadSingleNamesResponse), T.UniqueId);
                     break;
 
                 case "ReadSingleInstance":
                     // SingleInstanceResponse
-                    Connection.GetValue(Args.deviceType, Args.zone, T.Class, T.Instance, T.Member, eTemperatureUnits.eTemperatureUnits_Celsius, new GetAllAttributesResponse(this.ReadSingleNamesResponse), T.UniqueId);
+                    Connection.GetValue(Args.deviceType, Args.zone, T.Class, T.Instance, T.Member, T.TemperatureUnits, new GetAllAttributesResponse(this.ReadSingleNamesResponse), T.UniqueId);
                     break;
 
                 case "ReadInstances":
                     // SingleInstanceResponse
-                    Connection.GetValue(Args.deviceType, Args.zone, T.Class, T.Instance, T.Member, eTemperatureUnits.eTemperatureUnits_Celsius, new GetAllAttributesResponse(this.ReadSingleNamesResponse), T.UniqueId);
+                    Connection.GetValue(Args.deviceType, Args.zone, T.Class, T.Instance, T.Member, T.TemperatureUnits, new GetAllAttributesResponse(this.ReadSingleNamesResponse), T.UniqueId);
                     break;
 
                 case "ReadClass":
                     //TYPE_GET_CLASS = 0x0319,   //  void GetClass(byte timeToLive, byte destZone, int classId, int instance, eTemperatureUnits tempUnits,  GetAllValueResponse responseCallback)
-                    Connection.GetClass(Args.deviceType, Args.zone, T.Class, T.Instance, eTemperatureUnits.eTemperatureUnits_Celsius, new GetAllValueResponse(this.GetClassResponse), T.UniqueId);
+                    Connection.GetClass(Args.deviceType, Args.zone, T.Class, T.Instance, T.TemperatureUnits, new GetAllValueResponse(this.GetClassResponse), T.UniqueId);
                     break;
                     
                 case "ReadRandom":
                     //TYPE_GET_ATTRIBUTES = 0x0313,       //   void GetRandomAttributes(byte timeToLive, byte destZone, List<TreeNode> nodeList, List<WatbusAttributes> attributeList, eTemperatureUnits tempUnits, GetMultipleAttributesResponse responseCallback)
-                    Connection.GetRandomAttributes(Args.deviceType, Args.zone, T.ReadRandomRequestList, T.ReadRandomAttributesList, eTemperatureUnits.eTemperatureUnits_Celsius, new GetMultipleAttributesResponse(this.GetMultipleResponse), T.UniqueId);
+                    Connection.GetRandomAttributes(Args.deviceType, Args.zone, T.ReadRandomRequestList, T.ReadRandomAttributesList, T.TemperatureUnits, new GetMultipleAttributesResponse(this.GetMultipleResponse), T.UniqueId);
                     break;
 
                 case "GetModbusDecoder":
@@ -506,17 +506,17 @@ namespace ModbusEditor
 
                 case "ReadRandomInstances":
                     //TYPE_GET_ATTRIBUTES = 0x0313,       //   void GetRandomAttributes(byte timeToLive, byte destZone, List<TreeNode> nodeList, List<WatbusAttributes> attributeList, eTemperatureUnits tempUnits, GetMultipleAttributesResponse responseCallback)
-                    Connection.GetRandomAttributes(Args.deviceType, Args.zone, T.ReadRandomRequestList, T.ReadRandomAttributesList, eTemperatureUnits.eTemperatureUnits_Celsius, new GetMultipleAttributesResponse(this.GetMultipleNamesResponse), T.UniqueId);
+                    Connection.GetRandomAttributes(Args.deviceType, Args.zone, T.ReadRandomRequestList, T.ReadRandomAttributesList, T.TemperatureUnits, new GetMultipleAttributesResponse(this.GetMultipleNamesResponse), T.UniqueId);
                     break;
 
                 case "ReadRandomNames":
                     //TYPE_GET_ATTRIBUTES = 0x0313,       //   void GetRandomAttributes(byte timeToLive, byte destZone, List<TreeNode> nodeList, List<WatbusAttributes> attributeList, eTemperatureUnits tempUnits, GetMultipleAttributesResponse responseCallback)
-                    Connection.GetRandomAttributes(Args.deviceType, Args.zone, T.ReadRandomRequestList, T.ReadRandomAttributesList, eTemperatureUnits.eTemperatureUnits_Celsius, new GetMultipleAttributesResponse(this.GetMultipleNamesResponse), T.UniqueId);
+                    Connection.GetRandomAttributes(Args.deviceType, Args.zone, T.ReadRandomRequestList, T.ReadRandomAttributesList, T.TemperatureUnits, new GetMultipleAttributesResponse(this.GetMultipleNamesResponse), T.UniqueId);
                     break;
 
                 case "WriteRandom":
                     //TYPE_SET_RANDOM = 0x0311,    //     void SetRandomValues(byte timeToLive, byte destZone, List<CMI> cmiList, eTemperatureUnits tempUnits, SetRandomValuesResponse responseCallback)
-                    Connection.SetRandomValues(Args.deviceType, Args.zone, T.WriteRandomItemsList, eTemperatureUnits.eTemperatureUnits_Celsius, new SetRandomValuesResponse(this.WriteMultipleResponse), T.UniqueId);
+                    Connection.SetRandomValues(Args.deviceType, Args.zone, T.WriteRandomItemsList, T.TemperatureUnits, new SetRandomValuesResponse(this.WriteMultipleResponse), T.UniqueId);
                     break;
 
                 case "EraseCustomDefaults":
@@ -601,35 +601,35 @@ namespace ModbusEditor
                         case "UByte":
                         case "Byte":
                         case "Enum":
-                                        Connection.SetValue(Args.deviceType, Args.zone, T.Class, T.Instance, T.Member, Format, T.ByteValue, eTemperatureUnits.eTemperatureUnits_Celsius, new GetSetValueResponse(this.SetValueResponse), T.UniqueId);
+                                        Connection.SetValue(Args.deviceType, Args.zone, T.Class, T.Instance, T.Member, Format, T.ByteValue, T.TemperatureUnits, new GetSetValueResponse(this.SetValueResponse), T.UniqueId);
                             break;
 
                         case "UWord":
                         case "WideEnum":
-                                        Connection.SetValue(Args.deviceType, Args.zone, T.Class, T.Instance, T.Member, Format, T.UWordValue, eTemperatureUnits.eTemperatureUnits_Celsius, new GetSetValueResponse(this.SetValueResponse), T.UniqueId);
+                                        Connection.SetValue(Args.deviceType, Args.zone, T.Class, T.Instance, T.Member, Format, T.UWordValue, T.TemperatureUnits, new GetSetValueResponse(this.SetValueResponse), T.UniqueId);
                             break;
 
                         case "ULong":
-                                        Connection.SetValue(Args.deviceType, Args.zone, T.Class, T.Instance, T.Member, Format, T.ULongValue, eTemperatureUnits.eTemperatureUnits_Celsius, new GetSetValueResponse(this.SetValueResponse), T.UniqueId);
+                                        Connection.SetValue(Args.deviceType, Args.zone, T.Class, T.Instance, T.Member, Format, T.ULongValue, T.TemperatureUnits, new GetSetValueResponse(this.SetValueResponse), T.UniqueId);
                             break;
 
                         case "Word":
                         case "Long":
-                                        Connection.SetValue(Args.deviceType, Args.zone, T.Class, T.Instance, T.Member, Format, T.LongValue, eTemperatureUnits.eTemperatureUnits_Celsius, new GetSetValueResponse(this.SetValueResponse), T.UniqueId);
+                                        Connection.SetValue(Args.deviceType, Args.zone, T.Class, T.Instance, T.Member, Format, T.LongValue, T.TemperatureUnits, new GetSetValueResponse(this.SetValueResponse), T.UniqueId);
                             break;
 
                         case "Float":
                         case "REAL":
-                                        Connection.SetValue(Args.deviceType, Args.zone, T.Class, T.Instance, T.Member, T.FloatValue, eTemperatureUnits.eTemperatureUnits_Celsius, new GetSetValueResponse(this.SetValueResponse), T.UniqueId);
+                                        Connection.SetValue(Args.deviceType, Args.zone, T.Class, T.Instance, T.Member, T.FloatValue, T.TemperatureUnits, new GetSetValueResponse(this.SetValueResponse), T.UniqueId);
                             break;
 
 
                         case "String":
-                                        Connection.SetValue(Args.deviceType, Args.zone, T.Class, T.Instance, T.Member, T.StringValue, eTemperatureUnits.eTemperatureUnits_Celsius, new GetSetValueResponse(this.SetValueResponse), T.UniqueId);
+                                        Connection.SetValue(Args.deviceType, Args.zone, T.Class, T.Instance, T.Member, T.StringValue, T.TemperatureUnits, new GetSetValueResponse(this.SetValueResponse), T.UniqueId);
                             break;
 
                         case "CMI":
-                                        Connection.SetValue(Args.deviceType, Args.zone, T.Class, T.Instance, T.Member, T.CmiValue, eTemperatureUnits.eTemperatureUnits_Celsius, new GetSetValueResponse(this.SetValueResponse), T.UniqueId);
+                                        Connection.SetValue(Args.deviceType, Args.zone, T.Class, T.Instance, T.Member, T.CmiValue, T.TemperatureUnits, new GetSetValueResponse(this.SetValueResponse), T.UniqueId);
                             break;
 
                         default:
