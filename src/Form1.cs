@@ -8,7 +8,6 @@ using System.Windows.Forms;
 using System.Threading;
 using Watlow.EZZone.Watbus.Connection;
 using ModbusEditor.Data_Dictionary;
-using ModbusEditor.Protocols.ModbusDefinitions;
 using Microsoft.VisualBasic;
 using System.Diagnostics;
 using System.IO;
@@ -557,20 +556,23 @@ namespace ModbusEditor
 
             mountedDevSerialNumbers = new List<int>();
 
-            // Winform API USB detection
-            WqlEventQuery query = new WqlEventQuery();
-            ManagementScope scope = new ManagementScope("root\\CIMV2");
-            query.EventClassName = "__InstanceOperationEvent";
-            // WMI checks for Win32_DiskDrive changes every 3 seconds, so a plug or unplug can be
-            // reported up to about 3 s late.
-            query.WithinInterval = new TimeSpan(0, 0, 3);
-            query.Condition = @"TargetInstance ISA 'Win32_DiskDrive' ";
-            watcher = new ManagementEventWatcher(scope, query);
-            // ManagementEventWatcher raises EventArrived on a worker thread, not the UI thread, so
-            // the handler runs outside the form's thread.
-            watcher.EventArrived += new EventArrivedEventHandler(Watcher_EventArrived);
-            watcher.Query = query;
-            watcher.Start();
+            // Winform API USB detection. Where WMI is missing (Mono), the drive watch stays off.
+            try {
+                WqlEventQuery query = new WqlEventQuery();
+                ManagementScope scope = new ManagementScope("root\\CIMV2");
+                query.EventClassName = "__InstanceOperationEvent";
+                // WMI checks for Win32_DiskDrive changes every 3 seconds, so a plug or unplug can be
+                // reported up to about 3 s late.
+                query.WithinInterval = new TimeSpan(0, 0, 3);
+                query.Condition = @"TargetInstance ISA 'Win32_DiskDrive' ";
+                watcher = new ManagementEventWatcher(scope, query);
+                // ManagementEventWatcher raises EventArrived on a worker thread, not the UI thread, so
+                // the handler runs outside the form's thread.
+                watcher.EventArrived += new EventArrivedEventHandler(Watcher_EventArrived);
+                watcher.Query = query;
+                watcher.Start();
+            } catch (NotImplementedException) {
+            }
         }
 
         private void Watcher_EventArrived(object sender, EventArrivedEventArgs e) {
