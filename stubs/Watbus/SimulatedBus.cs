@@ -1,5 +1,5 @@
 // Stand-in for the devices behind the bus library: a simulated network read from
-// SimulatedDevices.txt (beside this assembly). Values are stored per instance, so what is written
+// SimulatedDevices.txt (in the program's folder). Values are stored per instance, so what is written
 // reads back.
 using System;
 using System.Collections.Generic;
@@ -22,7 +22,7 @@ namespace Watlow.EZZone.Watbus
             lock (typeof(SimulatedBus))
             {
                 if (loaded == null)
-                    loaded = new SimulatedBus(Path.Combine(Path.GetDirectoryName(typeof(SimulatedBus).Assembly.Location), "SimulatedDevices.txt"));
+                    loaded = new SimulatedBus(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SimulatedDevices.txt"));
                 return loaded;
             }
         }
