@@ -1821,7 +1821,25 @@ namespace ModbusEditor
             Trans.Param = Param;
 
             Trans.Command = "WriteSingle";
+            SetWriteValue(Trans, Param);
+            Trans.Instance = Instance;
+            Trans.Class = Param.Class;
+            Trans.Member = Param.Member;
+            // The CoE index uses the instance held on Param, not the Instance argument.
+            Trans.CoeIndex = (UInt16)(Param.CoeIndex + ((Param.Instance - 1) * 16));
+            Trans.CoeSubIndex = Param.CoeSubIndex;
+            Trans.ReadCallback = new Callback(this.WriteSingleResponse);
+            TransManagerRef.QueueRequest(Trans);
 
+            RequestGridClear = true;
+        }
+
+        /// <summary>
+        /// Sets the transaction's DataType and the value field that matches the parameter's type,
+        /// from WriteValue; the job service's downloads use it too.
+        /// </summary>
+        internal static void SetWriteValue(Transaction Trans, ParameterClass Param)
+        {
             if (Param.DataType == "REAL" || Param.DataType == "EXP")
             {
                 Trans.DataType = "Float";
@@ -1864,21 +1882,16 @@ namespace ModbusEditor
                 Trans.DataType = "UByte";
                 Trans.ByteValue = (Byte)Param.WriteValue.UInt16;
             }
+            else if (Param.DataType == "STRING")
+            {
+                Trans.DataType = "String";
+                Trans.StringValue = Param.WriteValue.String;
+            }
             else
             {
                 Trans.DataType = "UWord";
                 Trans.UWordValue = Param.WriteValue.UInt16;
             }
-            Trans.Instance = Instance;
-            Trans.Class = Param.Class;
-            Trans.Member = Param.Member;
-            // The CoE index uses the instance held on Param, not the Instance argument.
-            Trans.CoeIndex = (UInt16)(Param.CoeIndex + ((Param.Instance - 1) * 16));
-            Trans.CoeSubIndex = Param.CoeSubIndex;
-            Trans.ReadCallback = new Callback(this.WriteSingleResponse);
-            TransManagerRef.QueueRequest(Trans);
-
-            RequestGridClear = true;
         }
         #endregion
 
