@@ -4,6 +4,7 @@ using System.Linq;
 using Watlow.EZZone.Watbus;
 using System.IO;
 using System.Windows.Forms;
+using System.Threading;
 using ModbusEditor.Services;
 
 
@@ -28,6 +29,7 @@ namespace ModbusEditor
         public DeviceClass MyDevice;
         public ParameterSetClass ParameterSet;
         public ListBox Console;
+        public int RepliesPending;
 
         public JobClass()
         {
@@ -74,6 +76,33 @@ namespace ModbusEditor
         {
             MyTab.FilterRequested = true;
             Console.Items.Add("      Applying Filters");
+        }
+        /// <summary>
+        /// The download and verify replies arrive on the transaction manager's worker thread: they
+        /// only mark the parameter and count down; the Wait states list the results.
+        /// </summary>
+        public void DownloadResponse(Transaction T)
+        {
+            T.Param.Written = T.State == "Success" ? "Yes" : "Failed";
+            Interlocked.Decrement(ref RepliesPending);
+        }
+        public void VerifyResponse(Transaction T)
+        {
+            CmiPoint P = T.PointsList[0];
+            string Read;
+            // Compared as text with the value read from the file (floats with two decimals).
+            switch (P.DataType)
+            {
+                case 8: Read = P.FloatValue.ToString("F2"); break;
+                case 9: Read = P.StringValue; break;
+                case 1: case 7: Read = P.ByteValue.ToString(); break;
+                case 3: case 15: Read = P.UInt16Value.ToString(); break;
+                case 4: Read = P.Int16Value.ToString(); break;
+                case 5: Read = P.UInt32Value.ToString(); break;
+                default: Read = P.Int32Value.ToString(); break;
+            }
+            T.Param.Verified = Read == T.Param.Value.String ? "Yes" : "Failed";
+            Interlocked.Decrement(ref RepliesPending);
         }
     }
     /// <summary>
@@ -198,6 +227,31 @@ namespace ModbusEditor
                             ThisJob.State = ThisJob.ActionSequence.Dequeue();
                         }
                         break;
+                    case "DownloadToDevice":
+                        ThisJob.State = ThisJob.ActionSequence.Dequeue();
+                        Console.Items.Add("      Downloading " + DoDownload(ThisJob, "WriteSingle") + " Parameters");
+                        break;
+                    case "WaitForDownloadCompletion":
+                        if (ThisJob.RepliesPending == 0)
+                        {
+                            foreach (ParameterClass PC in ThisJob.ParameterSet.Parameters)
+                                Console.Items.Add((PC.Written == "Yes" ? "      Written: " : "      Write Failed: ") + PC.Name + " = " + PC.Value.String);
+                            ThisJob.State = ThisJob.ActionSequence.Dequeue();
+                        }
+                        break;
+                    case "Verify":
+                        ThisJob.State = ThisJob.ActionSequence.Dequeue();
+                        Console.Items.Add("      Verifying " + DoDownload(ThisJob, "ReadSingle") + " Parameters");
+                        break;
+                    case "WaitForVerifyCompletion":
+                        if (ThisJob.RepliesPending == 0)
+                        {
+                            foreach (ParameterClass PC in ThisJob.ParameterSet.Parameters)
+                                if (PC.Written == "Yes" && PC.Verified != "Yes") Console.Items.Add("      Not Verified: " + PC.Name + " = " + PC.Value.String);
+                            Console.Items.Add("      Download Complete");
+                            ThisJob.State = ThisJob.ActionSequence.Dequeue();
+                        }
+                        break;
                     case "End":
                         // Removing while iterating by index skips the job that shifts into slot i
                         // on this tick; it is handled next tick.
@@ -211,8 +265,8 @@ namespace ModbusEditor
                     case "":
                         ThisJob.State = "Idle";
                         break;
-                    // States with no case here, such as "UpLoadFromDevice", "DownloadToDevice" and
-                    // "Verify", land here and the job is removed.
+                    // States with no case here, such as "UpLoadFromDevice", land here and the job is
+                    // removed.
                     default:
                         Console.Items.Add("      Faulty Job State");
                         Jobs.Remove(ThisJob);
@@ -415,6 +469,37 @@ namespace ModbusEditor
             ParameterTabs.BuildPage(Job.MyTab.Text);
             ParameterTabs.RefreshTab(Job.MyTab.Text);
             
+        }
+        /// <summary>
+        /// Queues one WriteSingle per parameter of the set, or with "ReadSingle" one read-back per
+        /// parameter whose write succeeded, each counted in RepliesPending until it answers; returns
+        /// how many were queued.
+        /// </summary>
+        private int DoDownload(JobClass Job, string Command)
+        {
+            int Count = 0;
+            foreach (ParameterClass PC in Job.ParameterSet.Parameters)
+            {
+                if (Command == "ReadSingle" && PC.Written != "Yes") continue;
+                Transaction T = new Transaction();
+                T.Command = Command;
+                T.Address = Job.MyDevice.DeviceInfo.Zone;
+                T.Class = PC.Class;
+                T.Member = PC.Member;
+                T.Instance = PC.Instance;
+                T.Param = PC;
+                T.Device = Job.MyDevice;
+                T.WatbusDevice = Job.MyDevice.WatbusDevice;
+                T.Connection = Job.MyDevice.WatbusConnections[0];
+                PC.WriteValue = PC.Value;
+                OnLineParamEditorClass.SetWriteValue(T, PC);
+                if (Command == "WriteSingle") T.WriteCallback = Job.DownloadResponse;
+                else T.ReadCallback = Job.VerifyResponse;
+                Interlocked.Increment(ref Job.RepliesPending);
+                Job.MyDevice.TransManagerRef.QueueRequest(T);
+                Count++;
+            }
+            return Count;
         }
     }
 }
