@@ -1,0 +1,73 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Watlow.EZZone.Watbus;
+using Watlow.EZZone.Watbus.Connection;
+using Xunit;
+
+namespace ModbusEditor.Tests
+{
+    [Collection("MainWindow")]
+    public class CommandLineTests
+    {
+        readonly MainWindow window;
+
+        public CommandLineTests(MainWindow window)
+        {
+            this.window = window;
+        }
+
+        /// <summary>Runs the job that start queued until it is removed; returns the console lines it added.</summary>
+        string[] RunJob(Action start)
+        {
+            JobServiceClass service = window.Get<JobServiceClass>("JobService");
+            ListBox console = window.Get<ListBox>("listBoxConsole");
+            int before = console.Items.Count;
+            start();
+            JobClass job = service.Jobs.Last();
+            // the program ends the process in its last state ("ExitProgram"): stop before it
+            string[] steps = job.ActionSequence.ToArray();
+            job.ActionSequence.Clear();
+            foreach (string step in steps.Take(steps.Length - 1)) job.ActionSequence.Enqueue(step);
+            job.ActionSequence.Enqueue("End");
+            MainWindow.Pump(() => !service.Jobs.Contains(job), 30);
+            window.Get<TabControl>("tabControlParameterSets").TabPages.Remove(job.MyTab);
+            return console.Items.Cast<string>().Skip(before).ToArray();
+        }
+
+        [Fact]
+        public void CommandLineJobDownloadsTheFileToTheDeviceAndVerifiesIt()
+        {
+            DeviceClass rml = window.Get<DiscoveryServiceClass>("DiscoveryService").DevicesRef.First(d => d.DeviceInfo.ModelNumber == "RMLAAAAAAAAAAAA");
+            IWatbusComplete link = rml.WatbusConnections[0];
+            float setPoint = 0;
+            link.GetValue(rml.WatbusDevice.deviceType, 3, 7, 1, 1, eTemperatureUnits.eTemperatureUnits_Celsius, (GetSetValueResponse)((a, s) => setPoint = a.ValueAsFloat), 0);
+            try
+            {
+                string[] lines = RunJob(() => window.Get<JobServiceClass>("JobService").CommandLineJob("ConfigFiles/RML_Download.csv", "RMLAAAAAAAAAAAA"));
+                Assert.Equal(new[] { "      Found Device", "      Downloading 2 Parameters", "      Written: Limit High Set Point = 150.00",
+                    "      Write Failed: Limit State = 63", "      Verifying 1 Parameters", "      Download Complete" },
+                    lines.SkipWhile(l => l != "      Found Device"));
+            }
+            finally
+            {
+                link.SetValue(rml.WatbusDevice.deviceType, 3, 7, 1, 1, setPoint, eTemperatureUnits.eTemperatureUnits_Celsius, (a, s) => { }, 0);
+            }
+        }
+
+        [Fact]
+        public void ValueTheDeviceDoesNotKeepIsListedAsNotVerified()
+        {
+            DeviceClass rml = window.Get<DiscoveryServiceClass>("DiscoveryService").DevicesRef.First(d => d.DeviceInfo.ModelNumber == "RMLAAAAAAAAAAAA");
+            File.WriteAllLines("NotKept.csv", new[] { "Name,CoeIndex,CoeSubIndex,Class,Member,Instance,DataType,Access,MaxInstances,CoeIndexDistance,Saveable,Value",
+                "Model Number,0x0000,0x00,0x01,0x09,1,STRING,RW,1,0,False,RMLAAAAAAAAAAAA",
+                "Save Non-Volatile,0x0000,0x00,0x01,0x31,1,ENUM,W,1,0,False,70000" });
+            string[] lines = RunJob(() => window.Get<JobServiceClass>("JobService").LoadFileAndDownloadToDevice("NotKept.csv", "NotKept.csv", rml));
+            Assert.Contains("      Written: Model Number = RMLAAAAAAAAAAAA", lines);
+            Assert.Contains("      Not Verified: Save Non-Volatile = 70000", lines);
+            Assert.DoesNotContain("      Not Verified: Model Number = RMLAAAAAAAAAAAA", lines);
+            File.Delete("NotKept.csv");
+        }
+    }
+}
