@@ -30,6 +30,7 @@ namespace ModbusEditor
                 {
                     lblExportResults.Text = "Drag Parameters onto Grid, or Load from File to Allow Report Generation.";
                     lblExportResults.BackColor = Color.Red;
+                    btnGenReport.Enabled = true;
                 }
                 else
                 {
@@ -40,6 +41,7 @@ namespace ModbusEditor
                             "Overwrite?", MessageBoxButtons.YesNo);
                         if (result != DialogResult.Yes)
                         {
+                            btnGenReport.Enabled = true;
                             return;
                         }
                     }
@@ -174,11 +176,12 @@ namespace ModbusEditor
 
         private TreeNode TreeNodeFindNode(DataGridViewRow reportRow, bool BuildTree)
         {
-            // This is a one-entry cache. A row with the same class and member as the last
-            // looked-up row gets the last node back without a search, even if its zone differs.
+            // This is a one-entry cache. A row with the same zone, class, member and instance as
+            // the last looked-up row gets the last node back without a search.
             if ((reportRow.Cells[CLASS_COL].Value != null) && (reportRow.Cells[MEMBER_COL].Value != null) && (ReportInfo.LastRow != null) &&
                 (ReportInfo.LastRow.Cells[CLASS_COL].Value.ToString().Trim() == reportRow.Cells[CLASS_COL].Value.ToString().Trim()) &&
-                (ReportInfo.LastRow.Cells[MEMBER_COL].Value.ToString().Trim() == reportRow.Cells[MEMBER_COL].Value.ToString().Trim()))
+                (ReportInfo.LastRow.Cells[MEMBER_COL].Value.ToString().Trim() == reportRow.Cells[MEMBER_COL].Value.ToString().Trim()) &&
+                Equals(ReportInfo.LastRow.Cells[ZONE_COL].Value, reportRow.Cells[ZONE_COL].Value) && Equals(ReportInfo.LastRow.Cells[INSTANCE_COL].Value, reportRow.Cells[INSTANCE_COL].Value))
             {
                 if (ReportInfo.LastNode != null)
                     return ReportInfo.LastNode;
@@ -223,9 +226,9 @@ namespace ModbusEditor
 
                             {
                                 //found base FT, now find units if applicable
-                                if (memberNode.Nodes.Count > 0)
+                                TreeNode unitNode = memberNode.Nodes.Cast<TreeNode>().FirstOrDefault(n => ((ModbusGridInfo)n.Tag).Instance == byte.Parse(reportRow.Cells[INSTANCE_COL].Value.ToString()));
+                                if (unitNode != null)
                                 {
-                                    TreeNode unitNode = memberNode.Nodes[0];
                                     // The tree update is ended on both exits, this early return
                                     // and the not-found path below.
                                     treeViewOnLineEdit.EndUpdate();
