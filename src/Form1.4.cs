@@ -766,7 +766,10 @@ namespace ModbusEditor
                                 if (myTreeView.Nodes[nodeClicked.Index].Nodes[classNode.Index].Nodes[methodNode.Index].Nodes[propertyNode.Index] != null)
                                 {
                                     TreeNode tNode = myTreeView.Nodes[nodeClicked.Index].Nodes[classNode.Index].Nodes[methodNode.Index].Nodes[propertyNode.Index];
-                                    tNode.Text += " Add: " + (modbusBaseAddress + (((ModbusGridInfo)propertyNode.Tag).Instance - 1) * elementSize).ToString();
+                                    // A node that already shows "Add:" (its class was clicked
+                                    // first) keeps its text, so suffixes do not stack.
+                                    if (!tNode.Text.Contains("Add:"))
+                                        tNode.Text += " Add: " + (modbusBaseAddress + (((ModbusGridInfo)propertyNode.Tag).Instance - 1) * elementSize).ToString();
 
                                 }
                             }

@@ -77,7 +77,7 @@ namespace ModbusEditor
         eTemperatureUnits ReadUnits = eTemperatureUnits.eTemperatureUnits_Celsius;
         /// <summary>
         /// Caches the last Modbus decoder record that GetModbusAddress matched. Repeated lookups
-        /// for the same class then skip the list scan.
+        /// for the same class of the same device then skip the search for the class.
         /// </summary>
         public ModbusListRecord LastMbRecord = null;
         #region constructor
@@ -2401,9 +2401,9 @@ namespace ModbusEditor
                 return Address;  // If the class is not in this list it should have instance zero
             }
 
-            // Repeat lookups for one class reuse the cached record. A changed decoder list is not
-            // picked up for that class until a different class is looked up.
-            if ((LastMbRecord != null) && (LastMbRecord.ClassId == ClassId))
+            // Repeat lookups for one class of the same device reuse the cached record. A changed
+            // decoder list is not picked up for that class until a different class is looked up.
+            if ((LastMbRecord != null) && (LastMbRecord.ClassId == ClassId) && Device.ModbusDecoderList.Contains(LastMbRecord))
             {
                 Address = (InstanceId - 1) * LastMbRecord.Size + LastMbRecord.Base;
                 // Members are two registers apart, starting at member 1.
