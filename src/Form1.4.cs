@@ -915,7 +915,8 @@ namespace ModbusEditor
         {
             if(e.Node.Level == (int)TreeGridIdType.TreeId_Property)
             {
-                // The label shows whatever ToolTipText holds after GetNodeCurrentValue runs.
+                // The label shows whatever ToolTipText holds after GetNodeCurrentValue runs, until
+                // TimerGuiRefresh_Tick shows the value read.
                 GetNodeCurrentValue(e.Node);
                 lblCurrentValue.Text = e.Node.ToolTipText;
                 lblCurrentValue.Refresh();

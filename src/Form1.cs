@@ -645,6 +645,13 @@ namespace ModbusEditor
 			if(OnLineEditor != null)
                 OnLineEditor.GUI_Tick();
 
+            // The value read for a hovered instance node is shown once it arrives.
+            if (OnLineEditor != null && OnLineEditor.lblCurrentValue != null)
+            {
+                lblCurrentValue.Text = OnLineEditor.lblCurrentValue;
+                OnLineEditor.lblCurrentValue = null;
+            }
+
             foreach (DeviceClass d in Devices) {
                 bool Refresh = false;
 
