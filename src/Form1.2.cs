@@ -214,6 +214,11 @@ namespace ModbusEditor
                 cbLocationSelector.Text = "No USB-Connected RMA PLUS Found.";
             }
             this.Enabled = true;
+            // Mono keeps the window itself disabled when the form was disabled while its window was
+            // being created (Form1_Load), and its controls then get no mouse input.
+            Type monoPlatform = typeof(Form).Assembly.GetType("System.Windows.Forms.XplatUI");
+            if (monoPlatform != null)
+                monoPlatform.GetMethod("EnableWindow", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).Invoke(null, new object[] { Handle, true });
         }
 
         /// <summary>
