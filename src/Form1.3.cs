@@ -531,6 +531,9 @@ namespace ModbusEditor
                 Application.Run(new Form2(imageName));
             });
             thread.SetApartmentState(ApartmentState.STA);
+            // Background, so the splash does not keep this process alive once Restart has started
+            // the new one (Mono's Application.Exit ends only the calling thread's message loop).
+            thread.IsBackground = true;
             thread.Start();
             lblPleaseWait.Text = "";
             lblPleaseWait.BackColor = System.Drawing.Color.LightGray;
