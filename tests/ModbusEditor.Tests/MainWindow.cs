@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Drawing;
 using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
@@ -52,7 +53,22 @@ namespace ModbusEditor.Tests
         /// <summary>A private field of the window (its controls and services).</summary>
         public T Get<T>(string field)
         {
-            return (T)typeof(Form1).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(Form);
+            return Field<T>(Form, field);
+        }
+
+        /// <summary>A private field of any object (a form's controls, a service's state).</summary>
+        public static T Field<T>(object owner, string name)
+        {
+            return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(owner);
+        }
+
+        /// <summary>A mouse button pressed at the centre of an on-line tree node.</summary>
+        public void MouseDown(TreeNode node, MouseButtons button)
+        {
+            node.EnsureVisible();
+            Application.DoEvents();
+            Rectangle b = node.Bounds;
+            Call("treeViewOnLineEdit_MouseDown", node.TreeView, new MouseEventArgs(button, 1, b.X + b.Width / 2, b.Y + b.Height / 2, 0));
         }
 
         /// <summary>Calls one of the window's own methods (its event handlers).</summary>

@@ -68,9 +68,7 @@ namespace ModbusEditor.Tests
         /// <summary>A mouse button pressed on a node (a class node reads its names and values).</summary>
         void Press(TreeNode node, MouseButtons button)
         {
-            node.EnsureVisible();
-            Rectangle b = node.Bounds;
-            w.Call("treeViewOnLineEdit_MouseDown", tree, new MouseEventArgs(button, 1, b.X + 2, b.Y + b.Height / 2, 0));
+            w.MouseDown(node, button);
             MainWindow.Pump(() => Text("lblPleaseWait") != Loading, 20);
         }
 

@@ -1,5 +1,4 @@
 using System;
-using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using Xunit;
@@ -30,10 +29,7 @@ namespace ModbusEditor.Tests
         /// <summary>A right-button mouse down at the node's centre (the left button would also start a drag).</summary>
         void Click(TreeNode node)
         {
-            node.EnsureVisible();
-            Application.DoEvents();
-            Rectangle b = node.Bounds;
-            window.Call("treeViewOnLineEdit_MouseDown", tree, new MouseEventArgs(MouseButtons.Right, 1, b.X + b.Width / 2, b.Y + b.Height / 2, 0));
+            window.MouseDown(node, MouseButtons.Right);
         }
 
         void ReadNames(TreeNode classNode)

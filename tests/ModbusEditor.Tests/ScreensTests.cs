@@ -1,4 +1,3 @@
-using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 
@@ -7,11 +6,6 @@ namespace ModbusEditor.Tests
     /// <summary>Screens nothing opens yet: each builds from its resources and shows.</summary>
     public class ScreensTests
     {
-        static T Field<T>(object form, string name)
-        {
-            return (T)form.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
-        }
-
         [Fact]
         public void MaskBuilderShowsTheMaskBitsAndSavesTheMaskBackToTheCell()
         {
@@ -21,11 +15,11 @@ namespace ModbusEditor.Tests
                 form.Show();
                 Application.DoEvents();
                 Assert.Equal(16, form.Icon.Width);
-                DataGridView bits = Field<DataGridView>(form, "dataGridViewMaskBits");
+                DataGridView bits = MainWindow.Field<DataGridView>(form, "dataGridViewMaskBits");
                 Assert.Equal("Enabled", bits.Rows[0].Cells[1].Value);
                 Assert.Equal("Disabled", bits.Rows[1].Cells[1].Value);
-                Assert.Equal("0x0045", Field<TextBox>(form, "textBox1").Text);
-                Field<Button>(form, "buttonSave").PerformClick();
+                Assert.Equal("0x0045", MainWindow.Field<TextBox>(form, "textBox1").Text);
+                MainWindow.Field<Button>(form, "buttonSave").PerformClick();
             }
             Assert.Equal("0x0045", cell.Value);
             Assert.Equal("Edited", cell.Tag);
@@ -38,7 +32,7 @@ namespace ModbusEditor.Tests
             {
                 form.Show();
                 Application.DoEvents();
-                Assert.Equal("Calibration instructions", Field<Label>(form, "label1").Text);
+                Assert.Equal("Calibration instructions", MainWindow.Field<Label>(form, "label1").Text);
             }
         }
     }

@@ -39,12 +39,12 @@ namespace ModbusEditor.Tests
                 Form3 dialog = new Form3();
                 dialog.Show();
                 Assert.True(dialog.Visible);
-                Assert.True(Field<CheckBox>(dialog, "cbSerialSelector").Checked);
-                Assert.False(Field<CheckBox>(dialog, "cbEthernetSelector").Checked);
-                Assert.Equal("COM3", Field<ComboBox>(dialog, "cbForm3SerialPort").Text);
+                Assert.True(MainWindow.Field<CheckBox>(dialog, "cbSerialSelector").Checked);
+                Assert.False(MainWindow.Field<CheckBox>(dialog, "cbEthernetSelector").Checked);
+                Assert.Equal("COM3", MainWindow.Field<ComboBox>(dialog, "cbForm3SerialPort").Text);
 
-                Field<CheckBox>(dialog, "cbEthernetSelector").Checked = true;
-                Field<Button>(dialog, "btn").PerformClick();
+                MainWindow.Field<CheckBox>(dialog, "cbEthernetSelector").Checked = true;
+                MainWindow.Field<Button>(dialog, "btn").PerformClick();
                 Assert.False(dialog.Visible);
                 Assert.True(new SetupPageMgr(dir).PortSettings.UseEthernet);
 
@@ -58,11 +58,6 @@ namespace ModbusEditor.Tests
             {
                 Directory.SetCurrentDirectory(before);
             }
-        }
-
-        internal static T Field<T>(object owner, string name)
-        {
-            return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
         }
     }
 
@@ -122,9 +117,9 @@ namespace ModbusEditor.Tests
                 Exception e = Assert.Throws<TargetInvocationException>(() => restart.Invoke(window.Form, null)).InnerException;
                 Assert.IsType<NotSupportedException>(e);
                 Assert.Equal("Restart", e.TargetSite.Name);
-                Assert.False(SettingsTests.Field<Timer>(jobs, "ActionTimer").Enabled);
+                Assert.False(MainWindow.Field<Timer>(jobs, "ActionTimer").Enabled);
                 Assert.False(polling.Running);
-                Assert.True(SettingsTests.Field<bool>(transactions, "Terminated"));
+                Assert.True(MainWindow.Field<bool>(transactions, "Terminated"));
                 Form splash = null;
                 MainWindow.Pump(() => (splash = Application.OpenForms.OfType<Form2>().FirstOrDefault()) != null && splash.IsHandleCreated, 10);
                 Assert.True((bool)splash.Invoke(new Func<bool>(() => System.Threading.Thread.CurrentThread.IsBackground)));
