@@ -218,11 +218,10 @@ namespace ModbusEditor
                         ThisJob.State = ThisJob.ActionSequence.Dequeue();
                         break;
                     case "FindSpecifiedDevice":
-                        // Takes the device at index 2 regardless of DownloadToUnitName; waits
-                        // until at least three devices are listed.
-                        if (DiscoveryService.DevicesRef.Count > 2)
+                        // Waits until a device whose model number is DownloadToUnitName is listed.
+                        ThisJob.MyDevice = DiscoveryService.DevicesRef.Find(d => d.DeviceInfo.ModelNumber == ThisJob.DownloadToUnitName);
+                        if (ThisJob.MyDevice != null)
                         {
-                            ThisJob.MyDevice = DiscoveryService.DevicesRef[2];
                             Console.Items.Add("      Found Device");
                             ThisJob.State = ThisJob.ActionSequence.Dequeue();
                         }
@@ -259,7 +258,11 @@ namespace ModbusEditor
                         break;
                     case "ExitProgram":
                         // Ends the process with exit code 22 without running the normal form
-                        // shutdown.
+                        // shutdown. The forms are disposed and finalized first: Mono's finalizers
+                        // of undisposed window buffers crash at exit (code 255).
+                        foreach (Form F in Application.OpenForms.Cast<Form>().ToArray()) F.Dispose();
+                        GC.Collect();
+                        GC.WaitForPendingFinalizers();
                         Environment.Exit(22);
                         break;
                     case "":

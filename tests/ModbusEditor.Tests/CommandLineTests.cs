@@ -36,23 +36,36 @@ namespace ModbusEditor.Tests
             return console.Items.Cast<string>().Skip(before).ToArray();
         }
 
-        [Fact]
-        public void CommandLineJobDownloadsTheFileToTheDeviceAndVerifiesIt()
+        float Read(DeviceClass device, int cls, int member, int instance)
         {
-            DeviceClass rml = window.Get<DiscoveryServiceClass>("DiscoveryService").DevicesRef.First(d => d.DeviceInfo.ModelNumber == "RMLAAAAAAAAAAAA");
-            IWatbusComplete link = rml.WatbusConnections[0];
-            float setPoint = 0;
-            link.GetValue(rml.WatbusDevice.deviceType, 3, 7, 1, 1, eTemperatureUnits.eTemperatureUnits_Celsius, (GetSetValueResponse)((a, s) => setPoint = a.ValueAsFloat), 0);
+            float value = float.NaN;
+            device.WatbusConnections[0].GetValue(device.WatbusDevice.deviceType, device.DeviceInfo.Zone, cls, instance, member,
+                eTemperatureUnits.eTemperatureUnits_Celsius, (GetSetValueResponse)((a, s) => value = a.ValueAsFloat), 0);
+            return value;
+        }
+
+        [Fact]
+        public void CommandLineJobDownloadsTheFileToTheNamedDeviceAndVerifiesIt()
+        {
+            var devices = window.Get<DiscoveryServiceClass>("DiscoveryService").DevicesRef;
+            DeviceClass rmc = devices.First(d => d.DeviceInfo.ModelNumber == "RMCAAAAAAAAAAAA");
+            DeviceClass rml = devices.First(d => d.DeviceInfo.ModelNumber == "RMLAAAAAAAAAAAA");
+            float offset = Read(rmc, 8, 10, 2), rmlSetPoint = Read(rml, 7, 1, 1);
+            File.WriteAllLines("My_RMC.csv", new[] { "Name,CoeIndex,CoeSubIndex,Class,Member,Instance,DataType,Access,MaxInstances,CoeIndexDistance,Saveable,Value",
+                "Offset,0x0000,0x00,0x08,0x0A,2,INT,RW,1,0,True,7", "Process Value,0x0000,0x00,0x08,0x05,1,REAL,R,1,0,False,3" });
             try
             {
-                string[] lines = RunJob(() => window.Get<JobServiceClass>("JobService").CommandLineJob("ConfigFiles/RML_Download.csv", "RMLAAAAAAAAAAAA"));
-                Assert.Equal(new[] { "      Found Device", "      Downloading 2 Parameters", "      Written: Limit High Set Point = 150.00",
-                    "      Write Failed: Limit State = 63", "      Verifying 1 Parameters", "      Download Complete" },
+                string[] lines = RunJob(() => window.Get<JobServiceClass>("JobService").CommandLineJob("My_RMC.csv", "RMCAAAAAAAAAAAA"));
+                Assert.Equal(new[] { "      Found Device", "      Downloading 2 Parameters", "      Written: Offset = 7",
+                    "      Write Failed: Process Value = 3.00", "      Verifying 1 Parameters", "      Download Complete" },
                     lines.SkipWhile(l => l != "      Found Device"));
+                Assert.Equal(7, Read(rmc, 8, 10, 2));
+                Assert.Equal(rmlSetPoint, Read(rml, 7, 1, 1));
             }
             finally
             {
-                link.SetValue(rml.WatbusDevice.deviceType, 3, 7, 1, 1, setPoint, eTemperatureUnits.eTemperatureUnits_Celsius, (a, s) => { }, 0);
+                rmc.WatbusConnections[0].SetValue(rmc.WatbusDevice.deviceType, 1, 8, 2, 10, offset, eTemperatureUnits.eTemperatureUnits_Celsius, (a, s) => { }, 0);
+                File.Delete("My_RMC.csv");
             }
         }
 
