@@ -11,6 +11,8 @@ namespace ModbusEditor
 
         private void treeViewOnLineEdit_DragDrop(System.Object sender, System.Windows.Forms.DragEventArgs e)
         {
+            // Mono drops on the tree itself with no data when a drag ends without a move.
+            if (e.Data == null) return;
             // Check that there is a TreeNode being dragged
             if (e.Data.GetDataPresent(typeof(System.Windows.Forms.TreeNode)))
             {

@@ -514,6 +514,7 @@ namespace ModbusEditor
             if (dataGridOnLineEdit.SelectedRows.Count > 0)
             {
                 dataGridOnLineEdit.SelectedRows[0].DividerHeight = 3;
+                dataGridOnLineEdit.Refresh();
             }
         }
         /// <summary>

@@ -1041,6 +1041,7 @@ namespace ModbusEditor
             if (dataGridOnLineEdit.SelectedRows.Count > 0)
             {
                 dataGridOnLineEdit.SelectedRows[0].DividerHeight = 0;
+                dataGridOnLineEdit.Refresh();
             }
 
         }

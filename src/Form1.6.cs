@@ -636,6 +636,7 @@ namespace ModbusEditor
                 }
                 catch
                 {
+                    dataGridOnLineEdit.ClearSelection();
                     dataGridOnLineEdit.SelectionMode = DataGridViewSelectionMode.RowHeaderSelect; //clear selection 
                 }
                 // progress counts lines but isn't shown anywhere.

@@ -332,13 +332,18 @@ namespace ModbusEditor.Tests
         public void LoadReadsASavedCsvIntoTheGrid()
         {
             string file = Path.Combine(TestFolder.Create(), "ModbusTCP.csv");
-            File.WriteAllLines(file, new[] { "Register," + Common, "40,2,1,1,4,1,5,0,Sensor Type 1", "42,2,1,2,4,2,5,0,Sensor Type 2" });
+            File.WriteAllLines(file, new[] { "Register," + Common, "40,2,1,1,4,1,5,0,Sensor Type 1", "42,2,1,2,4,2,5,0,Sensor Type 2", "44,2,1,3,4,3,5,0,Sensor Type 3" });
             Reply("Open", file);
             Click("btnLoadFromFile");
             Assert.Equal("ModbusTCP.csv", dialogFileName);
             Assert.Equal(" Data loaded from file.", Text("lblExportResults"));
-            Assert.Equal(2, Rows);
+            Assert.Equal(3, Rows);
             Assert.Equal(new[] { "42", "2", "1", "2", "4", "2", "5", "0", "Sensor Type 2" }, Cells(1, ("Register," + Common).Split(',')));
+
+            // the move buttons act on the row the user clicked, not on a selection the load left
+            grid.CurrentCell = grid.Rows[2].Cells["Description"];
+            Click("btnMoveRowUp");
+            Assert.Equal("40,44,42", Registers());
         }
 
         // ---- O9 ----
