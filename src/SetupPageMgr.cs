@@ -76,7 +76,8 @@ namespace ModbusEditor
                             }
                         case "UseUSB":
                             {
-                                PortSettings.UseUSB = bool.Parse(State);
+                                // USB discovery is always enabled, whatever the file holds.
+                                PortSettings.UseUSB = true;
                                 break;
                             }
                         case "USBPort":

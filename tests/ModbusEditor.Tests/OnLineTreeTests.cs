@@ -154,13 +154,13 @@ namespace ModbusEditor.Tests
         {
             ComboBox locations = window.Get<ComboBox>("cbLocationSelector");
             int was = locations.SelectedIndex;
-            Assert.Equal(new object[] { "RMAP SN 2001 IP 127.0.0.1", "Serial" }, locations.Items.Cast<object>());
+            Assert.Equal(new object[] { "RMAP SN 2002 USB USB7", "RMAP SN 2001 IP 127.0.0.1", "Serial" }, locations.Items.Cast<object>());
             try
             {
-                locations.SelectedIndex = 0;
-                Assert.Equal(new[] { "LightGray", "LightGray", "LightGray", "Black" }, tree.Nodes.Cast<TreeNode>().Select(n => n.ForeColor.Name));
                 locations.SelectedIndex = 1;
-                Assert.Equal(new[] { "Black", "Black", "Black", "LightGray" }, tree.Nodes.Cast<TreeNode>().Select(n => n.ForeColor.Name));
+                Assert.Equal(new[] { "LightGray", "LightGray", "LightGray", "LightGray", "Black" }, tree.Nodes.Cast<TreeNode>().Select(n => n.ForeColor.Name));
+                locations.SelectedIndex = 2;
+                Assert.Equal(new[] { "Black", "Black", "Black", "LightGray", "LightGray" }, tree.Nodes.Cast<TreeNode>().Select(n => n.ForeColor.Name));
             }
             finally
             {

@@ -22,6 +22,9 @@ namespace ModbusEditor.Tests
             Assert.Contains("RMCAAAAAAAAAAAA via Serial", devices);
             Assert.Contains("RMLAAAAAAAAAAAA via Serial", devices);
             Assert.Contains("RMAPAAAAAAAAAAA via Ethernet", devices);
+            // USB discovery runs although Settings.txt holds UseUSB=False
+            Assert.Contains("RMAPAAAAAAAAAAA via USB USB7", devices);
+            Assert.Contains("RMAP SN 2002 USB USB7", window.Get<ComboBox>("cbLocationSelector").Items.Cast<string>());
 
             TreeNode controller = tree.Nodes.Cast<TreeNode>().First(n => n.Text.StartsWith("RMC"));
             Assert.Equal(new[] { "Device:1", "Analog Input:4", "Output:6", "Control Loop:8" },
