@@ -64,7 +64,7 @@ namespace ModbusEditor.Tests
             }
             finally
             {
-                rmc.WatbusConnections[0].SetValue(rmc.WatbusDevice.deviceType, 1, 8, 2, 10, offset, eTemperatureUnits.eTemperatureUnits_Celsius, (a, s) => { }, 0);
+                rmc.WatbusConnections[0].SetValue(rmc.WatbusDevice.deviceType, rmc.DeviceInfo.Zone, 8, 2, 10, offset, eTemperatureUnits.eTemperatureUnits_Celsius, (a, s) => { }, 0);
                 File.Delete("My_RMC.csv");
             }
         }
