@@ -269,7 +269,7 @@ namespace ModbusEditor
                                     else
                                     {
                                         AtLeastOneCellNotNull = false;
-                                        saveFileName = saveFileName + cell.Value + ",";
+                                        saveFileName = saveFileName + CsvText.Field(cell.Value) + ",";
                                     }
 
                                 }

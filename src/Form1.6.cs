@@ -566,9 +566,9 @@ namespace ModbusEditor
                         var labels = a.Split();
                         continue;
                     }
-                    // A plain comma split, so a quoted field that contains a comma shifts every
-                    // later field by one place.
-                    var values = a.Split(new[] {','});
+                    // A field in quotes, as the save writes a value holding a comma or a quote,
+                    // is read as one field.
+                    var values = CsvText.Split(a);
                     // The row is added before its fields are read. If a field is missing, the
                     // catch leaves the row in the grid partly filled.
                     row = dataGridOnLineEdit.Rows.Add();

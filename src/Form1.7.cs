@@ -280,9 +280,9 @@ namespace ModbusEditor
                                     else
                                     {
                                         bRowHasValue      = false;
-                                        // Values are written as they are, with no quoting. A value
-                                        // holding a comma splits into extra columns.
-                                        headerText = headerText + cell.Value.ToString() + ",";
+                                        // A value holding a comma, a quote or a line break is
+                                        // written in quotes, so it stays one column.
+                                        headerText = headerText + CsvText.Field(cell.Value) + ",";
                                     }
                                 }
                             }

@@ -346,6 +346,23 @@ namespace ModbusEditor.Tests
             Assert.Equal("40,44,42", Registers());
         }
 
+        [Fact]
+        public void AValueWithACommaOrAQuoteIsSavedInQuotesAndLoadsBack()
+        {
+            UseSerialDevices();
+            TreeNode input = Node("RMC", "Analog Input:4");
+            Press(input, MouseButtons.Right);
+            Space(input.Nodes[1].Nodes[0]);
+            grid.Rows[0].Cells["Description"].Value = "Sensor, \"A\"";
+            string file = Path.Combine(TestFolder.Create(), "saved.csv");
+            Reply("Save", file);
+            Click("btnExportToFile");
+            Assert.Equal("0,2,1,1,4,1,5,0,\"Sensor, \"\"A\"\"\"", File.ReadAllLines(file)[1]);
+            Reply("Open", file);
+            Click("btnLoadFromFile");
+            Assert.Equal(new[] { "0", "Sensor, \"A\"" }, Cells(0, "Register", "Description"));
+        }
+
         // ---- O9 ----
 
         string Report(string name)
