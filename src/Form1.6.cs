@@ -552,6 +552,7 @@ namespace ModbusEditor
             int progress = 0;
             int cellcounter = 0;
             int row = 0;
+            int unread = 0;
 
             foreach (var a in data)
             {
@@ -570,7 +571,7 @@ namespace ModbusEditor
                     // is read as one field.
                     var values = CsvText.Split(a);
                     // The row is added before its fields are read. If a field is missing, the
-                    // catch leaves the row in the grid partly filled.
+                    // catch below decides whether the partly filled row stays.
                     row = dataGridOnLineEdit.Rows.Add();
                     // Sys Config takes exactly eight fields, in the order bus, segment, zone,
                     // class, instance, member, representation, value.
@@ -603,7 +604,7 @@ namespace ModbusEditor
                     else if (cbCsvFormatSelect.Text.ToUpper().Contains("MODBUS"))
                     {
                         // The Modbus register is stored as an int so the sort on column 4 orders
-                        // by number. A value that isn't a number throws and leaves the row empty.
+                        // by number. A value that isn't a number throws, and the line is not loaded.
                         dataGridOnLineEdit.Rows[row].Cells[4].Value = int.Parse(values[cellcounter++]);
                     }
 
@@ -636,6 +637,14 @@ namespace ModbusEditor
                 }
                 catch
                 {
+                    // A line that ends before the member (the key in Setup), such as a blank line,
+                    // a line with too few fields or a register that isn't a number, loads no row;
+                    // fields missing after it stay empty, as the save leaves out empty trailing ones.
+                    if (Convert.ToString(dataGridOnLineEdit.Rows[row].Cells[cbCsvFormatSelect.Text == "Setup" ? KEY_COL : MEMBER_COL].Value) == "")
+                    {
+                        dataGridOnLineEdit.Rows.RemoveAt(row);
+                        if (a.Trim() != "") unread++;
+                    }
                     dataGridOnLineEdit.ClearSelection();
                     dataGridOnLineEdit.SelectionMode = DataGridViewSelectionMode.RowHeaderSelect; //clear selection 
                 }
@@ -644,8 +653,8 @@ namespace ModbusEditor
             }
             dataGridOnLineEdit.ClearSelection(); //clear selection 
             dataGridOnLineEdit.SelectionMode = DataGridViewSelectionMode.RowHeaderSelect; //clear selection 
-            lblExportResults.Text = " Data loaded from file.";
-            lblExportResults.BackColor = Color.Lime;
+            lblExportResults.Text = " Data loaded from file." + (unread == 0 ? "" : " " + unread + " lines could not be read.");
+            lblExportResults.BackColor = unread == 0 ? Color.Lime : Color.Red;
         }
 
         #endregion Event Handling

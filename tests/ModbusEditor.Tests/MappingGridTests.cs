@@ -363,6 +363,17 @@ namespace ModbusEditor.Tests
             Assert.Equal(new[] { "0", "Sensor, \"A\"" }, Cells(0, "Register", "Description"));
         }
 
+        [Fact]
+        public void LoadLeavesOutLinesItCannotReadAndSaysHowMany()
+        {
+            string file = Path.Combine(TestFolder.Create(), "ModbusTCP.csv");
+            File.WriteAllLines(file, new[] { "Register," + Common, "40,2,1,1,4,1,5,0,Sensor Type 1", "x,2,1,2,4,2,5,0,Sensor Type 2", "44,2,1", "46,2,1,3,4,3,5,0,Sensor Type 3", "" });
+            Reply("Open", file);
+            Click("btnLoadFromFile");
+            Assert.Equal(" Data loaded from file. 2 lines could not be read.", Text("lblExportResults"));
+            Assert.Equal("40,46", Registers());
+        }
+
         // ---- O9 ----
 
         string Report(string name)
