@@ -136,13 +136,13 @@ namespace ModbusEditor
                         {
                             if (cell.OwningColumn.Visible) //Only copy visable columns
                             {
-                                // Values are joined as they are. A comma inside a value becomes an
-                                // extra column when the row is split for the HTML table.
+                                // A value holding a comma or a quote is written in quotes, so it
+                                // stays one column in the CSV and in the HTML table.
                                 if (cell.Value == null || cell.Value.ToString() == "")
                                 {
                                     temp += ",";
                                 } else {
-                                    temp += cell.Value.ToString() + ",";
+                                    temp += CsvText.Field(cell.Value) + ",";
                                 }
                             }
                         }
@@ -158,7 +158,7 @@ namespace ModbusEditor
                                 if (cell.Value == null || cell.Value.ToString() == "")
                                     temp += ",";
                                 else
-                                    temp += cell.Value.ToString() + ",";
+                                    temp += CsvText.Field(cell.Value) + ",";
                             }
                         }
                         RowStringList.Add(temp);
@@ -192,13 +192,20 @@ namespace ModbusEditor
                 ReportInfo.LastRow = reportRow;
             }
 
+            // A row whose zone, class, member or instance is not a number from 0 to 255 matches no
+            // node, and the next row searches again.
+            if (new[] { ZONE_COL, CLASS_COL, MEMBER_COL, INSTANCE_COL }.Any(c => !byte.TryParse(Convert.ToString(reportRow.Cells[c].Value), out _)))
+            {
+                ReportInfo.LastNode = null;
+                return null;
+            }
+
             treeViewOnLineEdit.BeginUpdate();
 
             foreach (TreeNode zoneNode in treeViewOnLineEdit.Nodes)
             {
                 // The row matches a zone node whose device zone equals it. A row zone of 0 matches
-                // every node of type RMAP. byte.Parse throws on text that is not a number from 0
-                // to 255.
+                // every node of type RMAP.
                 if ((((reportRow.Cells[ZONE_COL].Value != null) && (((DeviceClass)zoneNode.Tag).DeviceInfo.Zone == (byte.Parse(reportRow.Cells[ZONE_COL].Value.ToString())))) ||//Field Zone
                             (((reportRow.Cells[ZONE_COL].Value != null) && (byte.Parse(reportRow.Cells[ZONE_COL].Value.ToString()) == 0)) && (((DeviceClass)zoneNode.Tag).Type == "RMAP"))))  //Factory Zone
                 #region - process zone equal to zone in row
@@ -289,7 +296,16 @@ namespace ModbusEditor
 
             //export .csv version do to problems with quotation marks
             StreamWriter sw;
-            sw = new StreamWriter(Application.StartupPath + @"\UserFiles\" + FileName.Replace(".html", ".csv"));
+            try
+            {
+                sw = new StreamWriter(Application.StartupPath + @"\UserFiles\" + FileName.Replace(".html", ".csv"));
+            }
+            catch
+            {
+                lblExportResults.Text = "Report File Generation Failed.";
+                lblExportResults.BackColor = Color.Red;
+                return;
+            }
             retList.Add(hold);
             bool first = true;
             foreach (string row in RowList)
@@ -314,7 +330,7 @@ namespace ModbusEditor
                 {
                     // Every row ends with a comma, so the split yields one extra empty cell. For
                     // example, "a,b," becomes three cells: "a", "b" and "".
-                    tokens = row.Split(',');
+                    tokens = CsvText.Split(row);
                 }
                 catch
                 { tokens = null; }

@@ -127,7 +127,8 @@ namespace ModbusEditor
 
                         // The row is read after the tree values are written into it, so device
                         // name, data type, register count and access appear in the report. Every
-                        // visible cell adds a trailing comma, including empty ones.
+                        // visible cell adds a trailing comma, including empty ones, and a value
+                        // holding a comma or a quote is written in quotes.
                         foreach (DataGridViewCell reportCell in reportRow.Cells)
                         {
                             if (reportCell.OwningColumn.Visible)
@@ -135,7 +136,7 @@ namespace ModbusEditor
                                 if (reportCell.Value == null || reportCell.Value.ToString() == "")
                                     CellVal += ",";
                                 else
-                                    CellVal += reportCell.Value.ToString() + ",";
+                                    CellVal += CsvText.Field(reportCell.Value) + ",";
                             }
                         }
                         RowList.Add(CellVal);
@@ -150,13 +151,16 @@ namespace ModbusEditor
 
         private TreeNode TreeNodeFindNode(DataGridViewRow reportRow, bool BuildTree)
         {
+            // A row whose zone, class, member or instance is not a number from 0 to 255 matches no
+            // node.
+            if (new[] { ZONE_COL, CLASS_COL, MEMBER_COL, INSTANCE_COL }.Any(c => !byte.TryParse(Convert.ToString(reportRow.Cells[c].Value), out _)))
+                return null;
             treeViewOnLineEdit.BeginUpdate(); 
             byte classType, gridClassType;
             foreach (TreeNode zoneNode in treeViewOnLineEdit.Nodes)
             {
                 // A zone matches its own number. Zone 0 in the grid also matches any zone node
-                // whose Type is "RMAP". byte.Parse throws on text that is not a number from 0 to
-                // 255.
+                // whose Type is "RMAP".
                 if ( ((reportRow.Cells[ZONE_COL].Value != null && ((DeviceClass)zoneNode.Tag).DeviceInfo.Zone == byte.Parse(reportRow.Cells[ZONE_COL].Value.ToString())) ||
                      (reportRow.Cells[ZONE_COL].Value != null && byte.Parse(reportRow.Cells[ZONE_COL].Value.ToString()) == 0) && ((DeviceClass)zoneNode.Tag).Type == "RMAP") )
                 {
@@ -238,7 +242,17 @@ namespace ModbusEditor
 
             // The CSV name comes from the report name with ".html" replaced by ".csv", so
             // "CsvReport.html" becomes "CsvReport.csv".
-            StreamWriter w = new StreamWriter(Application.StartupPath + "\\UserFiles\\" + reportName.Replace(".html", ".csv"));
+            StreamWriter w;
+            try
+            {
+                w = new StreamWriter(Application.StartupPath + "\\UserFiles\\" + reportName.Replace(".html", ".csv"));
+            }
+            catch
+            {
+                lblExportResults.Text = "Report File Generation Failed.";
+                lblExportResults.BackColor = Color.Red;
+                return;
+            }
 
             reportList.Add(myString);
             bool skipFirstLine = true;
@@ -265,7 +279,7 @@ namespace ModbusEditor
                 {
                     // The trailing comma on each line yields one extra empty cell at the end of
                     // every HTML row.
-                    headerRowArray = rowValue.Split(',');
+                    headerRowArray = CsvText.Split(rowValue);
                 }
                 catch
                 {

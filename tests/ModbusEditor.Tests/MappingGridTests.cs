@@ -425,6 +425,19 @@ namespace ModbusEditor.Tests
         }
 
         [Fact]
+        public void AReportFileThatCannotBeOpenedIsToldAndTheButtonComesBack()
+        {
+            int r = grid.Rows.Add();
+            foreach (string c in new[] { "Zone", "Class", "Member", "Instance" }) grid.Rows[r].Cells[c].Value = c == "Class" ? "4" : "1";
+            if (!File.Exists(Report("CsvReport.csv"))) File.WriteAllText(Report("CsvReport.csv"), "");
+            Generate();
+            using (new FileStream(Report("CsvReport.csv"), FileMode.Open, FileAccess.Read, FileShare.None))
+                Generate();
+            Assert.Equal("Report File Generation Failed.", Text("lblExportResults"));
+            Assert.True(w.Get<Button>("btnGenReport").Enabled);
+        }
+
+        [Fact]
         public void ReportMatchesEachRowToItsOwnDeviceZoneAndInstance()
         {
             string[][] rows = { new[] { "1", "4", "1", "1" }, new[] { "2", "4", "1", "1" }, new[] { "2", "4", "1", "9" }, new[] { "0", "102", "17", "2" } };
