@@ -545,9 +545,9 @@ namespace ModbusEditor
                             if (MyDevice.DiscoveredFunctionsNames.Contains("ReadRandomAny"))   //If random Is available we can ignore the next code segment
                             {
                                 treeViewOnLineEdit.BeginUpdate();
-                                // When the call fails, Cmis is kept and the while loop tries again
-                                // after a sleep. A device that keeps failing makes this loop run
-                                // forever on the UI thread.
+                                // When the call fails, the batch is cleared after a sleep, as
+                                // for single reads; its members keep "---" and are read again on
+                                // the next click.
                                 if (OnLineEditor.GetRandomNames(MyDevice, Cmis, MyAttributmCollection, MyParameterCmi, Nodes))
                                 {
                                     Cmis.Clear();
@@ -556,6 +556,8 @@ namespace ModbusEditor
                                 else
                                 {
                                     Thread.Sleep(ZONE_COL);
+                                    Cmis.Clear();
+                                    Nodes.Clear();
                                 }
                                 treeViewOnLineEdit.EndUpdate();
                             }
@@ -690,7 +692,7 @@ namespace ModbusEditor
                         Cmis.Add(MyCmi);    //Very first values in the list
                         Nodes.Add(node);
                     }
-                    // This uses the same batching rule and the same retry behaviour as in the
+                    // This uses the same batching rule and the same failure handling as in the
                     // mouse-down handler.
                     while (Cmis.Count >= ZONE_COL || counter >= treeViewOnLineEdit.SelectedNode.Nodes.Count-1) //Last node = number of nodes - 1 
                     {
@@ -714,6 +716,8 @@ namespace ModbusEditor
                                 else
                                 {
                                     Thread.Sleep(ZONE_COL);
+                                    Cmis.Clear();
+                                    Nodes.Clear();
                                 }
                                 treeViewOnLineEdit.EndUpdate();
                             }

@@ -616,9 +616,9 @@ namespace ModbusEditor
                                 if (Device1.DiscoveredFunctionsNames.Contains("ReadRandomAny"))
                                 {
                                     treeViewOnLineEdit.BeginUpdate();
-                                    // A failed batch read keeps the list, waits ZONE_COL ms and
-                                    // retries the same batch. There is no retry limit, so the loop
-                                    // runs until GetRandomNames returns true.
+                                    // A failed batch read waits ZONE_COL ms and, like the single
+                                    // reads, is cleared; its children keep "---" and are read
+                                    // again on the next click.
                                     if (OnLineEditor.GetRandomNames(Device1, GenericWatbusCmiList, GenericWatbusCmiAttributeList, Parameter
                                         , PullSubNodes, cbDisplayUnitsC.Checked))
                                     {
@@ -628,6 +628,8 @@ namespace ModbusEditor
                                     else
                                     {
                                         Thread.Sleep(ZONE_COL);
+                                        GenericWatbusCmiList.Clear();
+                                        PullSubNodes.Clear();
                                     }
                                     treeViewOnLineEdit.EndUpdate();
                                 }
@@ -805,6 +807,8 @@ namespace ModbusEditor
                                 else
                                 {
                                     Thread.Sleep(ZONE_COL);
+                                    GenericWatbusCmiList.Clear();
+                                    PullSubNodes.Clear();
                                 }
                                 treeViewOnLineEdit.EndUpdate();
                             }
