@@ -88,9 +88,8 @@ namespace ModbusEditor
                 tab = (TabControl)e.Data.GetData(typeof(System.Windows.Forms.TabControl));
                 tabPage1 = (TabPage)tab.SelectedTab;
 
-                // A tab control also gets Copy, which the grid's DragDrop treats the same as a
-                // tree node.
-                e.Effect = DragDropEffects.Copy;
+                // The grid takes no tab control: its DragDrop reads Copy as a tree node.
+                e.Effect = DragDropEffects.None;
             }
             else if (e.Data.GetDataPresent(typeof(System.Windows.Forms.DataGridViewRow)))
             {
@@ -105,16 +104,13 @@ namespace ModbusEditor
         }
 
         /// <summary>
-        /// Reads the effect left by DragOver: Copy comes from a tree node level 1 or deeper or from
-        /// a dragged tab control, Move from a grid row, so the branch follows what DragOver
-        /// decided.
+        /// Reads the effect left by DragOver: Copy comes from a tree node level 1 or deeper, Move
+        /// from a grid row, so the branch follows what DragOver decided.
         /// </summary>
         private void dataGridOnlineEdit_DragDrop(System.Object sender, System.Windows.Forms.DragEventArgs e)
         {
             if (e.Effect == DragDropEffects.Copy)
                 {
-                    // For a dropped tab control this GetData returns null, so the node passed on
-                    // is null in that case.
                     TreeNode node = (TreeNode)e.Data.GetData(typeof(System.Windows.Forms.TreeNode));
                     SuperPopulateGridFromTree(node);
                 }
