@@ -94,7 +94,7 @@ namespace ModbusEditor
                         string caption = (string)NewDV.Properties["Caption"].Value;
 
 
-                        string Model = (string)NewDV.Properties["Model"].Value;
+                        string Model = Convert.ToString(NewDV.Properties["Model"].Value);
                         string SerialNumber = (string)NewDV.Properties["SerialNumber"].Value;
                         // Disks that are not Talvevan keep this placeholder. They can never match,
                         // because the checks below require exact Talvevan model names.
@@ -259,7 +259,7 @@ namespace ModbusEditor
 
                         string caption = (string)NewDV.Properties["Caption"].Value;
 
-                        string Model = (string)NewDV.Properties["Model"].Value;
+                        string Model = Convert.ToString(NewDV.Properties["Model"].Value);
                         string SerialNumber = (string)NewDV.Properties["SerialNumber"].Value;
                         int deviceSerNum = 4444;
                         // if the device is made by Talvevan, we should find the driver tied to it
@@ -938,8 +938,9 @@ namespace ModbusEditor
             if (lblPleaseWait.Text != "Please wait while loading...")
             {
 
-                // A right click does not change the TreeView selection, so this acts on the
-                // previously selected node, not necessarily the one clicked.
+                // A right click does not change the TreeView selection, so the clicked node is
+                // selected here; the grid is filled from the selection.
+                treeViewOnLineEdit.SelectedNode = e.Node;
                 if (treeViewOnLineEdit.SelectedNode.Level >= (int)TreeGridIdType.TreeId_Device && e.Button == MouseButtons.Right)
                 {
                     SuperPopulateGridFromTree(treeViewOnLineEdit.SelectedNode);
@@ -1038,9 +1039,10 @@ namespace ModbusEditor
 
         private void toolStripMenuItem3_Click(object sender, EventArgs e)
         {
-            if (dataGridOnLineEdit.SelectedRows.Count > 0)
+            // The separator above a row is the divider of the row before it.
+            if (dataGridOnLineEdit.SelectedRows.Count > 0 && dataGridOnLineEdit.SelectedRows[0].Index > 0)
             {
-                dataGridOnLineEdit.SelectedRows[0].DividerHeight = 0;
+                dataGridOnLineEdit.Rows[dataGridOnLineEdit.SelectedRows[0].Index - 1].DividerHeight = 0;
                 dataGridOnLineEdit.Refresh();
             }
 

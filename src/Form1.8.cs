@@ -32,6 +32,10 @@ namespace ModbusEditor
             if (myUsbDeviceIn == null) pgArray = PGUSBDevice; else pgArray.Add(myUsbDeviceIn);
             foreach (DeviceClass rm in pgArray)
             {
+                // Letters are cleared for each controller so one controller's drives are never
+                // reported for the next.
+                PG90NorDrive = "";
+                PG90RamDrive = "";
                 try
                 {
                     // A serial that is not numeric gets 8888, so it still takes part in the
@@ -56,7 +60,7 @@ namespace ModbusEditor
                                ManagementObjectSearcher(queryString);
 
                         var caption = disk.Properties["Caption"].Value;
-                        var model = disk.Properties["Model"].Value;
+                        var model = Convert.ToString(disk.Properties["Model"].Value);
                         var serial = disk.Properties["SerialNumber"].Value;
                         Int32 thisSerial = 4444;
                         // Only drives whose model contains "Talvevan" have their serial parsed. Any
@@ -173,8 +177,7 @@ namespace ModbusEditor
             foreach (DeviceClass rm in pplArray)
             {
                 // The names are cleared for each controller so one device's drive letters do not
-                // carry over to the next. The PG variant has no matching reset, so there its
-                // values persist across loop passes.
+                // carry over to the next, as in the PG variant.
                 RMANorDrive = "";
                 RMASDDrive = "";
                 RMARamDrive = "";
@@ -196,7 +199,7 @@ namespace ModbusEditor
                                ManagementObjectSearcher(queryString);
 
                         var caption = disk.Properties["Caption"].Value;
-                        var model = disk.Properties["Model"].Value;
+                        var model = Convert.ToString(disk.Properties["Model"].Value);
                         var serial = disk.Properties["SerialNumber"].Value;
                         Int32 thisSerial = 4444;
                         if (model.ToString().Contains("Talvevan"))
@@ -656,10 +659,10 @@ namespace ModbusEditor
                                 // assumes nodeClicked is a top-level node of myTreeView.
                                 if (myTreeView.Nodes[nodeClicked.Index].Nodes[i.Index].Nodes[j.Index].Nodes[par.Index] != null)
                                 {
-                                    // The address is appended on every run with no check, so
-                                    // running again adds a second " Add:" suffix. The class-level
-                                    // version below checks first.
-                                    myTreeView.Nodes[nodeClicked.Index].Nodes[i.Index].Nodes[j.Index].Nodes[par.Index].Text += " Add: " + (FirstAddress + (((ModbusGridInfo)par.Tag).Instance - 1) * ClassSize).ToString();
+                                    // A node that already shows "Add:" keeps its text, as in the
+                                    // class-level version below, so suffixes do not stack.
+                                    if (!myTreeView.Nodes[nodeClicked.Index].Nodes[i.Index].Nodes[j.Index].Nodes[par.Index].Text.Contains("Add:"))
+                                        myTreeView.Nodes[nodeClicked.Index].Nodes[i.Index].Nodes[j.Index].Nodes[par.Index].Text += " Add: " + (FirstAddress + (((ModbusGridInfo)par.Tag).Instance - 1) * ClassSize).ToString();
                                 }
                             }
                         }
@@ -824,8 +827,9 @@ namespace ModbusEditor
         {
             if (lblPleaseWait.Text != "Please wait while loading...")
             {
-                // SelectedNode may still point to the node that was selected before this click,
-                // because the click does not change the selection first.
+                // The click does not change the selection, so the clicked node is selected
+                // first; the grid is filled from the selection.
+                treeViewOnLineEdit.SelectedNode = e.Node;
                 if (treeViewOnLineEdit.SelectedNode.Level >= 1 && e.Button == MouseButtons.Right)
                 {
                     SuperPopulateGridFromTree(treeViewOnLineEdit.SelectedNode);
@@ -920,9 +924,10 @@ namespace ModbusEditor
 
         private void toolStripMenuItem3_Click(object sender, EventArgs e)
         {
-            if (dataGridOnLineEdit.SelectedRows.Count > 0)
+            // The separator above a row is the divider of the row before it.
+            if (dataGridOnLineEdit.SelectedRows.Count > 0 && dataGridOnLineEdit.SelectedRows[0].Index > 0)
             {
-                dataGridOnLineEdit.SelectedRows[0].DividerHeight = 0;
+                dataGridOnLineEdit.Rows[dataGridOnLineEdit.SelectedRows[0].Index - 1].DividerHeight = 0;
             }
         }
 

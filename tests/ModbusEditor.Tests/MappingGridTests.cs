@@ -212,6 +212,22 @@ namespace ModbusEditor.Tests
             Assert.True(format.Enabled);
         }
 
+        [Fact]
+        public void ARightClickAddsTheClickedNodeWhateverIsSelected()
+        {
+            // A right click does not select its node; the tree may hold another selection, or none.
+            UseSerialDevices();
+            TreeNode input = Node("RMC", "Analog Input:4");
+            Press(input, MouseButtons.Right);
+            TreeNode loop = Node("RMC", "Control Loop:8");
+            Press(loop, MouseButtons.Right);
+            tree.SelectedNode = null;
+            w.Call("treeViewOnLineEdit_NodeMouseClick", tree, new TreeNodeMouseClickEventArgs(input.Nodes[0].Nodes[1], MouseButtons.Right, 1, 0, 0));
+            tree.SelectedNode = input;
+            w.Call("treeViewOnLineEdit_NodeMouseClick", tree, new TreeNodeMouseClickEventArgs(loop.Nodes[0].Nodes[1], MouseButtons.Right, 1, 0, 0));
+            Assert.Equal(new[] { "1 4 1 2", "1 8 1 2" }, Enumerable.Range(0, Rows).Select(r => string.Join(" ", Cells(r, "Zone", "Class", "Member", "Instance"))));
+        }
+
         // ---- O6 ----
 
         string Registers() { return string.Join(",", Enumerable.Range(0, Rows).Select(r => grid.Rows[r].Cells["Register"].Value)); }
@@ -245,9 +261,9 @@ namespace ModbusEditor.Tests
 
             Select(1);
             Menu("addSeparatorAboveCurrentRow_Click");
-            Assert.Equal(3, grid.Rows[1].DividerHeight);
+            Assert.Equal(3, grid.Rows[0].DividerHeight);
             Menu("toolStripMenuItem3_Click");
-            Assert.Equal(0, grid.Rows[1].DividerHeight);
+            Assert.Equal(0, grid.Rows[0].DividerHeight);
 
             Menu("toolStripOnlineEditSelectAllRows_Click");
             Assert.True(grid.Rows.Cast<DataGridViewRow>().All(r => r.Selected));
