@@ -398,7 +398,9 @@ namespace ModbusEditor
             Rectangle.Inflate(1, 1);
 
             GraphicsPath.AddRectangle(Rectangle);
-            btnDriveStatus.Region = new System.Drawing.Region(GraphicsPath);
+            // The Region is set once: setting it repaints the button, and the size is fixed.
+            if (btnDriveStatus.Region == null) btnDriveStatus.Region = new System.Drawing.Region(GraphicsPath);
+            GraphicsPath.Dispose();
         }
 
         private void tmrDriveMonitor_Tick(object sender, EventArgs e)
@@ -509,11 +511,12 @@ namespace ModbusEditor
 
         private void addSeparatorAboveCurrentRow_Click(object sender, EventArgs e)
         {
-            // Nothing happens without a selected row, and only the first entry of SelectedRows
-            // gets the thicker divider.
-            if (dataGridOnLineEdit.SelectedRows.Count > 0)
+            // Nothing happens without a selected row or on the first row, and only the first entry
+            // of SelectedRows counts. A divider is drawn along a row's bottom edge, so the
+            // separator above it is the thicker divider of the row before it.
+            if (dataGridOnLineEdit.SelectedRows.Count > 0 && dataGridOnLineEdit.SelectedRows[0].Index > 0)
             {
-                dataGridOnLineEdit.SelectedRows[0].DividerHeight = 3;
+                dataGridOnLineEdit.Rows[dataGridOnLineEdit.SelectedRows[0].Index - 1].DividerHeight = 3;
                 dataGridOnLineEdit.Refresh();
             }
         }

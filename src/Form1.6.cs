@@ -225,10 +225,11 @@ namespace ModbusEditor
                 IEnumerable<DirectoryInfo> availableDirectories = null;
 
                 // Looks for the volume on at most three passes, stopping once a volume labelled
-                // "NOR FLASH" is found. allDrives is read once before the loop, so a drive mounted
-                // after that point isn't seen by later passes.
+                // "NOR FLASH" is found. The drives are read again on each pass, so a drive mounted
+                // meanwhile is seen.
                 while (!foundNorVolume && ix < 3)
                 {
+                    allDrives = DriveInfo.GetDrives();
                     foreach (var drive in allDrives)
                     {
                         if (drive.DriveType == DriveType.Removable && drive.IsReady)
@@ -240,8 +241,8 @@ namespace ModbusEditor
                             }
                     }
 
-                    // This throws when no device node is selected in treeViewDevices.
-                    var device = (DeviceClass) treeViewDevices.SelectedNode.Tag;
+                    // The device is null when no device node is selected in treeViewDevices.
+                    var device = treeViewDevices.SelectedNode == null ? null : (DeviceClass) treeViewDevices.SelectedNode.Tag;
                     var parameterClass = new ParameterClass();
                     parameterClass.WriteValue.Enum = 106;
                     ix++;

@@ -412,7 +412,9 @@ namespace ModbusEditor
             e.Graphics.DrawRectangle(Pens.Black, r);
             r.Inflate(1, 1);
             gp.AddRectangle(r);
-            btnDriveStatus.Region = new Region(gp);
+            // The Region is set once: setting it repaints the button, and the size is fixed.
+            if (btnDriveStatus.Region == null) btnDriveStatus.Region = new Region(gp);
+            gp.Dispose();
         }
 
         private void tmrDriveMonitor_Tick(object sender, EventArgs e)
@@ -529,9 +531,11 @@ namespace ModbusEditor
 
         private void addSeparatorAboveCurrentRow_Click(object sender, EventArgs e)
         {
-            if (dataGridOnLineEdit.SelectedRows.Count > 0)
+            // A divider is drawn along a row's bottom edge, so the separator above a row is the
+            // divider of the row before it.
+            if (dataGridOnLineEdit.SelectedRows.Count > 0 && dataGridOnLineEdit.SelectedRows[0].Index > 0)
             {
-                dataGridOnLineEdit.SelectedRows[0].DividerHeight = 3;
+                dataGridOnLineEdit.Rows[dataGridOnLineEdit.SelectedRows[0].Index - 1].DividerHeight = 3;
             }
         }
 
