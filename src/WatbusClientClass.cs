@@ -59,7 +59,7 @@ namespace ModbusEditor
 			Trans.State = "InQueue";
 
 			//now add our new items
-			TxQueue.Enqueue(Trans);
+			PriorityTxQueue.Enqueue(Trans);
 		}
 
 		public Transaction GetNextResponse()

@@ -81,9 +81,10 @@ namespace ModbusEditor
 
         /// <summary>
         /// The polling thread starts before the parameter file is read. It only waits for Client to
-        /// be set, so it does not depend on the dictionary. A missing ParameterNames.csv makes
-        /// File.ReadAllLines throw out of the constructor, even though the thread is already
-        /// running.
+        /// be set (or for Stop), so it does not depend on the dictionary. A missing
+        /// ParameterNames.csv makes File.ReadAllLines throw out of the constructor, even though the
+        /// thread is already running; it is a background thread, so it does not keep the process
+        /// alive.
         /// </summary>
         public WatbusPollingEngine()
         {
@@ -95,7 +96,8 @@ namespace ModbusEditor
             // Start processing thread
             Thread thread = new Thread(this.Polling_Thread)
             {
-                Priority = ThreadPriority.AboveNormal
+                Priority = ThreadPriority.AboveNormal,
+                IsBackground = true
             };
             thread.Start();
 
@@ -193,7 +195,7 @@ namespace ModbusEditor
             this.ThreadExitedMetric = false;
 
             // Waits until a client is assigned, because both transmit queues belong to the client.
-            while (this.Client == null)
+            while (this.Client == null && this.Running)
             {
                 Thread.Sleep(50);
             }
@@ -206,11 +208,13 @@ namespace ModbusEditor
                 // Process priority items first, allows writes to process immediately
                 if (this.Client.PriorityTxQueue.Count > 0)
                 {
-                    // Counted before the dequeue, so this counts attempts, including items that
-                    // are later refused for lack of room.
+                    // Counted before the item is looked at, so this counts attempts, including
+                    // items that are left waiting for lack of room.
                     this.SentMetric++;
 
-                    if (this.Client.PriorityTxQueue.TryDequeue(out TItem))
+                    // The item is only taken off the queue once its device has room, so a full
+                    // device queue holds it back (in order) instead of losing it.
+                    if (this.Client.PriorityTxQueue.TryPeek(out TItem))
                     {
                         if (TItem != null)
                         {
@@ -220,6 +224,7 @@ namespace ModbusEditor
                             // if update item doesn't have a queue or queue is full don't sent
                             if ((QueueIndex != 999) && (this.SentQueueList[QueueIndex].Count < cSENT_QUEUE_MAX))
                             {
+                                this.Client.PriorityTxQueue.TryDequeue(out TItem);
                                 this.SendRequest(TItem);
                             }
                             else
@@ -238,7 +243,7 @@ namespace ModbusEditor
                     {
                         this.SentMetric++;
 
-                        if (this.Client.TxQueue.TryDequeue(out TItem))
+                        if (this.Client.TxQueue.TryPeek(out TItem))
                         {
                             if (TItem != null)
                             {
@@ -248,6 +253,7 @@ namespace ModbusEditor
                                 // if update item doesn't have a queue or queue is full don't sent
                                 if ((QueueIndex != 999) && (this.SentQueueList[QueueIndex].Count < cSENT_QUEUE_MAX))
                                 {
+                                    this.Client.TxQueue.TryDequeue(out TItem);
                                     this.SendRequest(TItem);
                                 }
                                 else    // no room in queue so back up and wait
@@ -339,23 +345,26 @@ namespace ModbusEditor
             info.DeviceLocation = T.WatbusDevice.busLocation;
             info.DeviceZone = T.WatbusDevice.zone;
 
-            // The id is the current tick count truncated to 32 bits. Two devices created within
-            // the same clock tick could get equal ids; FindExistingSentQueue would then always
-            // pick the first of them.
-            info.UniqueId = (int) DateTime.Now.Ticks;
+            // The id is the queue's position counted from 1, so each device's queue has its own
+            // id however quickly the queues are created.
+            info.UniqueId = this.SentQueueList.Count + 1;
 
-            // enqueue on both first so that response can be expected
-            if (null == this.SentQueueInfoList)
+            // enqueue on both first so that response can be expected; under the lock the
+            // callbacks take, since they walk these lists on the library's threads
+            lock (this.SentQueueList)
             {
-                this.SentQueueInfoList = new List<RequestInfo>();
+                if (null == this.SentQueueInfoList)
+                {
+                    this.SentQueueInfoList = new List<RequestInfo>();
+                }
+                this.SentQueueInfoList.Add(info);
+
+
+                // create a new queue to hold sent transactions for this device
+                Queue<Transaction> queue = new Queue<Transaction>();
+
+                this.SentQueueList.Add(queue);
             }
-            this.SentQueueInfoList.Add(info);
-
-
-            // create a new queue to hold sent transactions for this device
-            Queue<Transaction> queue = new Queue<Transaction>();
-
-            this.SentQueueList.Add(queue);
 
             return info.UniqueId;
 
@@ -390,8 +399,12 @@ namespace ModbusEditor
                         &&  (InfoObject.DeviceZone == T.WatbusDevice.zone))
                         {
                             // The enqueue must happen before the library call, or a quick callback
-                            // would find the queue empty and drop the reply.
-                            this.SentQueueList[Index].Enqueue(T);    // puts on actual queue to hold transaction until response is received
+                            // would find the queue empty and drop the reply. Callbacks dequeue on
+                            // the library's threads, so both sides take the list's lock.
+                            lock (this.SentQueueList)
+                            {
+                                this.SentQueueList[Index].Enqueue(T);    // puts on actual queue to hold transaction until response is received
+                            }
                             Found = true;
 
                             T.UniqueId = InfoObject.UniqueId;
@@ -410,7 +423,10 @@ namespace ModbusEditor
 
                 Index = this.SentQueueList.Count - 1;
 
-                this.SentQueueList[Index].Enqueue(T);
+                lock (this.SentQueueList)
+                {
+                    this.SentQueueList[Index].Enqueue(T);
+                }
             }
 
             // delay to allow the transaction to display in graph
@@ -530,9 +546,8 @@ namespace ModbusEditor
                     Connection.EraseCustomDefaults(Args.deviceType, Args.zone, new WriteFileResponse(this.WriteFileResponse), T.UniqueId);
                     break;
 
-                // If the library throws, T is marked Failed and one entry is removed from the head
-                // of the device queue. That entry is the oldest one, which is T only when T was
-                // the only entry pending.
+                // If the library throws, T is marked Failed and taken out of its device queue;
+                // the requests sent before it stay queued for their replies.
                 case "WriteCustomDefaults":
                     //TYPE_WRITE_FILE = 0x1107,            // void WriteFile(byte timeToLive, byte destZone, byte fileInstance, byte bankId, ushort fileOffset, ushort fileLength, string fileName, byte[] fileData, WriteFileResponse responseCallback)
                     try
@@ -546,12 +561,15 @@ namespace ModbusEditor
                         T.State = "Failed";
 
                         // Index is the position where T was enqueued above.
-                        if (Index < this.SentQueueList.Count)
+                        lock (this.SentQueueList)
                         {
-                            if (this.SentQueueList[Index].Count > 0)
+                            if (Index < this.SentQueueList.Count)
                             {
-                                T = this.SentQueueList[Index].Dequeue();
+                                if (this.SentQueueList[Index].Count > 0)
+                                {
+                                    this.SentQueueList[Index] = new Queue<Transaction>(this.SentQueueList[Index].Where(x => x != T));
 
+                                }
                             }
                         }
                     }
@@ -600,6 +618,7 @@ namespace ModbusEditor
                     {
                         case "UByte":
                         case "Byte":
+                        case "_Byte":
                         case "Enum":
                                         Connection.SetValue(Args.deviceType, Args.zone, T.Class, T.Instance, T.Member, Format, T.ByteValue, T.TemperatureUnits, new GetSetValueResponse(this.SetValueResponse), T.UniqueId);
                             break;
@@ -648,18 +667,21 @@ namespace ModbusEditor
             Transaction TItem;
             Int32 queueIndex;
 
-            queueIndex = this.FindExistingSentQueue(statusInfo.UniqueId);
-
-
-            // The Count check must come second. With 999 the indexer would throw, so ||
-            // short-circuit evaluation is what prevents that.
-            if ( (queueIndex == 999)   // response not found now, so ignore
-              || (this.SentQueueList[queueIndex].Count < 1))   // already has response - ignore
+            lock (this.SentQueueList)
             {
-                return;
-            }
+                queueIndex = this.FindExistingSentQueue(statusInfo.UniqueId);
 
-            TItem = this.SentQueueList[queueIndex].Dequeue();
+
+                // The Count check must come second. With 999 the indexer would throw, so ||
+                // short-circuit evaluation is what prevents that.
+                if ( (queueIndex == 999)   // response not found now, so ignore
+                  || (this.SentQueueList[queueIndex].Count < 1))   // already has response - ignore
+                {
+                    return;
+                }
+
+                TItem = this.SentQueueList[queueIndex].Dequeue();
+            }
 
             this.Responses++;
 
@@ -691,17 +713,20 @@ namespace ModbusEditor
             Transaction TItem;
             Int32 queueIndex;
 
-            queueIndex = this.FindExistingSentQueue(statusInfo.UniqueId);
-
-
-            if ((queueIndex == 999)   // response not found now, so ignore
-              || (this.SentQueueList[queueIndex].Count < 1))   // already has response - ignore
+            lock (this.SentQueueList)
             {
-                return;
+                queueIndex = this.FindExistingSentQueue(statusInfo.UniqueId);
+
+
+                if ((queueIndex == 999)   // response not found now, so ignore
+                  || (this.SentQueueList[queueIndex].Count < 1))   // already has response - ignore
+                {
+                    return;
+                }
+
+
+                TItem = this.SentQueueList[queueIndex].Dequeue();
             }
-
-
-            TItem = this.SentQueueList[queueIndex].Dequeue();
 
             this.Responses++;
 
@@ -735,17 +760,20 @@ namespace ModbusEditor
 
             Int32 queueIndex;
 
-            queueIndex = this.FindExistingSentQueue(statusInfo.UniqueId);
-
-
-            if ((queueIndex == 999)   // response not found now, so ignore
-              || (this.SentQueueList[queueIndex].Count < 1))   // already has response - ignore
+            lock (this.SentQueueList)
             {
-                return;
+                queueIndex = this.FindExistingSentQueue(statusInfo.UniqueId);
+
+
+                if ((queueIndex == 999)   // response not found now, so ignore
+                  || (this.SentQueueList[queueIndex].Count < 1))   // already has response - ignore
+                {
+                    return;
+                }
+
+
+                TItem = this.SentQueueList[queueIndex].Dequeue();
             }
-
-
-            TItem = this.SentQueueList[queueIndex].Dequeue();
 
             if (statusInfo.Status != CallbackStatus.Successfull)
             {
@@ -792,17 +820,20 @@ namespace ModbusEditor
 
             int queueIndex;
 
-            queueIndex = this.FindExistingSentQueue(statusInfo.UniqueId);
-
-
-            if ((queueIndex == 999)   // response not found now, so ignore
-              || (this.SentQueueList[queueIndex].Count < 1))   // already has response - ignore
+            lock (this.SentQueueList)
             {
-                return;
+                queueIndex = this.FindExistingSentQueue(statusInfo.UniqueId);
+
+
+                if ((queueIndex == 999)   // response not found now, so ignore
+                  || (this.SentQueueList[queueIndex].Count < 1))   // already has response - ignore
+                {
+                    return;
+                }
+
+
+                TItem = this.SentQueueList[queueIndex].Dequeue();
             }
-
-
-            TItem = this.SentQueueList[queueIndex].Dequeue();
 
             this.Metrics_ClassReadResponses++;
 
@@ -852,17 +883,20 @@ namespace ModbusEditor
             Transaction TItem;
             Int32 queueIndex;
 
-            queueIndex = this.FindExistingSentQueue(statusInfo.UniqueId);
-
-
-            if ((queueIndex == 999)   // response not found now, so ignore
-              || (this.SentQueueList[queueIndex].Count < 1))   // already has response - ignore
+            lock (this.SentQueueList)
             {
-                return;
+                queueIndex = this.FindExistingSentQueue(statusInfo.UniqueId);
+
+
+                if ((queueIndex == 999)   // response not found now, so ignore
+                  || (this.SentQueueList[queueIndex].Count < 1))   // already has response - ignore
+                {
+                    return;
+                }
+
+
+                TItem = this.SentQueueList[queueIndex].Dequeue();
             }
-
-
-            TItem = this.SentQueueList[queueIndex].Dequeue();
 
             if (statusInfo.Status != CallbackStatus.Successfull)
             {
@@ -887,19 +921,22 @@ namespace ModbusEditor
         {
             Int32 queueIndex;
 
-            queueIndex = this.FindExistingSentQueue(statusInfo.UniqueId);
-
-
-            if ((queueIndex == 999)   // response not found now, so ignore
-              || (this.SentQueueList[queueIndex].Count < 1))   // already has response - ignore
-            {
-                return;
-            }
-
-
             Transaction TItem;
 
-            TItem = this.SentQueueList[queueIndex].Dequeue();
+            lock (this.SentQueueList)
+            {
+                queueIndex = this.FindExistingSentQueue(statusInfo.UniqueId);
+
+
+                if ((queueIndex == 999)   // response not found now, so ignore
+                  || (this.SentQueueList[queueIndex].Count < 1))   // already has response - ignore
+                {
+                    return;
+                }
+
+
+                TItem = this.SentQueueList[queueIndex].Dequeue();
+            }
 
 
             // Device no longer is part of the list...  can't update!
@@ -982,19 +1019,22 @@ namespace ModbusEditor
         {
             Int32 queueIndex;
 
-            queueIndex = this.FindExistingSentQueue(statusInfo.UniqueId);
-
-
-            if ((queueIndex == 999)   // response not found now, so ignore
-              || (this.SentQueueList[queueIndex].Count < 1))   // already has response - ignore
-            {
-                return;
-            }
-
-
             Transaction TItem;
 
-            TItem = this.SentQueueList[queueIndex].Dequeue();
+            lock (this.SentQueueList)
+            {
+                queueIndex = this.FindExistingSentQueue(statusInfo.UniqueId);
+
+
+                if ((queueIndex == 999)   // response not found now, so ignore
+                  || (this.SentQueueList[queueIndex].Count < 1))   // already has response - ignore
+                {
+                    return;
+                }
+
+
+                TItem = this.SentQueueList[queueIndex].Dequeue();
+            }
 
             if (TItem == null)
             {
@@ -1054,17 +1094,20 @@ namespace ModbusEditor
             int queueIndex;
 
 
-            queueIndex = this.FindExistingSentQueue(statusInfo.UniqueId);
-
-
-            if ((queueIndex == 999)   // response not found now, so ignore
-              || (this.SentQueueList[queueIndex].Count < 1))   // already has response - ignore
+            lock (this.SentQueueList)
             {
-                return;
+                queueIndex = this.FindExistingSentQueue(statusInfo.UniqueId);
+
+
+                if ((queueIndex == 999)   // response not found now, so ignore
+                  || (this.SentQueueList[queueIndex].Count < 1))   // already has response - ignore
+                {
+                    return;
+                }
+
+
+                TItem = this.SentQueueList[queueIndex].Dequeue();
             }
-
-
-            TItem = this.SentQueueList[queueIndex].Dequeue();
 
 
             if (TItem == null)
@@ -1164,17 +1207,20 @@ namespace ModbusEditor
             CmiPoint point;
 
 
-            queueIndex = this.FindExistingSentQueue(statusInfo.UniqueId);
-
-
-            if ((queueIndex == 999)   // response not found now, so ignore
-              || (this.SentQueueList[queueIndex].Count < 1))   // already has response - ignore
+            lock (this.SentQueueList)
             {
-                return;
+                queueIndex = this.FindExistingSentQueue(statusInfo.UniqueId);
+
+
+                if ((queueIndex == 999)   // response not found now, so ignore
+                  || (this.SentQueueList[queueIndex].Count < 1))   // already has response - ignore
+                {
+                    return;
+                }
+
+
+                TItem = this.SentQueueList[queueIndex].Dequeue();
             }
-
-
-            TItem = this.SentQueueList[queueIndex].Dequeue();
 
 
             if (TItem == null)
@@ -1268,17 +1314,20 @@ void GetMultipleResponse(List<WatbusAttributes> memberAttributes, CallbackStatus
         Transaction TItem;
         CmiPoint point;
 
-            queueIndex = this.FindExistingSentQueue(statusInfo.UniqueId);
-
-
-            if ((queueIndex == 999)   // response not found now, so ignore
-              || (this.SentQueueList[queueIndex].Count < 1))   // already has response - ignore
+            lock (this.SentQueueList)
             {
-                return;
+                queueIndex = this.FindExistingSentQueue(statusInfo.UniqueId);
+
+
+                if ((queueIndex == 999)   // response not found now, so ignore
+                  || (this.SentQueueList[queueIndex].Count < 1))   // already has response - ignore
+                {
+                    return;
+                }
+
+
+                TItem = this.SentQueueList[queueIndex].Dequeue();
             }
-
-
-            TItem = this.SentQueueList[queueIndex].Dequeue();
             
             if (TItem == null)
             {
@@ -1392,16 +1441,19 @@ void GetMultipleResponse(List<WatbusAttributes> memberAttributes, CallbackStatus
             Transaction TItem;
             Int32 queueIndex;
             
-            queueIndex = this.FindExistingSentQueue(statusInfo.UniqueId);
-
-
-            if ((queueIndex == 999)   // response not found now, so ignore
-              || (this.SentQueueList[queueIndex].Count < 1))   // already has response - ignore
+            lock (this.SentQueueList)
             {
-                return;
-            }
+                queueIndex = this.FindExistingSentQueue(statusInfo.UniqueId);
 
-            TItem = this.SentQueueList[queueIndex].Dequeue();
+
+                if ((queueIndex == 999)   // response not found now, so ignore
+                  || (this.SentQueueList[queueIndex].Count < 1))   // already has response - ignore
+                {
+                    return;
+                }
+
+                TItem = this.SentQueueList[queueIndex].Dequeue();
+            }
 
             if (statusInfo.Status != CallbackStatus.Successfull)
             {
@@ -1428,17 +1480,20 @@ void GetMultipleResponse(List<WatbusAttributes> memberAttributes, CallbackStatus
 
             Int32 queueIndex;
 
-            queueIndex = this.FindExistingSentQueue(statusInfo.UniqueId);
-
-
-            if ((queueIndex == 999)   // response not found now, so ignore
-              || (this.SentQueueList[queueIndex].Count < 1))   // already has response - ignore
+            lock (this.SentQueueList)
             {
-                return;
+                queueIndex = this.FindExistingSentQueue(statusInfo.UniqueId);
+
+
+                if ((queueIndex == 999)   // response not found now, so ignore
+                  || (this.SentQueueList[queueIndex].Count < 1))   // already has response - ignore
+                {
+                    return;
+                }
+
+
+                TItem = this.SentQueueList[queueIndex].Dequeue();
             }
-
-
-            TItem = this.SentQueueList[queueIndex].Dequeue();
 
             if (statusInfo.Status != CallbackStatus.Successfull)
             {
@@ -1544,17 +1599,20 @@ void GetMultipleResponse(List<WatbusAttributes> memberAttributes, CallbackStatus
             SomeConnection = (WatbusConnection)statusInfo.Connection;
 
 
-            queueIndex = this.FindExistingSentQueue(statusInfo.UniqueId);
-
-
-            if ((queueIndex == 999)   // response not found now, so ignore
-              || (this.SentQueueList[queueIndex].Count < 1))   // already has response - ignore
+            lock (this.SentQueueList)
             {
-                return;
+                queueIndex = this.FindExistingSentQueue(statusInfo.UniqueId);
+
+
+                if ((queueIndex == 999)   // response not found now, so ignore
+                  || (this.SentQueueList[queueIndex].Count < 1))   // already has response - ignore
+                {
+                    return;
+                }
+
+
+                TItem = this.SentQueueList[queueIndex].Dequeue();
             }
-
-
-            TItem = this.SentQueueList[queueIndex].Dequeue();
 
             if (TItem == null)
             {
@@ -1598,15 +1656,18 @@ void GetMultipleResponse(List<WatbusAttributes> memberAttributes, CallbackStatus
 
             int queueIndex;
             
-            queueIndex = this.FindExistingSentQueue(statusInfo.UniqueId);
-
-            if ((queueIndex == 999)   // response not found now, so ignore
-              || (this.SentQueueList[queueIndex].Count < 1))   // already has response - ignore
+            lock (this.SentQueueList)
             {
-                return;
-            }
+                queueIndex = this.FindExistingSentQueue(statusInfo.UniqueId);
 
-            TItem = this.SentQueueList[queueIndex].Dequeue();
+                if ((queueIndex == 999)   // response not found now, so ignore
+                  || (this.SentQueueList[queueIndex].Count < 1))   // already has response - ignore
+                {
+                    return;
+                }
+
+                TItem = this.SentQueueList[queueIndex].Dequeue();
+            }
 
             if (TItem == null)
             {
@@ -1639,16 +1700,19 @@ void GetMultipleResponse(List<WatbusAttributes> memberAttributes, CallbackStatus
 
             Int32 queueIndex;
 
-            queueIndex = this.FindExistingSentQueue(statusInfo.UniqueId);
-
-            if ((queueIndex == 999)   // response not found now, so ignore
-              || (this.SentQueueList[queueIndex].Count < 1))   // already has response - ignore
+            lock (this.SentQueueList)
             {
-                return;
+                queueIndex = this.FindExistingSentQueue(statusInfo.UniqueId);
+
+                if ((queueIndex == 999)   // response not found now, so ignore
+                  || (this.SentQueueList[queueIndex].Count < 1))   // already has response - ignore
+                {
+                    return;
+                }
+
+
+                TItem = this.SentQueueList[queueIndex].Dequeue();
             }
-
-
-            TItem = this.SentQueueList[queueIndex].Dequeue();
             
             if (TItem == null)
             {
