@@ -54,9 +54,12 @@ namespace ModbusEditor
             {
                 foreach (DeviceClass device in DevicesRef)
                 {
-                    // Visits at most 21 devices per tick (c runs 0 to 21 before the break), so one
-                    // 100 ms tick only issues a bounded burst of requests; later devices wait for
-                    // a tick where earlier ones no longer need work.
+                    // Visits at most 21 devices that still have a request to send per tick (c runs
+                    // 0 to 21 before the break), so one 100 ms tick only issues a bounded burst of
+                    // requests; later devices wait for a tick where earlier ones no longer need
+                    // work. Devices with nothing left to request are passed over uncounted.
+                    if ((device.ClassesKnown || device.ClassesRequested) && (device.FunctionsKnown || device.FunctionsRequested)
+                        && device.DiscoveredClasses.All(i => (i.InstanceList.Count > 0 || i.InstancesRequested) && (i.MemberList.Count > 0 || i.MembersRequested))) continue;
                     if (c++ > cmax) break;
                     // Each device advances one stage per tick: class list first, then function
                     // list, then per-class instances and members, and each stage is requested only
@@ -529,14 +532,17 @@ namespace ModbusEditor
         { }
 
         /// <summary>
-        /// Returns the first match in list order, or null when none matches; it reads DevicesRef
-        /// without taking its lock.
+        /// Returns the first match in list order, or null when none matches; it takes DevicesRef's
+        /// lock, as the join handlers that add to it do.
         /// </summary>
         public DeviceClass FindDeviceByModelNumber(string ModelNumber)
         {
-            foreach (DeviceClass d in DevicesRef)
+            lock (DevicesRef)
             {
-                if (d.DeviceInfo.ModelNumber == ModelNumber) return d;
+                foreach (DeviceClass d in DevicesRef)
+                {
+                    if (d.DeviceInfo.ModelNumber == ModelNumber) return d;
+                }
             }
 
             return null;
@@ -544,9 +550,12 @@ namespace ModbusEditor
 
         public DeviceClass FindDeviceByType(string Type)
         {
-            foreach (DeviceClass d in DevicesRef)
+            lock (DevicesRef)
             {
-                if (d.Type == Type) return d;
+                foreach (DeviceClass d in DevicesRef)
+                {
+                    if (d.Type == Type) return d;
+                }
             }
 
             return null;
@@ -558,9 +567,12 @@ namespace ModbusEditor
         /// </summary>
         public DeviceClass FindDeviceByZone(byte Zone, string Connection)
         {
-            foreach (DeviceClass d in DevicesRef)
+            lock (DevicesRef)
             {
-                if (d.ConnectionType == Connection && d.DeviceInfo.Zone == Zone) return d;
+                foreach (DeviceClass d in DevicesRef)
+                {
+                    if (d.ConnectionType == Connection && d.DeviceInfo.Zone == Zone) return d;
+                }
             }
 
             return null;
