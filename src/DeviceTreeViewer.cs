@@ -37,7 +37,8 @@ namespace ModbusEditor
         const Byte dImageIndexUSB = 6;
         /// <summary>
         /// Matched by exact text in MyTreeView_MouseDown; the node reads "Sending..." for the
-        /// second after a click, so clicks during that second do nothing.
+        /// second after a click (or until another save node is clicked), so clicks on it
+        /// meanwhile do nothing.
         /// </summary>
         const String SaveToken = "<Right Click> Save to Non-Volatile";
         const String EtherCatStateToken = "<Right Click> EtherCAT State: ";
@@ -151,7 +152,9 @@ namespace ModbusEditor
                 n.Text = "Sending...";
 
                 // The node goes in Tag so the tick can restore its text; a second click before the
-                // tick replaces the stored node, and the earlier one keeps showing "Sending...".
+                // tick restores the earlier node's text at once before its own node is stored.
+                if (SendingDoneTimer.Enabled)
+                    ((TreeNode)SendingDoneTimer.Tag).Text = SaveToken;
                 SendingDoneTimer.Tag = n;
                 SendingDoneTimer.Enabled = true;
                 }
@@ -192,7 +195,7 @@ namespace ModbusEditor
 
                     // sanity check
                     if (myDevice == null)
-                        return;
+                        continue;
 
 
 
@@ -302,7 +305,7 @@ namespace ModbusEditor
 
                     // sanity check
                     if (myDevice == null)
-                        return;
+                        continue;
 
                     // now for some real work.
 
@@ -405,7 +408,7 @@ namespace ModbusEditor
 
                     // sanity check
                     if (myDevice == null)
-                        return;
+                        continue;
 
 
 
@@ -545,13 +548,13 @@ namespace ModbusEditor
             // and ScanComplete fires only once.
             NotificationTimer.Enabled = false;
 
-            // If no refresh ran within the first 3 seconds, Tag is null and the scan is never
-            // marked complete.
-            if (NotificationTimer.Tag == null)
-                return;
-
-            TreeNode t = (TreeNode)NotificationTimer.Tag;
-            MyTreeView.Nodes.Remove(t);
+            // If no refresh ran within the first 3 seconds, Tag is null and there is no notice to
+            // remove, but the scan is still marked complete.
+            if (NotificationTimer.Tag != null)
+                {
+                TreeNode t = (TreeNode)NotificationTimer.Tag;
+                MyTreeView.Nodes.Remove(t);
+                }
 
             DeviceScanComplete = true;
             // time to let anything waiting for the scanint to complete
