@@ -32,7 +32,7 @@ namespace ModbusEditor
                     string Loops;
                     // The single character at position 5 holds the count, so "5" gives 5.
                     Loops = ModelNumber[5].ToString();
-                    if (Loops == "AA") return 0;
+                    if (Loops == "A") return 0;
                     else return Byte.Parse(Loops);
 
                 case "RMU":

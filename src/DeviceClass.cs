@@ -228,14 +228,14 @@ namespace ModbusEditor
             //  Read over the watbus
             T.Command = "ReadClass";
             T.Address = 11;
-            T.Class = 1;
+            T.Class = Class;
             T.Member = 52;
             T.Instance = Instance;
             T.WatbusDevice = WatbusDevice;
             if (WatbusConnections.Count > 0)
                 T.Connection = WatbusConnections[0];
-            // The class read at member 52 reports through RmzModeResponse, the same handler
-            // ReadRmzMode uses. The Class argument is ignored, because class 1 is always read.
+            // The class read reports through RmzModeResponse, the same handler ReadRmzMode uses;
+            // only a read of class 1 sets RmzMode there.
             T.ReadCallback = RmzModeResponse;
             T.PriorityWrite = 1;
             TransManagerRef.QueueRequest(T);
@@ -377,10 +377,10 @@ namespace ModbusEditor
         {
             foreach (CmiPoint P in Trans.PointsList)
             {
-                // Any point with member 52 overwrites RmzMode, whatever its class or instance. The
+                // A class 1 point with member 52 overwrites RmzMode, whatever its instance. The
                 // last such point in the list wins. NewRmzMode is set here but never cleared in
                 // this class, so the consumer has to reset it.
-                if (P.Member == 52) // only this thing matters
+                if (P.Class == 1 && P.Member == 52) // only this thing matters
                 {
                     RmzMode = P.UInt16Value;
                     NewRmzMode = true;

@@ -184,8 +184,8 @@ namespace ModbusEditor.Services
             Param.Class = Class;
             Param.Member = Member;
             Param.Instance = Instance;
-            Param.Value.Byte = Value;
-            Param.Value.UInt16 = Value;
+            Param.WriteValue.Byte = Value;
+            Param.WriteValue.UInt16 = Value;
             // "UByte" matches none of the named branches in WriteParam, so these writes take the
             // default UWord path.
             Param.DataType = "UByte";
