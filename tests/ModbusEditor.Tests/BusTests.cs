@@ -104,6 +104,70 @@ namespace ModbusEditor.Tests
         }
 
         [Fact]
+        public void PriorityRequestIsSentAheadOfWaitingRequests()
+        {
+            DeviceClass device = Device("RML");
+            WatbusPollingEngine engine = new WatbusPollingEngine();
+            WatbusClientClass client = new WatbusClientClass();
+            Transaction waiting = new Transaction { Command = "ReadSingle", Class = 7, Member = 1, Instance = 1 };
+            Transaction priority = new Transaction { Command = "ReadSingle", Class = 7, Member = 1, Instance = 1, PriorityWrite = 1 };
+            foreach (Transaction t in new[] { waiting, priority })
+            {
+                t.WatbusDevice = device.WatbusDevice;
+                t.Connection = device.WatbusConnections[0];
+            }
+            client.AddToTxQueue(waiting);
+            client.AddToTxQueueFront(priority);
+            engine.Client = client;
+            MainWindow.Pump(() => client.RxQueue.Count == 2, 10);
+            engine.Terminate();
+            Assert.Same(priority, client.GetNextResponse());
+        }
+
+        [Fact]
+        public void RequestWaitsWhileItsDeviceHasNoRoomAndIsSentOnceItHas()
+        {
+            DeviceClass device = Device("RML");
+            int index = polling.SentQueueInfoList.FindIndex(i => i.DeviceName == device.WatbusDevice.name
+                && i.DeviceLocation == device.WatbusDevice.busLocation && i.DeviceZone == device.WatbusDevice.zone);
+            Queue<Transaction> sent = polling.SentQueueList[index];
+            lock (polling.SentQueueList)
+            {
+                for (int i = 0; i < 100; i++)
+                    sent.Enqueue(new Transaction());
+            }
+            bool done = false;
+            manager.QueueRequest(new Transaction { Command = "ReadSingle", Class = 7, Member = 1, Instance = 1,
+                WatbusDevice = device.WatbusDevice, Connection = device.WatbusConnections[0], ReadCallback = x => done = true });
+            System.Threading.Thread.Sleep(300);
+            Assert.False(done);
+            lock (polling.SentQueueList)
+            {
+                sent.Clear();
+            }
+            MainWindow.Pump(() => done, 10);
+        }
+
+        [Fact]
+        public void PollingStoppedBeforeItHasAClientEnds()
+        {
+            WatbusPollingEngine engine = new WatbusPollingEngine();
+            engine.Stop();
+            MainWindow.Pump(() => engine.ThreadExitedMetric, 5);
+        }
+
+        [Fact]
+        public void DiscoveryReachesADeviceBehindMoreThanTwentyOneDiscoveredOnes()
+        {
+            List<DeviceClass> list = Enumerable.Range(0, 22).Select(i => new DeviceClass { ClassesKnown = true, FunctionsKnown = true }).ToList();
+            DeviceClass last = new DeviceClass();
+            list.Add(last);
+            list.ForEach(d => d.TransManagerRef = manager);
+            new DiscoveryServiceClass { DevicesRef = list };
+            MainWindow.Pump(() => last.ClassesRequested, 5);
+        }
+
+        [Fact]
         public void ModbusDecoderListIsComputedFromTheDeviceClasses()
         {
             DeviceClass device = Device("RML");

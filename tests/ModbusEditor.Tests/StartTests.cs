@@ -35,6 +35,17 @@ namespace ModbusEditor.Tests
         }
 
         [Fact]
+        public void DeviceScanCompletesAlsoWhenNoRefreshCameInItsFirstThreeSeconds()
+        {
+            bool complete = false;
+            DeviceTreeViewer viewer = new DeviceTreeViewer(true);
+            viewer.MyTreeView = new TreeView();
+            viewer.ScanComplete = () => complete = true;
+            MainWindow.Pump(() => complete, 10);
+            Assert.True(viewer.DeviceScanComplete);
+        }
+
+        [Fact]
         public void MappingGridHasItsColumnsInTheColumnConstantsOrder()
         {
             DataGridView grid = window.Get<DataGridView>("dataGridOnLineEdit");
