@@ -53,18 +53,19 @@ namespace ModbusEditor
             FileDialog.AddExtension = true;
 
             DialogResult Result = FileDialog.ShowDialog();
-            // On cancel the remaining steps are dropped and only "End" is left, so the
-            // WaitingForFileSelect step that would have waited on FileSelectComplete is never
-            // reached.
+            // On cancel the remaining steps are dropped and the job goes to "End" at once: its state
+            // is already WaitingForFileSelect, which would wait for FileSelectComplete for ever.
             if (Result != DialogResult.OK)
             {
                 Console.Items.Add("Cancelled");
                 while (ActionSequence.Count > 0) ActionSequence.Dequeue();
-                ActionSequence.Enqueue("End");
+                State = "End";
+                FileDialog.Dispose();
                 return;
             }
             SaveToFileName = Path.GetFileName(FileDialog.FileName);
             FullSaveFileName = FileDialog.FileName;
+            FileDialog.Dispose();
             Console.Items.Add("      File: " + SaveToFileName);
             FileSelectComplete = true;
         }
@@ -320,8 +321,7 @@ namespace ModbusEditor
             Jobs.Add(ThisJob);
         }
         /// <summary>
-        /// Both arguments are ignored; the job acts on no tab because MyTab is never set, so
-        /// FilterAndSort needs MyTab assigned before it runs.
+        /// Both arguments are ignored; the job filters the selected tab.
         /// </summary>
         public void FilterTab(string FileName, string FullFileName)
         {
@@ -334,6 +334,7 @@ namespace ModbusEditor
             ThisJob.LoadFromFileName = "";
             ThisJob.FullLoadFileName = "";
             ThisJob.MyDevice = null;
+            ThisJob.MyTab = (ParameterTabControlClass)ParameterTabs.MyTabs.SelectedTab;
             ThisJob.State = "Start";
             Jobs.Add(ThisJob);
         }

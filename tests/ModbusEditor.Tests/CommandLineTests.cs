@@ -82,5 +82,45 @@ namespace ModbusEditor.Tests
             Assert.DoesNotContain("      Not Verified: Model Number = RMLAAAAAAAAAAAA", lines);
             File.Delete("NotKept.csv");
         }
+
+        [Fact]
+        public void CancelledSaveDialogEndsTheSaveJob()
+        {
+            JobServiceClass service = window.Get<JobServiceClass>("JobService");
+            ListBox console = window.Get<ListBox>("listBoxConsole");
+            // cancels the save dialog from within its modal loop
+            Timer cancel = new Timer { Interval = 200, Enabled = true };
+            cancel.Tick += (s, e) => { foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToArray()) f.Close(); };
+            service.Save("RMCAAAAAAAAAAAA", "NewFile", new ParameterSetClass());
+            JobClass job = service.Jobs.Last();
+            try
+            {
+                MainWindow.Pump(() => !service.Jobs.Contains(job), 10);
+                Assert.Equal("Cancelled", console.Items[console.Items.Count - 1]);
+            }
+            finally
+            {
+                cancel.Dispose();
+                service.Jobs.Remove(job);
+            }
+        }
+
+        [Fact]
+        public void FilterTabFiltersTheSelectedTab()
+        {
+            JobServiceClass service = window.Get<JobServiceClass>("JobService");
+            ListBox console = window.Get<ListBox>("listBoxConsole");
+            service.FilterTab("", "");
+            JobClass job = service.Jobs.Last();
+            try
+            {
+                MainWindow.Pump(() => !service.Jobs.Contains(job), 10);
+                Assert.Equal("      List Filtered", console.Items[console.Items.Count - 1]);
+            }
+            finally
+            {
+                service.Jobs.Remove(job);
+            }
+        }
     }
 }
