@@ -54,10 +54,11 @@ namespace ModbusEditor
             if (saveFileDialog1.ShowDialog() != DialogResult.OK)
             {
                 Console.Items.Add("Cancelled");
-                // On cancel, the remaining steps are dropped and only End is left queued.
+                // On cancel, the remaining steps are dropped and the job goes to End at once: its
+                // state is already WaitingForFileSelect, which would wait for ever.
                 while (ActionSequence.Count > 0)
                     ActionSequence.Dequeue();
-                this.ActionSequence.Enqueue("End");
+                this.State = "End";
             }
             else
             {
@@ -66,6 +67,7 @@ namespace ModbusEditor
                 Console.Items.Add("      File: " + SaveToFileName);
                 FileSelectComplete = true;
             }
+            saveFileDialog1.Dispose();
 
         }
         /// <summary>

@@ -132,9 +132,10 @@ namespace ModbusEditor
 						Job.State=Job.ActionSequence.Dequeue();
 						break;
 						case "FindSpecifiedDevice":
-						if(DiscoveryService.DevicesRef.Count>=2)
+						// Waits until a device whose model number is DownloadToUnitName is listed.
+						Job.MyDevice = DiscoveryService.DevicesRef.Find(d => d.DeviceInfo.ModelNumber == Job.DownloadToUnitName);
+						if(Job.MyDevice != null)
 						{
-                        Job.MyDevice = DiscoveryService.DevicesRef[2];
                         Console.Items.Add("      Found Device");
 							Job.State=Job.ActionSequence.Dequeue();
 						}
@@ -224,6 +225,8 @@ namespace ModbusEditor
             Job.LoadFromFileName = "";
             Job.FullLoadFileName = "";
             Job.MyDevice = null;
+            // The job filters the selected tab.
+            Job.MyTab = (ParameterTabControlClass)ParameterTabs.MyTabs.SelectedTab;
             Job.State = "Start";
             Jobs.Add(Job);
         }
