@@ -58,6 +58,7 @@ namespace ModbusEditor.FlashLoader
       }
 
       private const int cWAIT_FOR_RESPONSE_TIMEOUT_MS = 5000;
+      private const int cSEND_RECORD_TRIES = 10;
 
       private StreamReader Reader;
       private WatbusConnection Connection;
@@ -145,9 +146,10 @@ namespace ModbusEditor.FlashLoader
       {
         try
         {
-          // Clearing the shared counters first makes the totals in LoadComplete cover only this
-          // file, not earlier runs.
+          // Clearing the shared counters and the last file's device information first makes the
+          // totals in LoadComplete and the hardware-ID check cover only this file, not earlier runs.
           AbstractSRecord.ResetCount();
+          this.DeviceInformation = null;
           AbstractSRecord Head = null,Tail = null;
           LoadRecords(ref Head,ref Tail);
           CallbackWriteLine("File Information:");
@@ -205,7 +207,7 @@ namespace ModbusEditor.FlashLoader
               Tail = SRecord;
             }
             // If the file holds more than one device-information record, the last one wins. Task
-            // reads DeviceInformation right after loading, so the file must contain one.
+            // reads DeviceInformation right after loading, so a file without one fails the update.
             if(SRecord is SRecordDeviceInformation)
             {
               DeviceInformation = (SRecordDeviceInformation)SRecord;
@@ -455,13 +457,15 @@ namespace ModbusEditor.FlashLoader
       }    
 
       /// <summary>
-      /// The same request is resent until a FlashDataResponse echoes the request's address. A
-      /// timeout exception from SendFrame is not caught here and ends the update.
+      /// The same request is resent until a FlashDataResponse echoes the request's address, at
+      /// most cSEND_RECORD_TRIES times; then, as on a timeout exception from SendFrame, which is
+      /// not caught here, the update ends.
       /// </summary>
       private void SendRecord(AbstractSRecord Record)
       {
         FlashDataRequest Request = new FlashDataRequest(Record);                       
         FlashDataResponse Response;
+        int Tries = 0;
         do
         {
           WatbusAduFrame Frame = this.SendFrame(Request);
@@ -469,6 +473,10 @@ namespace ModbusEditor.FlashLoader
           if((Response != null)&&(Response.Address == Request.Address))
           {
             return;
+          }
+          else if(++Tries == cSEND_RECORD_TRIES)
+          {
+            throw new Exception(String.Format("Record at {0} not accepted",Record.AddressString));
           }
           else
           {
@@ -480,9 +488,13 @@ namespace ModbusEditor.FlashLoader
       private void VerifyApplication()
       {      
         VerifyApplicationRequest Request = new VerifyApplicationRequest();
-        // The reply is not compared here; WaitForBootloader then polls for COMPLETED_OK.
+        // The reply is not compared here, and an error reply leaves it null; WaitForBootloader
+        // then polls for COMPLETED_OK.
         BootloaderStatusResponse Response = (BootloaderStatusResponse)this.SendFrame(Request);	
-        System.Diagnostics.Debug.WriteLine(Response.Status);        
+        if(Response != null)
+        {
+          System.Diagnostics.Debug.WriteLine(Response.Status);        
+        }
       }      
 
       private void SwitchToBoot()
