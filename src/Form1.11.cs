@@ -598,15 +598,16 @@ namespace ModbusEditor
                 JobService.CommandLineJob(action, file);
             }
 
+            // Both are posted to run after Load: the show that follows Load would undo a Hide() here.
             if (CommandLineArgs.Contains("-h"))
             {
-                Hide();
+                BeginInvoke(new MethodInvoker(Hide));
             }
 
             // If both -h and -s are given, -s is checked later and so the form is shown.
             if (CommandLineArgs.Contains("-s"))
             {
-                Show();
+                BeginInvoke(new MethodInvoker(Show));
             }
 
             if (System.IO.File.Exists("CustomDeviceName.txt"))

@@ -520,13 +520,14 @@ namespace ModbusEditor
             }
 
             // Both switches are checked in turn, so when "-h" and "-s" are given together "-s" is
-            // applied last and the form ends up shown.
+            // applied last and the form ends up shown. Both are posted to run after Load: the show
+            // that follows Load would undo a Hide() here.
             if (CommandLineArgs.Contains("-h")) {
-                this.Hide();
+                this.BeginInvoke(new MethodInvoker(this.Hide));
             }
 
             if (CommandLineArgs.Contains("-s")) {
-                this.Show();
+                this.BeginInvoke(new MethodInvoker(this.Show));
             }
 
             // Only the first line is read, then the loop breaks. It must be exactly 4 characters,
