@@ -41,13 +41,14 @@ namespace ModbusEditor
 
 
             // attempt to load and use previous settings.
+            StreamReader fp = null;
             try
                 {
                 // read in settings
-                StreamReader fp = new StreamReader(startingDir + "\\Settings.txt");
+                fp = new StreamReader(startingDir + "\\Settings.txt");
 
                 // Each line is "name=value" or "name<TAB>value"; a line without either delimiter
-                // has no second field, throws on linetext[1], and the empty catch below drops
+                // has no second field, throws on linetext[1], and the catch below drops
                 // every line after it.
                 while (!fp.EndOfStream)
                     {
@@ -81,7 +82,7 @@ namespace ModbusEditor
                             // Reaching this key with a true value closes the form while the file
                             // is still open, and the break only leaves the switch, so the loop
                             // runs on against the closed reader and the next read throws into the
-                            // empty catch.
+                            // catch.
                             if(cbDontShowInterfaceSelector.Checked == true)
                                 {
                                 this.Visible = false;
@@ -114,7 +115,8 @@ namespace ModbusEditor
                 }
             catch
                 {
-
+                // a throw above skipped the close
+                if (fp != null) fp.Close();
                 }
             }
 

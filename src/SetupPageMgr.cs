@@ -32,11 +32,12 @@ namespace ModbusEditor
 
         /// <summary>
         /// Any failure while reading, such as a line with no '=' or tab, or a value bool.Parse or
-        /// ushort.Parse rejects, is swallowed by the empty catch. Keys read before the bad line
+        /// ushort.Parse rejects, is swallowed by the catch. Keys read before the bad line
         /// keep their new values and later keys keep their old ones.
         /// </summary>
         public void LoadSavedSettings(string startingDir)
         {
+            StreamReader reader = null;
             try
             {
                 // A missing file is first written with defaults, so the read below always has a
@@ -45,7 +46,7 @@ namespace ModbusEditor
                 {
                     CreateDefaultSettingsFile(startingDir);
                 }
-                StreamReader reader = new StreamReader(startingDir + "\\Settings.txt");
+                reader = new StreamReader(startingDir + "\\Settings.txt");
                 string line;
                 string Command;
                 string State;
@@ -129,11 +130,10 @@ namespace ModbusEditor
                             }
                     }
                 }
-                // The reader is closed only on the success path. An exception above leaves the
-                // file handle open until finalization.
+                // On an exception above the catch closes the reader.
                 reader.Close();
             }
-            catch { }
+            catch { if (reader != null) reader.Close(); }
         }
 
         /// <summary>
