@@ -340,9 +340,9 @@ namespace ModbusEditor
             foreach (ParameterClass pc in ParamSet.Parameters)
             {
                 // A new class node starts whenever Class changes, so the list must already be
-                // grouped by Class. Current_Class starts at 0, so parameters with Class 0 that
-                // come first have no class node, and TempClassNode is still null on line 327.
-                if (pc.Class != Current_Class)
+                // grouped by Class. Parameters with Class 0 that come first start the first class
+                // node too.
+                if (pc.Class != Current_Class || TempClassNode == null)
                 {
                     TempClassNode = new TreeNode();
                     // The node shows class and CoE index in hex, then the class name. For example,
@@ -506,7 +506,7 @@ namespace ModbusEditor
                 pc.Instance = I;
                 pc.DataType = words[DataTypeIndex].ToUpper();
                 // In saved files CoeIndexDistance is decimal, but in templates CoeDistance is hex.
-                pc.CoeDistance = Convert.ToByte(words[CoeIndexDistance], 10);
+                pc.CoeDistance = Convert.ToUInt16(words[CoeIndexDistance], 10);
                 pc.CoeIndex = Convert.ToUInt16(words[CoeIndexIndex], 16);
                 pc.CoeSubIndex = Convert.ToByte(words[CoeSubIndex], 16);
                 pc.MaxInstance = Convert.ToByte(words[MaxInstancesIndex], 10);
@@ -629,7 +629,7 @@ namespace ModbusEditor
                     sr = new StreamReader(fs);
                     break;
                 case "RMA":
-                    fs = new FileStream("Parameters_RMAA.csv", FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
+                    fs = new FileStream("Parameters_RMA.csv", FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
                     sr = new StreamReader(fs);
                     break;
                 case "RMU":
@@ -720,10 +720,9 @@ namespace ModbusEditor
                     if (words[ClassIndex] != "" && words[ClassIndex] != " ")
                     {
                         byte MaxInst = Convert.ToByte(words[MaxInstancesIndex], 10);
-                        byte i = 1;
+                        int i = 1;
 
-                        // MaxInst of 0 creates no entries. If it is 255, the byte counter wraps
-                        // back to 0 after 255, so the loop never ends.
+                        // MaxInst of 0 creates no entries; 255 creates instances 1 to 255.
                         for (; i <= MaxInst; i++)
                         {
                             ParameterClass pc = new ParameterClass();
@@ -736,7 +735,7 @@ namespace ModbusEditor
                             // instances 1 to 3. The sum is truncated to 16 bits.
                             pc.CoeIndex = (ushort)(Convert.ToUInt16(words[CoeIndexIndex], 16) + ((i - 1) * pc.CoeDistance));
                             pc.CoeSubIndex = Convert.ToByte(words[CoeSubIndex], 16);
-                            pc.Instance = i;
+                            pc.Instance = (byte)i;
                             pc.MaxInstance = MaxInst;
                             pc.Access = words[AccessIndex];
                             pc.DataType = words[DataTypeIndex];

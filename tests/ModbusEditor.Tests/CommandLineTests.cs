@@ -70,6 +70,18 @@ namespace ModbusEditor.Tests
         }
 
         [Fact]
+        public void SavedParameterSetWithACoeDistanceAbove255LoadsBack()
+        {
+            ParameterSetClass saved = new ParameterSetClass();
+            saved.Parameters.Add(new ParameterClass { Name = "Offset", Class = 8, Member = 10, Instance = 2, DataType = "INT", Access = "RW", MaxInstance = 2, CoeDistance = 256 });
+            saved.SaveToFile("Distance.csv");
+            ParameterSetClass loaded = new ParameterSetClass();
+            loaded.LoadFromFile("Distance.csv", false);
+            File.Delete("Distance.csv");
+            Assert.Equal(256, loaded.Parameters.Single().CoeDistance);
+        }
+
+        [Fact]
         public void ValueTheDeviceDoesNotKeepIsListedAsNotVerified()
         {
             DeviceClass rml = window.Get<DiscoveryServiceClass>("DiscoveryService").DevicesRef.First(d => d.DeviceInfo.ModelNumber == "RMLAAAAAAAAAAAA");
