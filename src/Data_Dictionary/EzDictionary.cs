@@ -93,8 +93,8 @@ namespace ModbusEditor.Data_Dictionary
             LoadDeviceClasses("RMA", "Objects_RMA.csv", "Parameters_RMA.csv");
 
             // Lookups use only the "EZZ" device; if its object file is absent GenericDevice is
-            // null and the lookup methods throw NullReferenceException.
-            GenericDevice = DeviceDictionaries.Find(d => d.DevType == "EZZ");
+            // an empty device and the lookups give their "not found" results.
+            GenericDevice = DeviceDictionaries.Find(d => d.DevType == "EZZ") ?? new Dev_Class();
         }
         private static void LoadDeviceClasses(string DevType, string DevFileName, string ParameterFile)
         {
@@ -134,22 +134,28 @@ namespace ModbusEditor.Data_Dictionary
             int L_InstanceIndex = HeaderList.IndexOf("Last_Instance");
             int TypeIndex = HeaderList.IndexOf("Type");
             int AccessIndex = HeaderList.IndexOf("Access");
-            while (!sr.EndOfStream)
+            try
             {
-                line = sr.ReadLine();
-                tempList = line.Split(',').ToList();
-                // Rows with an empty Class column are skipped. MaxInstances comes from
-                // Last_Instance as decimal.
-                if (tempList[ClassIndex] != "")
+                while (!sr.EndOfStream)
                 {
-                    C_Class NewClass = new C_Class();
-                    NewClass.ClassName = tempList[ObjectIndex];
-                    NewClass.ClassNr = Convert.ToByte(tempList[ClassIndex], 16);
-                    NewClass.MaxInstances = Convert.ToByte(tempList[L_InstanceIndex], 10);
-                    Class_List.Add(NewClass);
+                    line = sr.ReadLine();
+                    tempList = line.Split(',').ToList();
+                    // Rows with an empty Class column are skipped. MaxInstances comes from
+                    // Last_Instance as decimal.
+                    if (tempList[ClassIndex] != "")
+                    {
+                        C_Class NewClass = new C_Class();
+                        NewClass.ClassName = tempList[ObjectIndex];
+                        NewClass.ClassNr = Convert.ToByte(tempList[ClassIndex], 16);
+                        NewClass.MaxInstances = Convert.ToByte(tempList[L_InstanceIndex], 10);
+                        Class_List.Add(NewClass);
+                    }
                 }
             }
-            sr.Close();
+            finally
+            {
+                sr.Close();
+            }
         }
         public static void LoadParameterTemplateFromFile(string Type, string ParamFile, C_Class WatbusClass)
         {
@@ -213,7 +219,7 @@ namespace ModbusEditor.Data_Dictionary
                             MemberName = tempList[NameIndex];
                             byte thisMember = Convert.ToByte(tempList[MemberIndex], 16);
 
-                            for (byte i = 1; i <= MaxInstance; i++)
+                            for (int i = 1; i <= MaxInstance; i++)
                             {
                                 TempParam = new ParameterClass();
                                 TempParam.Name = tempList[NameIndex];
@@ -225,7 +231,7 @@ namespace ModbusEditor.Data_Dictionary
                                 // sum wraps at 16 bits.
                                 TempParam.CoeIndex = (UInt16)(Convert.ToUInt16(tempList[CoeIndex], 16) + (UInt16)(i - 1) * TempParam.CoeDistance);
                                 TempParam.CoeSubIndex = Convert.ToByte(tempList[CoeSubIndex],16);
-                                TempParam.Instance = i;
+                                TempParam.Instance = (byte)i;
                                 TempParam.MaxInstance = MaxInstance;
                                 TempParam.Access = tempList[AccessIndex];
                                 TempParam.DataType = tempList[DataTypeIndex];
@@ -256,6 +262,7 @@ namespace ModbusEditor.Data_Dictionary
                             M_Class M = new M_Class();
                             M.MemberName = MemberName;
                             M.Member = thisMember;
+                            M.Enums = TempEnums;
                             // Instance numbers here start at 0 and count to MaxInstances from the
                             // class file, not MaxInstance from the row.
                             for (byte i = 0; i < WatbusClass.MaxInstances; i++)
@@ -271,10 +278,10 @@ namespace ModbusEditor.Data_Dictionary
                         }
                     }
                 }
-                sr.Close();
             }
             finally
             {
+                sr.Close();
                 if (lockTaken) Monitor.Exit(WatbusClass.M_List);
             }
         }
@@ -311,8 +318,7 @@ namespace ModbusEditor.Data_Dictionary
             M = Temp.M_List.Find(x => x.Member == MemberNr);
             if (M == null)
                 return null;
-            // Enums is never assigned when members are loaded, so a found member leads to a
-            // NullReferenceException here.
+            // Enums is the table the member was loaded with.
             return M.Enums.StringList(ClassNr, MemberNr);
         }
 
