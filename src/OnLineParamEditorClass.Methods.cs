@@ -261,6 +261,7 @@ namespace ModbusEditor
             DeviceClass Device = null;
             ParameterClass Param = null;
             List<WatbusAttributes> WriteItemsList = new List<WatbusAttributes>();
+            List<DataGridViewRow> SentRows = new List<DataGridViewRow>();
             WatbusAttributes WriteItem;
 
             foreach (DataGridViewRow Row in GridView.Rows)
@@ -332,11 +333,13 @@ namespace ModbusEditor
                         WriteItemsList.Add(WriteItem);
 
 
-                        // Emptied at once so a second call does not resend the same value.
-                        Row.Cells[3].Value = "";
+                        // Emptied once every row has parsed, so a second call does not resend the
+                        // same value and a bad value loses none.
+                        SentRows.Add(Row);
                     }
                 }
             }
+            foreach (DataGridViewRow Row in SentRows) Row.Cells[3].Value = "";
 
             // Nothing is sent when no row had a value, because Device and Param then stay null.
             if (Device != null && WriteItemsList != null && Param != null) WriteAllRandom(Device, WriteItemsList, Param);
@@ -790,6 +793,7 @@ namespace ModbusEditor
             Trans.Member = 0;
             Trans.Instance = 0;
             Trans.Command = "ReadRandomNames";
+            Trans.TemperatureUnits = ReadUnits;
             Trans.ReadRandomRequestList = new List<Cmi>();
             Trans.ReadRandomAttributesList = new List<AttributeId>();
 
@@ -840,6 +844,7 @@ namespace ModbusEditor
             {
                 Trans.Connection = TargetDevice.WatbusConnections[0];
             }
+            TransManagerRef.QueueRequest(Trans);
 
             // loop through all the tree view items and end if there are instances then send bask all the instance values
 
@@ -2099,7 +2104,7 @@ namespace ModbusEditor
                         ItemInfo.Member = member;
                         ItemInfo.RefreshCount = 0;
                         ItemInfo.FormatInfo = "";
-                        ItemInfo.Instances.Clear();
+                        ItemInfo.Instances = new List<byte>();
 
                         ItemInfo.MemberInfo = ItemNode.Text;
                         ItemInfo.ClassInfo = ClassNode.Text;
@@ -2128,8 +2133,8 @@ namespace ModbusEditor
                         }
 
 
-                        // Every instance node gets the same ItemInfo object, so they all share its
-                        // last Instance value and one Instances list.
+                        // Each instance node gets its own copy of ItemInfo with its Instance; the
+                        // member's Instances list is shared by its instance nodes.
                         foreach (byte InstType in Data.InstanceList)
                         {
                             InstanceNode = new TreeNode();
@@ -2344,7 +2349,7 @@ namespace ModbusEditor
                         ItemInfo.Member = member;
                         ItemInfo.RefreshCount = 0;
                         ItemInfo.FormatInfo = "";
-                        ItemInfo.Instances.Clear();
+                        ItemInfo.Instances = new List<byte>();
 
                         ItemInfo.MemberInfo = ItemNode.Text;
                         ItemInfo.ClassInfo = ClassNode.Text;

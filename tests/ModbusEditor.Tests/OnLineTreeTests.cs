@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Xunit;
@@ -89,6 +90,29 @@ namespace ModbusEditor.Tests
             Assert.Equal(new[] { "Alarm Hysteresis", "Alarm Latching", "Alarm Delay" }, alarm.Nodes.Cast<TreeNode>().Select(n => n.Text));
             Assert.Equal(new[] { "SINT16", "UINT8", "UINT16" }, alarm.Nodes.Cast<TreeNode>().Select(n => Info(n).DataType));
             Assert.All(alarm.Nodes.Cast<TreeNode>().SelectMany(m => m.Nodes.Cast<TreeNode>()), i => Assert.StartsWith("Initial value: ", i.ToolTipText));
+        }
+
+        [Fact]
+        public void BatchedClassClickSendsOneNameRequestForItsMembersAndEachMemberListsItsOwnInstances()
+        {
+            TreeNode output = Node("RMC").Nodes.Cast<TreeNode>().First(n => n.Text.EndsWith(":6"));
+            MainWindow.Pump(() => output.Nodes.Count == 3 && ((DeviceClass)output.Tag).DiscoveredFunctionsNames.Contains("ReadRandomAny"), 10);
+            TextWriter console = Console.Out;
+            StringWriter served = new StringWriter();
+            Console.SetOut(TextWriter.Synchronized(served));
+            try
+            {
+                ReadNames(output);
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            Assert.Contains(": GetRandomAttributes 6/5/1 6/6/1 6/12/1 -> Successfull", served.ToString());
+
+            // RMC class 1 has one instance, class 6 two
+            Assert.Equal(new byte[] { 1 }, Info(Node("RMC", 0, 0)).Instances);
+            Assert.Equal(new byte[] { 1, 2 }, Info(output.Nodes[0]).Instances);
         }
 
         [Fact]
