@@ -127,7 +127,7 @@ namespace ModbusEditor
                 _Float = (float)value;
                 _String = value.ToString();
                 //Lookup Enumerations
-                if (Enums.ContainsKey((UInt16)value))
+                if (value <= UInt16.MaxValue && Enums.ContainsKey((UInt16)value))
                     _EnumString = Enums[(UInt16)value];
                 else
                     _EnumString = "";

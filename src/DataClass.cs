@@ -122,8 +122,7 @@ namespace ModbusEditor
                     // wins. A line without a comma throws when column 1 is read.
                     if (fileArray[0] == DeviceType)
                    {
-                        // Returning here skips sr.Close, so the list file stays open until the
-                        // reader is finalized.
+                        sr.Close();
                         return fileArray[1];
                     }
                 }
@@ -230,7 +229,10 @@ namespace ModbusEditor
             {
                 StreamReader sr = new StreamReader(path);
                 if (sr.EndOfStream)
+                {
+                    sr.Close();
                     return;
+                }
                 PlaceHolder = sr.ReadLine();
                 HeadersList = PlaceHolder.Split(',').ToList();
                 int NameIndex = HeadersList.IndexOf("Name");

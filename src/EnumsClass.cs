@@ -116,25 +116,31 @@ namespace ModbusEditor
             List<string> tempList;
             EnumClass tempEnum;
 
-            while (!R.EndOfStream)
+            try
             {
-                line = R.ReadLine();
-                tempList = line.Split(',').ToList();
-                // Rows with an empty Class column are skipped; Class, CoeIndex and Member are
-                // hexadecimal, Value is decimal.
-                if (tempList[HeaderList.IndexOf("Class")] != "")
+                while (!R.EndOfStream)
                 {
-                    tempEnum = new EnumClass();
-                    tempEnum.Class = Convert.ToByte(tempList[HeaderList.IndexOf("Class")], 16);
-                    tempEnum.CoeIndex = Convert.ToUInt16(tempList[HeaderList.IndexOf("CoeIndex")],16);
-                    tempEnum.Member = Convert.ToByte(tempList[HeaderList.IndexOf("Member")], 16);
-                    tempEnum.Value = Convert.ToUInt16(tempList[HeaderList.IndexOf("Value")], 10);
-                    tempEnum.Text = tempList[HeaderList.IndexOf("EnumText")];
-                    Enum.Add(tempEnum);
-                }
+                    line = R.ReadLine();
+                    tempList = line.Split(',').ToList();
+                    // Rows with an empty Class column are skipped; Class, CoeIndex and Member are
+                    // hexadecimal, Value is decimal.
+                    if (tempList[HeaderList.IndexOf("Class")] != "")
+                    {
+                        tempEnum = new EnumClass();
+                        tempEnum.Class = Convert.ToByte(tempList[HeaderList.IndexOf("Class")], 16);
+                        tempEnum.CoeIndex = Convert.ToUInt16(tempList[HeaderList.IndexOf("CoeIndex")],16);
+                        tempEnum.Member = Convert.ToByte(tempList[HeaderList.IndexOf("Member")], 16);
+                        tempEnum.Value = Convert.ToUInt16(tempList[HeaderList.IndexOf("Value")], 10);
+                        tempEnum.Text = tempList[HeaderList.IndexOf("EnumText")];
+                        Enum.Add(tempEnum);
+                    }
 
+                }
             }
-            R.Close();
+            finally
+            {
+                R.Close();
+            }
 
         }
 

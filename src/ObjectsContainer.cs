@@ -106,30 +106,36 @@ namespace ModbusEditor
             int iLastInstance=HeaderList.IndexOf("Last_Instance");
             int iType = HeaderList.IndexOf("Type");
             int iAccess = HeaderList.IndexOf("Access");
-            while (Sr.EndOfStream == false)
+            try
             {
-                Line = Sr.ReadLine();
-                StrList = Line.Split(',').ToList();
-                // Rows with an empty Class cell are skipped, so they can serve as spacers or
-                // notes. Every kept row must have at least as many comma-separated cells as the
-                // header, or indexing throws.
-                if (StrList[iClass] != "")
+                while (Sr.EndOfStream == false)
                 {
-                    ClassItem = new ObjectClass();
-                    ClassItem.Name = StrList[iObject];
-                    // Class, CoeIndex and CoeDistance are parsed as hex ("1A" gives 26), while the
-                    // instance bounds below are decimal ("26" gives 26). A value over 255 for a
-                    // byte field throws OverflowException.
-                    ClassItem.Class = Convert.ToByte(StrList[iClass], 16);
-                    ClassItem.CoeIndex = Convert.ToUInt16(StrList[iCoeIndex], 16);
-                    ClassItem.CoeDistance = Convert.ToUInt16(StrList[iCoeDistance], 16);
-                    ClassItem.FirstInstance = Convert.ToByte(StrList[iFirstInstance],10);
-                    ClassItem.LastInstance = Convert.ToByte(StrList[iLastInstance], 10);
-                    ClassItem.Access = StrList[iAccess];
-                    Items.Add(ClassItem);
+                    Line = Sr.ReadLine();
+                    StrList = Line.Split(',').ToList();
+                    // Rows with an empty Class cell are skipped, so they can serve as spacers or
+                    // notes. Every kept row must have at least as many comma-separated cells as the
+                    // header, or indexing throws.
+                    if (StrList[iClass] != "")
+                    {
+                        ClassItem = new ObjectClass();
+                        ClassItem.Name = StrList[iObject];
+                        // Class, CoeIndex and CoeDistance are parsed as hex ("1A" gives 26), while the
+                        // instance bounds below are decimal ("26" gives 26). A value over 255 for a
+                        // byte field throws OverflowException.
+                        ClassItem.Class = Convert.ToByte(StrList[iClass], 16);
+                        ClassItem.CoeIndex = Convert.ToUInt16(StrList[iCoeIndex], 16);
+                        ClassItem.CoeDistance = Convert.ToUInt16(StrList[iCoeDistance], 16);
+                        ClassItem.FirstInstance = Convert.ToByte(StrList[iFirstInstance],10);
+                        ClassItem.LastInstance = Convert.ToByte(StrList[iLastInstance], 10);
+                        ClassItem.Access = StrList[iAccess];
+                        Items.Add(ClassItem);
+                    }
                 }
             }
-            Sr.Close();
+            finally
+            {
+                Sr.Close();
+            }
         }
 
         /// <summary>

@@ -339,10 +339,11 @@ namespace ModbusEditor
         }
 
         /// <summary>
-        /// This needs a selected item; with SelectedIndex at -1 the call throws.
+        /// Toggles the selected item; with no item selected (SelectedIndex -1) nothing changes.
         /// </summary>
         void CheckBoxToggle(CheckedListBox clb)
         {
+            if (clb.SelectedIndex < 0) return;
             clb.SetItemChecked(clb.SelectedIndex, !clb.GetItemChecked(clb.SelectedIndex));
         }
 

@@ -67,7 +67,8 @@ namespace ModbusEditor.Services
             }
 			if(File.Exists("ExtraFeatures.eff"))
 			{
-				F = new StreamReader("Features.eff");
+				F = new StreamReader("ExtraFeatures.eff");
+				F.Close();
 			}
 		}
     }
