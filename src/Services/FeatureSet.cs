@@ -6,10 +6,10 @@ using System.IO;
 namespace ModbusEditor.Services
 {
     /// <summary>
-    /// Feature switches read once, when any member is first used. If Features.eff is missing, every
-    /// flag stays false, and Items and StartTab stay null.
+    /// Feature switches read once from Features.eff in the current working directory when the class
+    /// is first touched. Without the file every flag stays false and StartTab and Items stay null.
     /// </summary>
-    internal static class FeatureSet
+    static class FeatureSet
     {
         public static bool Debug;
         public static bool ProbeCal;
@@ -29,47 +29,48 @@ namespace ModbusEditor.Services
 
         static FeatureSet()
         {
-            StreamReader F;
-            // The path is relative, so it resolves against the process's current directory.
-            if (File.Exists("Features.eff"))
+            if(File.Exists(System.IO.Directory.GetCurrentDirectory() + "\\Features.eff"))
             {
                 Items = new List<string>();
-                F = new StreamReader("Features.eff");
+                StreamReader sr = new StreamReader(System.IO.Directory.GetCurrentDirectory() + "\\Features.eff");
+                while (!sr.EndOfStream)
                 {
-                    while (!F.EndOfStream)
-                        Items.Add(F.ReadLine());
-                    F.Close();
-                    // Each flag needs a whole line that matches exactly, case included. A trailing
-                    // space on the line leaves the flag off.
-                    FeatureSet.Debug = FeatureSet.Items.Contains("Debug");
-                    FeatureSet.ProbeCal = FeatureSet.Items.Contains("ProbeCal");
-                    FeatureSet.ControlLoops = FeatureSet.Items.Contains("ControlLoops");
-                    FeatureSet.LineHeating = FeatureSet.Items.Contains("LineHeating");
-                    FeatureSet.LiveWatch = FeatureSet.Items.Contains("LiveWatch");
-                    FeatureSet.ParameterSets = FeatureSet.Items.Contains("ParameterSets");
-                    FeatureSet.DataLogging = FeatureSet.Items.Contains("DataLogging");
-                    FeatureSet.Setup = FeatureSet.Items.Contains("Setup");
-                    FeatureSet.ChangeModelNumber = FeatureSet.Items.Contains("ChangeModelNumber");
-                    FeatureSet.PowerGlide = FeatureSet.Items.Contains("PowerGlide");
-                    FeatureSet.RMT = FeatureSet.Items.Contains("RMT");
-                    FeatureSet.FingerPrinting = FeatureSet.Items.Contains("FingerPrinting");
-                    FeatureSet.LineBrick = FeatureSet.Items.Contains("LineBrick");
-                    // The last line containing "StartTab=" wins. Replace removes every occurrence
-                    // of the text, so "StartTab=Setup" gives "Setup".
-                    foreach (string S in FeatureSet.Items)
+                    Items.Add(sr.ReadLine());
+                }
+                sr.Close();
+
+
+                // Each flag matches a whole line exactly and is case-sensitive, so a line with
+                // trailing spaces or different case does not switch its feature on.
+                if (Items.Contains("Debug")) Debug = true;
+                if (Items.Contains("ProbeCal")) ProbeCal = true;
+                if (Items.Contains("ControlLoops")) ControlLoops = true;
+                if (Items.Contains("LineHeating")) LineHeating = true;
+                if (Items.Contains("LiveWatch")) LiveWatch = true;
+                if (Items.Contains("ParameterSets")) ParameterSets = true;
+                if (Items.Contains("DataLogging")) DataLogging = true;
+                if (Items.Contains("Setup")) Setup = true;
+                if (Items.Contains("ChangeModelNumber")) ChangeModelNumber=true;
+                if (Items.Contains("PowerGlide")) PowerGlide = true;
+                if (Items.Contains("RMT")) RMT = true;
+                if (Items.Contains("FingerPrinting")) FingerPrinting = true;
+                if (Items.Contains("LineBrick")) LineBrick = true;
+                // Any line containing "StartTab=" sets the start tab; if several do, the last one
+                // wins. Example: "StartTab=Setup" gives "Setup".
+                foreach (string s in Items)
+                {
+                    if (s.Contains("StartTab="))
                     {
-                        if (S.Contains("StartTab="))
-                        {
-                            FeatureSet.StartTab = S.Replace("StartTab=", "");
-                        }
+                        StartTab = s.Replace("StartTab=", "");
                     }
                 }
             }
-			if(File.Exists("ExtraFeatures.eff"))
-			{
-				F = new StreamReader("ExtraFeatures.eff");
-				F.Close();
-			}
-		}
+            // ExtraFeatures.eff is only opened and closed here; its content is never read.
+            if (File.Exists(System.IO.Directory.GetCurrentDirectory() + "\\ExtraFeatures.eff"))
+            {
+                StreamReader sr = new StreamReader(System.IO.Directory.GetCurrentDirectory() + "\\ExtraFeatures.eff");
+                sr.Close();
+            }
+        }
     }
 }
