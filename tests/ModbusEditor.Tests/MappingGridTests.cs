@@ -126,7 +126,7 @@ namespace ModbusEditor.Tests
 
         int Rows { get { return grid.RowCount - 1; } }
 
-        // ---- O4 ----
+        // ---- CSV formats ----
 
         [Fact]
         public void EachFormatSetsItsFileNameAndVisibleColumns()
@@ -155,7 +155,7 @@ namespace ModbusEditor.Tests
             }
         }
 
-        // ---- O5 ----
+        // ---- adding rows from the tree ----
 
         [Fact]
         public void DragSpaceAndRightClickAddAClassAMemberAndAnInstance()
@@ -228,7 +228,7 @@ namespace ModbusEditor.Tests
             Assert.Equal(new[] { "1 4 1 2", "1 8 1 2" }, Enumerable.Range(0, Rows).Select(r => string.Join(" ", Cells(r, "Zone", "Class", "Member", "Instance"))));
         }
 
-        // ---- O6 ----
+        // ---- arranging rows and registers ----
 
         string Registers() { return string.Join(",", Enumerable.Range(0, Rows).Select(r => grid.Rows[r].Cells["Register"].Value)); }
 
@@ -296,7 +296,7 @@ namespace ModbusEditor.Tests
             Assert.Equal("100,7,9,11", Registers());
         }
 
-        // ---- O7, O8 ----
+        // ---- save and load ----
 
         [Fact]
         public void SaveWritesTheGridAsCsvOfTheChosenFormat()
@@ -390,7 +390,7 @@ namespace ModbusEditor.Tests
             Assert.Equal("40,46", Registers());
         }
 
-        // ---- O9 ----
+        // ---- reports ----
 
         string Report(string name)
         {
