@@ -89,7 +89,7 @@ namespace ModbusEditor
             this.cbForm3SerialPort.Name = "cbForm3SerialPort";
             this.cbForm3SerialPort.Size = new System.Drawing.Size(121, 21);
             this.cbForm3SerialPort.TabIndex = 5;
-            this.cbForm3SerialPort.SelectedIndexChanged += new System.EventHandler(this.comboBox1_SelectedIndexChanged);
+            this.cbForm3SerialPort.SelectedIndexChanged += new System.EventHandler(this.cbForm3SerialPort_SelectedIndexChanged);
             // 
             // Form3
             // 

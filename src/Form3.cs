@@ -185,7 +185,7 @@ namespace ModbusEditor
 
             }
 
-        private void comboBox1_SelectedIndexChanged(object sender, EventArgs e)
+        private void cbForm3SerialPort_SelectedIndexChanged(object sender, EventArgs e)
         {
            try
                 {
