@@ -13,8 +13,7 @@ namespace ModbusEditor
         static void Main(string[] args)
         {
             // Set up exception handler for this thread
-            AppDomain CurrentDomain = AppDomain.CurrentDomain;
-            CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(MyHandler);
+            AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(UnhandledExceptionHandler);
 
             // Enable Vista-style visual effects
             Application.EnableVisualStyles();
@@ -36,7 +35,7 @@ namespace ModbusEditor
         /// Only shows a message box; it does not stop the process from ending after an unhandled
         /// exception.
         /// </summary>
-        private static void MyHandler(object sender, UnhandledExceptionEventArgs args)
+        private static void UnhandledExceptionHandler(object sender, UnhandledExceptionEventArgs args)
         {
             Exception e = (Exception)args.ExceptionObject;
             MessageBox.Show("Low-level application error detected.  Please disable any virtual comm ports on your PC: " + e.Message);
