@@ -20,9 +20,9 @@ namespace ModbusEditor
         String CurrentDirRootName;
         String CurrentDirUserName;
 
-        public FileViewerClass(TreeView InitalTreeView)
+        public FileViewerClass(TreeView InitialTreeView)
             {
-            MyTreeView = InitalTreeView;
+            MyTreeView = InitialTreeView;
 
             CurrentDirRootName = "ConfigFiles";
             CurrentDirUserName = "UserFiles";
