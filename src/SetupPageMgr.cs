@@ -52,15 +52,15 @@ namespace ModbusEditor
                 string State;
                 // Either '=' or a tab separates key from value. Only the first two pieces are
                 // used, so "A=B=C" yields State "B".
-                char[] split = {'=', '\t' };
+                char[] separators = {'=', '\t' };
                 while (!reader.EndOfStream)
                 {
                     line = reader.ReadLine();
-                    string[] split2 = line.Split(split);
-                    Command = split2[0];
+                    string[] pieces = line.Split(separators);
+                    Command = pieces[0];
                     // A line with no separator gives a one-element array, and this index throws.
                     // That ends the whole load through the catch.
-                    State = split2[1];
+                    State = pieces[1];
                     // Unknown keys fall through silently, and for a repeated key the last
                     // occurrence wins.
                     switch (Command)
