@@ -246,7 +246,7 @@ namespace ModbusEditor
                     }
                 case "Use USB":
                     {
-                        PortSettings.UseUSB = bool.Parse("true");
+                        PortSettings.UseUSB = true;
                         break;
                     }
                 case "Serial Port":
