@@ -44,7 +44,7 @@ namespace ModbusEditor
         public void DoSelectSaveFile()
         {
             FileSelectComplete = false;
-            System.Windows.Forms.SaveFileDialog FileDialog = new SaveFileDialog();
+            SaveFileDialog FileDialog = new SaveFileDialog();
             FileDialog.DefaultExt = "*.csv";
             FileDialog.Filter = "Save as csv|*.csv";
             FileDialog.CheckPathExists = true;
@@ -52,10 +52,9 @@ namespace ModbusEditor
             FileDialog.InitialDirectory = Directory.GetCurrentDirectory()+"\\ConfigFiles";
             FileDialog.AddExtension = true;
 
-            DialogResult Result = FileDialog.ShowDialog();
             // On cancel the remaining steps are dropped and the job goes to "End" at once: its state
             // is already WaitingForFileSelect, which would wait for FileSelectComplete for ever.
-            if (Result != DialogResult.OK)
+            if (FileDialog.ShowDialog() != DialogResult.OK)
             {
                 Console.Items.Add("Cancelled");
                 while (ActionSequence.Count > 0) ActionSequence.Dequeue();
