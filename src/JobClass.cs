@@ -49,7 +49,7 @@ namespace ModbusEditor
             saveFileDialog1.Title = "Enter a file name for parameters.";
             // The dialog starts in ConfigFiles under the current directory, not under the
             // executable's folder.
-            saveFileDialog1.InitialDirectory = Directory.GetCurrentDirectory() + @"\ConfigFiles"; ;
+            saveFileDialog1.InitialDirectory = Directory.GetCurrentDirectory() + @"\ConfigFiles";
             saveFileDialog1.AddExtension = true;
             if (saveFileDialog1.ShowDialog() != DialogResult.OK)
             {
