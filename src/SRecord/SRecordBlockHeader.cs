@@ -15,11 +15,9 @@ namespace ModbusEditor.SRecord
             {
                 // This block is ASCII character encoded for the file name
                 // Return the name
-                string Result;
                 System.Text.ASCIIEncoding AsciiEncoding = new System.Text.ASCIIEncoding();
                 // Non-ASCII bytes are replaced rather than causing an error.
-                Result = AsciiEncoding.GetString(Data);
-                return Result; 
+                return AsciiEncoding.GetString(Data);
             }
         }
 

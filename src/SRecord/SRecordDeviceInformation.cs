@@ -19,9 +19,7 @@ namespace ModbusEditor.SRecord
                 byte[] temp = new byte[2];
                 // Uses the byte order of the host, which is little endian on Windows.
                 Array.Copy(Data, 0, temp, 0, temp.Length);
-                ushort Checksum = BitConverter.ToUInt16(temp, 0);
-
-                return Checksum;
+                return BitConverter.ToUInt16(temp, 0);
             }
         }
 
@@ -33,9 +31,7 @@ namespace ModbusEditor.SRecord
                 byte[] temp = new byte[4];
                 // Bytes 2 to 5 of the data hold the end address.
                 Array.Copy(Data, 2, temp, 0, temp.Length);
-                uint EndAddress = BitConverter.ToUInt32(temp, 0);
-
-                return EndAddress;
+                return BitConverter.ToUInt32(temp, 0);
             }
         }
 
@@ -51,12 +47,10 @@ namespace ModbusEditor.SRecord
         {
             get
             {
-                string Result;
                 System.Text.ASCIIEncoding AsciiEncoding = new System.Text.ASCIIEncoding();
                 // The size byte includes one trailing byte that is left off; a size of 0 gives a
                 // count of -1 and throws.
-                Result = AsciiEncoding.GetString(Data, 13, DefaultModelNumberSizeBytes - 1);
-                return Result;
+                return AsciiEncoding.GetString(Data, 13, DefaultModelNumberSizeBytes - 1);
             }
         }
 
