@@ -377,16 +377,16 @@ namespace ModbusEditor.FlashLoader
         // Response is cleared first so a reply left from an earlier frame is never returned for
         // this request.
         Response = null;
-        WatbusLinkFrameType WLFT;
+        WatbusLinkFrameType LinkFrameType;
         if(Request.LduFrameType == WatbusLduFrame.eLduFrameType.eLDU_FRAME_TYPE_DATA_NOT_EXPECTING_REPLY)
         {
-          WLFT = WatbusLinkFrameType.eWATBUS_NOT_EXPECTING_REPLY;
+          LinkFrameType = WatbusLinkFrameType.eWATBUS_NOT_EXPECTING_REPLY;
         }
         else
         {
-          WLFT = WatbusLinkFrameType.eWATBUS_EXPECTING_REPLY;
+          LinkFrameType = WatbusLinkFrameType.eWATBUS_EXPECTING_REPLY;
         }
-        Connection.SendFrame(TargetDevice.deviceType,(byte)TargetDevice.zone,WLFT,Request.Adu,new GenericResponse(GenericResponse));
+        Connection.SendFrame(TargetDevice.deviceType,(byte)TargetDevice.zone,LinkFrameType,Request.Adu,new GenericResponse(GenericResponse));
         // Only frames expecting a reply wait here; a frame not expecting one returns at once with
         // a null Response. If there is no release within 5000 ms, this throws and the update
         // fails.
