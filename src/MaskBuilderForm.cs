@@ -23,8 +23,7 @@ namespace ModbusEditor
             else
                 Value = MaskString;
             uint mask;
-            bool Status = uint.TryParse(Value, System.Globalization.NumberStyles.HexNumber, System.Globalization.CultureInfo.CurrentCulture, out mask);
-            if (!Status) return;
+            if (!uint.TryParse(Value, System.Globalization.NumberStyles.HexNumber, System.Globalization.CultureInfo.CurrentCulture, out mask)) return;
             InitializeComponent();
             FaultMask = mask;
             ThisCell = Cell;
