@@ -124,7 +124,7 @@ namespace ModbusEditor
                     _Enum = 0;
                 }
                 _UInt32 = value;
-                _Float = (float)value;
+                _Float = value;
                 _String = value.ToString();
                 //Lookup Enumerations
                 if (value <= UInt16.MaxValue && Enums.ContainsKey((UInt16)value))

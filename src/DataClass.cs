@@ -176,7 +176,7 @@ namespace ModbusEditor
                     IdClass MasterClassById=FindMasterClassById(temp.ClassId);
                     if (MasterClassById != null)
                     {
-                        temp.MemberFileName = (MasterClassById).MemberFileName;
+                        temp.MemberFileName = MasterClassById.MemberFileName;
                     }
                     else
                     {
@@ -320,8 +320,7 @@ namespace ModbusEditor
         public IdClass FindMasterClassById(byte IdNumber)
         {
             // Returns the first entry with the id, or null when none matches.
-            IdClass ret=ClassIds.Find(delegate(IdClass C) { return C.ClassId == IdNumber; });
-            return ret;
+            return ClassIds.Find(delegate(IdClass C) { return C.ClassId == IdNumber; });
         }
 
 

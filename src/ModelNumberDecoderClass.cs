@@ -1,5 +1,3 @@
-using ModbusEditor;
-
 namespace ModbusEditor
 {
     /// <summary>

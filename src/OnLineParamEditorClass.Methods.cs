@@ -209,11 +209,11 @@ namespace ModbusEditor
                     ParameterClass P = new ParameterClass();
 
                     P.Name = items[nameInx];
-                    P.Class = (byte)Convert.ToByte(items[classInx], 16);
-                    P.Member = (byte)Convert.ToByte(items[memberInx], 16);
+                    P.Class = Convert.ToByte(items[classInx], 16);
+                    P.Member = Convert.ToByte(items[memberInx], 16);
                     P.CoeDistance = Convert.ToUInt16(items[distanceInx], 16);
-                    P.CoeIndex = (UInt16)Convert.ToUInt16(items[indexInx], 16);
-                    P.CoeSubIndex = (byte)Convert.ToByte(items[subInx], 16);
+                    P.CoeIndex = Convert.ToUInt16(items[indexInx], 16);
+                    P.CoeSubIndex = Convert.ToByte(items[subInx], 16);
                     // Every loaded parameter starts at instance 1. Readers derive other instances
                     // from this one.
                     P.Instance = 1;
@@ -279,11 +279,11 @@ namespace ModbusEditor
                         Param = (ParameterClass)Row.Cells[0].Tag;
                         WriteItem = new WatbusAttributes();
 
-                        WriteItem.ClassId =(int)Param.Class;
-                        WriteItem.MemberId = (int)Param.Member;
+                        WriteItem.ClassId = Param.Class;
+                        WriteItem.MemberId = Param.Member;
                         // The instance shown in column 0 must fit in a byte (0 to 255), or
                         // Byte.Parse throws.
-                        WriteItem.Instance = (int)Byte.Parse(Row.Cells[0].Value.ToString());
+                        WriteItem.Instance = Byte.Parse(Row.Cells[0].Value.ToString());
 
                         // Maps the CSV type names to wire representations. For example, "ENUM8",
                         // "BOOL" and "USINT" all go out as one unsigned byte. Any unlisted type is
@@ -295,7 +295,7 @@ namespace ModbusEditor
                                 WriteItem.Representation = DataRepresentation.FLOAT;
                                 // Single.Parse uses the current culture, so the decimal separator
                                 // typed must match the machine's settings.
-                                WriteItem.ValueAsFloat = (Single)Single.Parse(Row.Cells[3].Value.ToString());
+                                WriteItem.ValueAsFloat = Single.Parse(Row.Cells[3].Value.ToString());
                                 break;
                             case "ENUM8":
                             case "BOOL":
@@ -372,7 +372,7 @@ namespace ModbusEditor
 
                         Device = (DeviceClass)Row.Tag;
                         Param = (ParameterClass)Row.Cells[0].Tag;
-                        Param.WriteValue.Float = (Single)Single.Parse(Row.Cells[3].Value.ToString());
+                        Param.WriteValue.Float = Single.Parse(Row.Cells[3].Value.ToString());
                         Instance = Byte.Parse(Row.Cells[0].Value.ToString());
                         WriteParam(Device, Param, Instance);
                         Row.Cells[3].Value = "";
@@ -457,7 +457,6 @@ namespace ModbusEditor
 
                 if (e.Node.Tag.GetType() != typeof(ParameterClass))
                 {
-                    Type T = e.Node.Tag.GetType();
                     // TreeView.nodes can only be the following types DeviceClass, ClassInfoClass, or ParameterClass
                 }
                 else
@@ -508,9 +507,7 @@ namespace ModbusEditor
             for (byte inst = 1; inst <= Param.MaxInstance; inst++)
             {
 
-                ParameterClass Copy = new ParameterClass();
-
-                Copy = Param.ShallowCopy();
+                ParameterClass Copy = Param.ShallowCopy();
 
                 Copy.Instance = inst;
 
@@ -865,7 +862,7 @@ namespace ModbusEditor
                     NewCmi.ClassId = ((ModbusGridInfo)item.Tag).Class;
                     NewCmi.MemberId = ((ModbusGridInfo)item.Tag).Member; 
                     NewCmi.InstanceId = ((ModbusGridInfo)item.Tag).Instance;
-                    ReadList.Add((Cmi)NewCmi);
+                    ReadList.Add(NewCmi);
                     AddList.Add(item);
                     nodeCount++;  // this will only group 15 nodes together
                     count++;
@@ -1008,7 +1005,7 @@ namespace ModbusEditor
                             NewCmi.ClassId = ((ModbusGridInfo)item.Tag).Class;
                             NewCmi.MemberId = ((ModbusGridInfo)item.Tag).Member;
                             NewCmi.InstanceId = ((ModbusGridInfo)item.Tag).Instance;
-                            ReadList.Add((Cmi)NewCmi);
+                            ReadList.Add(NewCmi);
                             AddList.Add(item);
                             nodeCount++;
                             count++;
@@ -1205,7 +1202,7 @@ namespace ModbusEditor
         }
         void GetSingleNamesResponse(Transaction Trans)
         {
-            Trans.StringValue = ("ReadSingleNames");
+            Trans.StringValue = "ReadSingleNames";
             lock (TransResponseQueue)
             {
                 TransResponseQueue.Enqueue(Trans);
@@ -1255,8 +1252,6 @@ namespace ModbusEditor
             }
 
             Transaction Trans;
-
-            EnumEntry OneEnum;
 
             int UnitRow;
             int i;
@@ -1706,8 +1701,7 @@ namespace ModbusEditor
                                             List<EnumEntry> Enums = Trans.Device.Enums.GetList(point.Class, point.Member);
                                             foreach (EnumEntry Entry in Enums)
                                             {
-                                                OneEnum = Entry;
-                                                GridView.Rows[UnitRow].Cells[4].ToolTipText += OneEnum.Text + " " + OneEnum.Value + "\r\n";
+                                                GridView.Rows[UnitRow].Cells[4].ToolTipText += Entry.Text + " " + Entry.Value + "\r\n";
                                             }
                                             GridView.Rows[UnitRow].Cells[2].ToolTipText = GridView.Rows[UnitRow].Cells[4].ToolTipText;
                                             break;
@@ -1745,8 +1739,7 @@ namespace ModbusEditor
                                             List<EnumEntry> Enums2 = Trans.Device.Enums.GetList(point.Class, point.Member);
                                             foreach (EnumEntry Entry in Enums2)
                                             {
-                                                OneEnum = Entry;
-                                                GridView.Rows[UnitRow].Cells[4].ToolTipText += OneEnum.Text + " " + OneEnum.Value + "\r\n";
+                                                GridView.Rows[UnitRow].Cells[4].ToolTipText += Entry.Text + " " + Entry.Value + "\r\n";
                                             }
                                             GridView.Rows[UnitRow].Cells[2].ToolTipText = GridView.Rows[UnitRow].Cells[4].ToolTipText;
                                             break;
@@ -1757,8 +1750,7 @@ namespace ModbusEditor
                                             List<EnumEntry> Enums3 = Trans.Device.Enums.GetList(point.Class, point.Member);
                                             foreach (EnumEntry Entry in Enums3)
                                             {
-                                                OneEnum = Entry;
-                                                GridView.Rows[UnitRow].Cells[4].ToolTipText += OneEnum.Text + " " + OneEnum.Value + "\r\n";
+                                                GridView.Rows[UnitRow].Cells[4].ToolTipText += Entry.Text + " " + Entry.Value + "\r\n";
                                             }
                                             GridView.Rows[UnitRow].Cells[2].ToolTipText = GridView.Rows[UnitRow].Cells[4].ToolTipText;
                                             break;
@@ -2332,7 +2324,7 @@ namespace ModbusEditor
                         }
 
 
-                        if (((object)Device.WatbusDevice.busInterfaceType).ToString() == "Serial") ItemInfo.Bus = 2;
+                        if (Device.WatbusDevice.busInterfaceType.ToString() == "Serial") ItemInfo.Bus = 2;
                         else
                         {
                             ItemInfo.Bus = 1;

@@ -525,9 +525,9 @@ namespace ModbusEditor
                     {
                         case "STRING":
                             if (ReferenceLoad)
-                                pc.ReferenceValue.String = (string)words[ValueIndex];
+                                pc.ReferenceValue.String = words[ValueIndex];
                             else
-                                pc.Value.String = (string)words[ValueIndex];
+                                pc.Value.String = words[ValueIndex];
                             break;
 
                         case "REAL":

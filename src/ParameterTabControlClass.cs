@@ -146,7 +146,7 @@ namespace ModbusEditor
                 }
                 // A row stays visible only when its loop is checked, its index falls in a checked
                 // range, and it is not hidden as read-only.
-                if (Instance && Object != false && Visible)
+                if (Instance && Object && Visible)
                     MyRow.Visible = true;
                 else
                     MyRow.Visible = false;

@@ -229,7 +229,7 @@ namespace ModbusEditor.Data_Dictionary
                                 // Each instance is spaced by CoeDistance, e.g. base 2000h and
                                 // distance 10h give 2000h, 2010h, 2020h for instances 1 to 3; the
                                 // sum wraps at 16 bits.
-                                TempParam.CoeIndex = (UInt16)(Convert.ToUInt16(tempList[CoeIndex], 16) + (UInt16)(i - 1) * TempParam.CoeDistance);
+                                TempParam.CoeIndex = (UInt16)(Convert.ToUInt16(tempList[CoeIndex], 16) + (i - 1) * TempParam.CoeDistance);
                                 TempParam.CoeSubIndex = Convert.ToByte(tempList[CoeSubIndex],16);
                                 TempParam.Instance = (byte)i;
                                 TempParam.MaxInstance = MaxInstance;
