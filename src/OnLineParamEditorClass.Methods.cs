@@ -186,7 +186,7 @@ namespace ModbusEditor
             int instanceInx = header.IndexOf("Instance");
             int dataTypeInx = header.IndexOf("DataType");
             int accessInx = header.IndexOf("Access");
-            int shortDescInx = header.IndexOf("SaveParameter");
+            int saveParameterInx = header.IndexOf("SaveParameter");
 
             // The caller's list is replaced, not merged.
             Parameters.Clear();
@@ -222,7 +222,7 @@ namespace ModbusEditor
                     P.DataType = items[dataTypeInx];
                     // The SaveParameter column is parsed with Convert.ToBoolean, so it must hold
                     // "True" or "False".
-                    P.SaveParameter = Convert.ToBoolean(items[shortDescInx]);
+                    P.SaveParameter = Convert.ToBoolean(items[saveParameterInx]);
 
                     Parameters.Add(P);  // add the member to the array
                 }
@@ -1325,7 +1325,7 @@ namespace ModbusEditor
 
                                 // put the information into the nodes we are seeing if to see if this is a new type of object we have not seen before
                                 ModbusGridInfo ClassInfo = (ModbusGridInfo)ModNodeList[RowIncrement].Parent.Tag;
-                                ModbusGridInfo ItemInfo1 = (ModbusGridInfo)ModNodeList[RowIncrement].Tag;
+                                ModbusGridInfo InstanceInfo = (ModbusGridInfo)ModNodeList[RowIncrement].Tag;
 
 
 
@@ -1336,37 +1336,37 @@ namespace ModbusEditor
                                 {
                                     case "UINT8":
                                     case "SINT8":
-                                        ItemInfo1.ValueString = P.ByteValue.ToString();
+                                        InstanceInfo.ValueString = P.ByteValue.ToString();
                                         break;
                                     case "UINT16":
-                                        ItemInfo1.ValueString = P.UInt16Value.ToString();
+                                        InstanceInfo.ValueString = P.UInt16Value.ToString();
                                         break;
                                     case "SINT16":
-                                        ItemInfo1.ValueString = P.Int16Value.ToString();
+                                        InstanceInfo.ValueString = P.Int16Value.ToString();
                                         break;
                                     case "UINT32":
-                                        ItemInfo1.ValueString = P.UInt32Value.ToString();
+                                        InstanceInfo.ValueString = P.UInt32Value.ToString();
                                         break;
                                     case "SINT32":
-                                        ItemInfo1.ValueString = P.Int32Value.ToString();
+                                        InstanceInfo.ValueString = P.Int32Value.ToString();
                                         break;
                                     case "ENUM8":
-                                        ItemInfo1.ValueString = P.ByteValue.ToString();
+                                        InstanceInfo.ValueString = P.ByteValue.ToString();
                                         break;
                                     case "FLOAT":
-                                        ItemInfo1.ValueString = P.FloatValue.ToString();
+                                        InstanceInfo.ValueString = P.FloatValue.ToString();
                                         break;
                                     case "ENUM16":
-                                        ItemInfo1.ValueString = P.Int16Value.ToString();
+                                        InstanceInfo.ValueString = P.Int16Value.ToString();
                                         break;
                                     case "STRING":
-                                        ItemInfo1.ValueString = P.StringValue;
+                                        InstanceInfo.ValueString = P.StringValue;
                                         break;
                                     case "PARAM":
-                                        ItemInfo1.ValueString = P.CmiValue.ToString();
+                                        InstanceInfo.ValueString = P.CmiValue.ToString();
                                         break;
                                     default:
-                                        ItemInfo1.ValueString = "UNKNOWN";
+                                        InstanceInfo.ValueString = "UNKNOWN";
                                         break;
 
                                 }
@@ -1386,10 +1386,10 @@ namespace ModbusEditor
 
                                 if (FirstTreeNode != null)
                                 {
-                                    FirstTreeNode.ToolTipText = "Value: " + ItemInfo1.ValueString;
-                                    lblCurrentValue = ItemInfo1.ValueString;
+                                    FirstTreeNode.ToolTipText = "Value: " + InstanceInfo.ValueString;
+                                    lblCurrentValue = InstanceInfo.ValueString;
                                     ItemInfo = (ModbusGridInfo)FirstTreeNode.Tag;
-                                    ItemInfo.ValueString = ItemInfo1.ValueString;
+                                    ItemInfo.ValueString = InstanceInfo.ValueString;
                                     ModNodeList[RowIncrement].Tag = ItemInfo;
 
                                 }
@@ -1407,7 +1407,7 @@ namespace ModbusEditor
                                         // An enum value missing from the dictionary shows
                                         // "Unknown". A value that does not parse as an integer is
                                         // skipped by the catch.
-                                        if (!WatlowTextDictionary.TryGetValue(Int32.Parse(ItemInfo1.ValueString), out strPoint))
+                                        if (!WatlowTextDictionary.TryGetValue(Int32.Parse(InstanceInfo.ValueString), out strPoint))
                                         {
                                             strPoint = "Unknown";
                                         }
@@ -1950,7 +1950,7 @@ namespace ModbusEditor
         /// </summary>
         public void BuildTreeView(DeviceClass Device)
         {
-            TreeNode TreeNode = null;
+            TreeNode DeviceNode = null;
             TreeNode ClassNode;
             TreeNode ItemNode = null;
             TreeNode InstanceNode = null;
@@ -1977,50 +1977,50 @@ namespace ModbusEditor
 
             LastClass = 0;
             ClassNode = null;
-            TreeNode = new TreeNode();
+            DeviceNode = new TreeNode();
 
             if (Device.ConnectionType == "Watbus")
             {
                 // Serial Watbus devices show as "via Serial". For other types, "Watbus" is removed
                 // from the label. The " via" marker is what AppendTreeView and DeviceInfo parsing
                 // look for.
-                TreeNode.Text = Device.DeviceInfo.ModelNumber + " via " + Device.ConnectionType.Replace("Watbus", "Serial");
+                DeviceNode.Text = Device.DeviceInfo.ModelNumber + " via " + Device.ConnectionType.Replace("Watbus", "Serial");
             }
             else
             {
-                TreeNode.Text = Device.DeviceInfo.ModelNumber + " via " + Device.ConnectionType.Replace("Watbus", "");
+                DeviceNode.Text = Device.DeviceInfo.ModelNumber + " via " + Device.ConnectionType.Replace("Watbus", "");
             }
 
-            if (TreeNode.Text.Contains("USB") && Device.DeviceInfo.Location != null)
+            if (DeviceNode.Text.Contains("USB") && Device.DeviceInfo.Location != null)
             {
-                TreeNode.Text += " " + Device.DeviceInfo.Location;
+                DeviceNode.Text += " " + Device.DeviceInfo.Location;
             }
 
-            TreeNode.Tag = Device;
+            DeviceNode.Tag = Device;
             // Zone location on the tree view node.
             if (Device.DeviceInfo.Location != null && Device.DeviceInfo.Location.Contains(".")) 
-                TreeNode.ToolTipText = "Zone: " + Device.DeviceInfo.Zone.ToString() + " IP " + Device.DeviceInfo.Location + " SN " + Device.DeviceInfo.SerialNumber;
+                DeviceNode.ToolTipText = "Zone: " + Device.DeviceInfo.Zone.ToString() + " IP " + Device.DeviceInfo.Location + " SN " + Device.DeviceInfo.SerialNumber;
             else if(Device.DeviceInfo.Location != null && Device.ConnectionType == "WatbusUsb")
-             TreeNode.ToolTipText = "Zone: " + Device.DeviceInfo.Zone.ToString() + "USB " + Device.DeviceInfo.Location + " SN " + Device.DeviceInfo.SerialNumber;
+             DeviceNode.ToolTipText = "Zone: " + Device.DeviceInfo.Zone.ToString() + "USB " + Device.DeviceInfo.Location + " SN " + Device.DeviceInfo.SerialNumber;
             else
-                TreeNode.ToolTipText = "Zone: " + Device.DeviceInfo.Zone.ToString() + " SN " + Device.DeviceInfo.SerialNumber;
+                DeviceNode.ToolTipText = "Zone: " + Device.DeviceInfo.Zone.ToString() + " SN " + Device.DeviceInfo.SerialNumber;
 
-            Tree.Nodes.Add(TreeNode);
+            Tree.Nodes.Add(DeviceNode);
     
             // False while nodes are being built and true when done, so other code can tell a tree
             // in progress from a finished one.
             Tree.Tag = false;
-            int cc = 0;
+            int ClassTreeIndex = 0;
             foreach (ClassInfoClass Data in Device.DiscoveredClasses)
             {
             
                 ClassNode = new TreeNode();
-                ClassNode.Tag = TreeNode.Tag;
+                ClassNode.Tag = DeviceNode.Tag;
                 ClassNode.Text = Data.Name + ":" + Data.ClassId.ToString();
-                Data.WatbusClassTreeIndex = cc;
+                Data.WatbusClassTreeIndex = ClassTreeIndex;
 
           
-                TreeNode.Nodes.Add(ClassNode);
+                DeviceNode.Nodes.Add(ClassNode);
 
                 if (Data.InstancesFound && Data.MembersFound)
                 {
@@ -2092,7 +2092,7 @@ namespace ModbusEditor
 
 
                         ItemInfo.Class = Data.ClassId;
-                        ItemInfo.ClassTreeIndex = cc;
+                        ItemInfo.ClassTreeIndex = ClassTreeIndex;
                         ItemInfo.Member = member;
                         ItemInfo.RefreshCount = 0;
                         ItemInfo.FormatInfo = "";
@@ -2117,25 +2117,25 @@ namespace ModbusEditor
 
                         try
                         {
-                            ItemInfo.DeviceInfo = TreeNode.Text.Substring(0, TreeNode.Text.IndexOf(" via"));
+                            ItemInfo.DeviceInfo = DeviceNode.Text.Substring(0, DeviceNode.Text.IndexOf(" via"));
                         }
                         catch
                         {
-                            ItemInfo.DeviceInfo = TreeNode.Text;
+                            ItemInfo.DeviceInfo = DeviceNode.Text;
                         }
 
 
                         // Each instance node gets its own copy of ItemInfo with its Instance; the
                         // member's Instances list is shared by its instance nodes.
-                        foreach (byte InstType in Data.InstanceList)
+                        foreach (byte InstanceId in Data.InstanceList)
                         {
                             InstanceNode = new TreeNode();
                             InstanceNode.ToolTipText = "";
-                            ItemInfo.Instance = InstType;
+                            ItemInfo.Instance = InstanceId;
                             InstanceNode.Tag = ItemInfo;
-                            InstanceNode.Text = "Instance " + InstType;
+                            InstanceNode.Text = "Instance " + InstanceId;
                             ItemNode.Nodes.Add(InstanceNode);
-                            ItemInfo.Instances.Add(InstType);
+                            ItemInfo.Instances.Add(InstanceId);
                         }
 
                         ItemNode.Tag = ItemInfo;
@@ -2145,7 +2145,7 @@ namespace ModbusEditor
 
                 }
                 LastClass = Data.ClassId;
-                cc ++;
+                ClassTreeIndex++;
             }
      
             Tree.Tag = true;
@@ -2163,7 +2163,7 @@ namespace ModbusEditor
         {
             bool Found = false;
 
-            TreeNode TreeNode = null;
+            TreeNode DeviceNode = null;
             TreeNode ClassNode;
             TreeNode ItemNode;
             TreeNode InstanceNode;
@@ -2187,7 +2187,7 @@ namespace ModbusEditor
                 if ((((DeviceClass)T.Tag).DeviceInfo.SerialNumber == Device.DeviceInfo.SerialNumber)  && (T.Text.Substring(0, T.Text.IndexOf(" via")) == Device.DeviceInfo.ModelNumber) && (((DeviceClass)T.Tag).DeviceInfo.Location == Device.DeviceInfo.Location)) 
                 {
                     Found = true;
-                    TreeNode = T;
+                    DeviceNode = T;
                     break;
                 }
 
@@ -2235,7 +2235,7 @@ namespace ModbusEditor
                 if (C.InstancesFound && C.MembersFound && C.InstanceList.Count > 0)
                 {
                     ClassNode = new TreeNode();
-                    ClassNode.Tag = TreeNode.Tag;
+                    ClassNode.Tag = DeviceNode.Tag;
                     ClassNode.Text = C.Name + ":" + C.ClassId.ToString();
                     // This clas item needs to be added in the correct position so we do not append wrongly
 
@@ -2243,7 +2243,7 @@ namespace ModbusEditor
                     byte pos = 0;
                     bool foundOne = false;
                     byte searchClass = 0;
-                    foreach (TreeNode node  in TreeNode .Nodes)
+                    foreach (TreeNode node in DeviceNode.Nodes)
                     {
 
                         // Class nodes are labelled "Name:Id". The new class goes before the first
@@ -2261,14 +2261,14 @@ namespace ModbusEditor
                         {
 
                             foundOne = true;
-                            TreeNode.Nodes.Insert(pos, ClassNode);
+                            DeviceNode.Nodes.Insert(pos, ClassNode);
                             break;
                         }
                         pos ++;
                     }
                     if (foundOne == false)
                     {
-                        TreeNode.Nodes.Add(ClassNode);
+                        DeviceNode.Nodes.Add(ClassNode);
                     }
 
 
@@ -2363,23 +2363,23 @@ namespace ModbusEditor
 
                         try
                         {
-                            ItemInfo.DeviceInfo = TreeNode.Text.Substring(0, TreeNode.Text.IndexOf(" via"));
+                            ItemInfo.DeviceInfo = DeviceNode.Text.Substring(0, DeviceNode.Text.IndexOf(" via"));
                         }
                         catch
                         {
-                            ItemInfo.DeviceInfo = TreeNode.Text;
+                            ItemInfo.DeviceInfo = DeviceNode.Text;
                         }
 
 
-                        foreach (byte InstType in C.InstanceList)
+                        foreach (byte InstanceId in C.InstanceList)
                         {
                             InstanceNode = new TreeNode();
                             InstanceNode.ToolTipText = "";
-                            ItemInfo.Instance = InstType;
+                            ItemInfo.Instance = InstanceId;
                             InstanceNode.Tag = ItemInfo;
-                            InstanceNode.Text = "Instance " + InstType;
+                            InstanceNode.Text = "Instance " + InstanceId;
                             ItemNode.Nodes.Add(InstanceNode);
-                            ItemInfo.Instances.Add(InstType);
+                            ItemInfo.Instances.Add(InstanceId);
 
                         }
 

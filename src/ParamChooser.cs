@@ -418,7 +418,7 @@ namespace ModbusEditor
             string Line;
             List<string> words;
             ParameterClass pc;
-            int Index = 0;
+            int NameIndex = 0;
             int CoeIndexIndex = 0;
             int CoeSubIndex = 0;
             int CoeIndexDistance = 0;
@@ -471,7 +471,7 @@ namespace ModbusEditor
                 if (Line.StartsWith("Name,CoeIndex"))
                 {
                     temp = Line.Split(',').ToList();
-                    Index = temp.IndexOf("Name");
+                    NameIndex = temp.IndexOf("Name");
                     CoeIndexIndex = temp.IndexOf("CoeIndex");
                     CoeSubIndex = temp.IndexOf("CoeSubIndex");
                     CoeIndexDistance = temp.IndexOf("CoeIndexDistance");
@@ -500,7 +500,7 @@ namespace ModbusEditor
                     Parameters.Add(pc);
                 }
 
-                pc.Name = words[Index];
+                pc.Name = words[NameIndex];
                 pc.Class = C;
                 pc.Member = M;
                 pc.Instance = I;
