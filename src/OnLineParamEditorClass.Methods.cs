@@ -50,8 +50,7 @@ namespace ModbusEditor
         bool WaitingForData;
 
         /// <summary>
-        /// Grid column positions. WritePending, DuplicateWrites and HandleResponses use the literal
-        /// indexes, so these must stay in step with them.
+        /// Grid column positions.
         /// </summary>
         const int COLUMN_INSTANCE = 0;
         const int COLUMN_NAME = 1;
@@ -269,21 +268,21 @@ namespace ModbusEditor
 
                 // Cell 3 is the new-value column. A null or empty cell means there is nothing to
                 // write for that row.
-                if (Row.Cells[3].Value != null)
+                if (Row.Cells[COLUMN_NEW_VALUE].Value != null)
                 {
 
-                    if (Row.Cells[3].Value.ToString() != "")
+                    if (Row.Cells[COLUMN_NEW_VALUE].Value.ToString() != "")
                     {
 
                         Device = (DeviceClass)Row.Tag;
-                        Param = (ParameterClass)Row.Cells[0].Tag;
+                        Param = (ParameterClass)Row.Cells[COLUMN_INSTANCE].Tag;
                         WriteItem = new WatbusAttributes();
 
                         WriteItem.ClassId = Param.Class;
                         WriteItem.MemberId = Param.Member;
                         // The instance shown in column 0 must fit in a byte (0 to 255), or
                         // Byte.Parse throws.
-                        WriteItem.Instance = Byte.Parse(Row.Cells[0].Value.ToString());
+                        WriteItem.Instance = Byte.Parse(Row.Cells[COLUMN_INSTANCE].Value.ToString());
 
                         // Maps the CSV type names to wire representations. For example, "ENUM8",
                         // "BOOL" and "USINT" all go out as one unsigned byte. Any unlisted type is
@@ -295,36 +294,36 @@ namespace ModbusEditor
                                 WriteItem.Representation = DataRepresentation.FLOAT;
                                 // Single.Parse uses the current culture, so the decimal separator
                                 // typed must match the machine's settings.
-                                WriteItem.ValueAsFloat = Single.Parse(Row.Cells[3].Value.ToString());
+                                WriteItem.ValueAsFloat = Single.Parse(Row.Cells[COLUMN_NEW_VALUE].Value.ToString());
                                 break;
                             case "ENUM8":
                             case "BOOL":
                             case "USINT":
                                 WriteItem.Representation = DataRepresentation.UINT8;
-                                WriteItem.ValueAsLong = long.Parse(Row.Cells[3].Value.ToString()); 
+                                WriteItem.ValueAsLong = long.Parse(Row.Cells[COLUMN_NEW_VALUE].Value.ToString()); 
                                 break;
                             case "ENUM":
                             case "UINT":
                                 WriteItem.Representation = DataRepresentation.UINT16;
-                                WriteItem.ValueAsLong = long.Parse(Row.Cells[3].Value.ToString());
+                                WriteItem.ValueAsLong = long.Parse(Row.Cells[COLUMN_NEW_VALUE].Value.ToString());
                                 break;
                             case "STRING":
                                 WriteItem.Representation = DataRepresentation.STRING;
-                                WriteItem.ValueAsString = Row.Cells[3].Value.ToString();
+                                WriteItem.ValueAsString = Row.Cells[COLUMN_NEW_VALUE].Value.ToString();
                                 break;
                             case "DINT":
                             case "LONG":
                                 WriteItem.Representation = DataRepresentation.SINT32;
-                                WriteItem.ValueAsLong = long.Parse(Row.Cells[3].Value.ToString());
+                                WriteItem.ValueAsLong = long.Parse(Row.Cells[COLUMN_NEW_VALUE].Value.ToString());
                                 break;
                             case "UDINT":
                             case "ULONG":
                                 WriteItem.Representation = DataRepresentation.UINT32;
-                                WriteItem.ValueAsLong = long.Parse(Row.Cells[3].Value.ToString());
+                                WriteItem.ValueAsLong = long.Parse(Row.Cells[COLUMN_NEW_VALUE].Value.ToString());
                                 break;
                             default:
                                 WriteItem.Representation = DataRepresentation.NC;
-                                WriteItem.ValueAsLong = long.Parse(Row.Cells[3].Value.ToString());
+                                WriteItem.ValueAsLong = long.Parse(Row.Cells[COLUMN_NEW_VALUE].Value.ToString());
                                 break;
 
                         }
@@ -339,7 +338,7 @@ namespace ModbusEditor
                     }
                 }
             }
-            foreach (DataGridViewRow Row in SentRows) Row.Cells[3].Value = "";
+            foreach (DataGridViewRow Row in SentRows) Row.Cells[COLUMN_NEW_VALUE].Value = "";
 
             // Nothing is sent when no row had a value, because Device and Param then stay null.
             if (Device != null && WriteItemsList != null && Param != null) WriteAllRandom(Device, WriteItemsList, Param);
@@ -363,19 +362,19 @@ namespace ModbusEditor
             foreach (DataGridViewRow Row in GridView.Rows)
             {
 
-                if (Row.Cells[3].Value != null)
+                if (Row.Cells[COLUMN_NEW_VALUE].Value != null)
                 {
 
 
-                    if (Row.Cells[3].Value.ToString() != "")
+                    if (Row.Cells[COLUMN_NEW_VALUE].Value.ToString() != "")
                     {
 
                         Device = (DeviceClass)Row.Tag;
-                        Param = (ParameterClass)Row.Cells[0].Tag;
-                        Param.WriteValue.Float = Single.Parse(Row.Cells[3].Value.ToString());
-                        Instance = Byte.Parse(Row.Cells[0].Value.ToString());
+                        Param = (ParameterClass)Row.Cells[COLUMN_INSTANCE].Tag;
+                        Param.WriteValue.Float = Single.Parse(Row.Cells[COLUMN_NEW_VALUE].Value.ToString());
+                        Instance = Byte.Parse(Row.Cells[COLUMN_INSTANCE].Value.ToString());
                         WriteParam(Device, Param, Instance);
-                        Row.Cells[3].Value = "";
+                        Row.Cells[COLUMN_NEW_VALUE].Value = "";
                     }
                 }
             }
@@ -407,16 +406,16 @@ namespace ModbusEditor
             foreach (DataGridViewRow Row in GridView.Rows)
             {
 
-                if (Row.Cells[3].Value != null)
+                if (Row.Cells[COLUMN_NEW_VALUE].Value != null)
                 {
 
-                    if (Row.Cells[3].Value.ToString() != "")
+                    if (Row.Cells[COLUMN_NEW_VALUE].Value.ToString() != "")
                     {
-                        old_data = Row.Cells[3].Value.ToString();
+                        old_data = Row.Cells[COLUMN_NEW_VALUE].Value.ToString();
                     }
-                    else Row.Cells[3].Value = old_data;
+                    else Row.Cells[COLUMN_NEW_VALUE].Value = old_data;
                 }
-                else Row.Cells[3].Value = old_data;
+                else Row.Cells[COLUMN_NEW_VALUE].Value = old_data;
             }
 
         }
@@ -1674,10 +1673,10 @@ namespace ModbusEditor
                                 Trans.Param.Instance = point.Instance;
                                 UnitRow = GridView.Rows.Add();
                                 GridView.Rows[UnitRow].Tag = Trans.Device;
-                                GridView.Rows[UnitRow].Cells[0].Tag = Trans.Param;
-                                GridView.Rows[UnitRow].Cells[0].Value = point.Instance;   // <-- the instance
-                                GridView.Rows[UnitRow].Cells[1].Value = Trans.Param.Name;
-                                GridView.Rows[UnitRow].Cells[3].ToolTipText = "Enter new values in this column";
+                                GridView.Rows[UnitRow].Cells[COLUMN_INSTANCE].Tag = Trans.Param;
+                                GridView.Rows[UnitRow].Cells[COLUMN_INSTANCE].Value = point.Instance;   // <-- the instance
+                                GridView.Rows[UnitRow].Cells[COLUMN_NAME].Value = Trans.Param.Name;
+                                GridView.Rows[UnitRow].Cells[COLUMN_NEW_VALUE].ToolTipText = "Enter new values in this column";
                                 if (Trans.PointsList.Count > 0)
                                 {
                                     // Grid formatting follows the CSV type names (REAL, USINT...),
@@ -1686,73 +1685,73 @@ namespace ModbusEditor
                                     switch (Trans.Param.DataType)
                                     {
                                         case "REAL":
-                                            GridView.Rows[UnitRow].Cells[2].Value = point.FloatValue.ToString("F3");
+                                            GridView.Rows[UnitRow].Cells[COLUMN_VALUE].Value = point.FloatValue.ToString("F3");
                                             break;
                                         case "EXP":
-                                            GridView.Rows[UnitRow].Cells[2].Value = point.FloatValue.ToString();
+                                            GridView.Rows[UnitRow].Cells[COLUMN_VALUE].Value = point.FloatValue.ToString();
                                             break;
                                         case "USINT":
-                                            GridView.Rows[UnitRow].Cells[2].Value = point.ByteValue;
+                                            GridView.Rows[UnitRow].Cells[COLUMN_VALUE].Value = point.ByteValue;
                                             // Enum types show their text in column 4, and the full
                                             // list of choices goes into the tooltip of columns 2
                                             // and 4.
-                                            GridView.Rows[UnitRow].Cells[4].Value = Trans.Device.Enums.Lookup(point.Class, point.Member, point.ByteValue);
-                                            GridView.Rows[UnitRow].Cells[4].ToolTipText = "";
+                                            GridView.Rows[UnitRow].Cells[COLUMN_ENUM_VALUE].Value = Trans.Device.Enums.Lookup(point.Class, point.Member, point.ByteValue);
+                                            GridView.Rows[UnitRow].Cells[COLUMN_ENUM_VALUE].ToolTipText = "";
                                             List<EnumEntry> Enums = Trans.Device.Enums.GetList(point.Class, point.Member);
                                             foreach (EnumEntry Entry in Enums)
                                             {
-                                                GridView.Rows[UnitRow].Cells[4].ToolTipText += Entry.Text + " " + Entry.Value + "\r\n";
+                                                GridView.Rows[UnitRow].Cells[COLUMN_ENUM_VALUE].ToolTipText += Entry.Text + " " + Entry.Value + "\r\n";
                                             }
-                                            GridView.Rows[UnitRow].Cells[2].ToolTipText = GridView.Rows[UnitRow].Cells[4].ToolTipText;
+                                            GridView.Rows[UnitRow].Cells[COLUMN_VALUE].ToolTipText = GridView.Rows[UnitRow].Cells[COLUMN_ENUM_VALUE].ToolTipText;
                                             break;
                                         case "WORD":
-                                            GridView.Rows[UnitRow].Cells[2].Value = point.UInt16Value;
+                                            GridView.Rows[UnitRow].Cells[COLUMN_VALUE].Value = point.UInt16Value;
                                             break;
                                         case "UINT":
-                                            GridView.Rows[UnitRow].Cells[2].Value = point.UInt16Value;
+                                            GridView.Rows[UnitRow].Cells[COLUMN_VALUE].Value = point.UInt16Value;
                                             break;
                                         case "UDINT":
-                                            GridView.Rows[UnitRow].Cells[2].Value = point.UInt32Value;
+                                            GridView.Rows[UnitRow].Cells[COLUMN_VALUE].Value = point.UInt32Value;
                                             break;
                                         case "DINT":
-                                            GridView.Rows[UnitRow].Cells[2].Value = point.Int32Value;
+                                            GridView.Rows[UnitRow].Cells[COLUMN_VALUE].Value = point.Int32Value;
                                             break;
                                         case "LONG":
-                                            GridView.Rows[UnitRow].Cells[2].Value = point.Int32Value;
+                                            GridView.Rows[UnitRow].Cells[COLUMN_VALUE].Value = point.Int32Value;
                                             break;
                                         case "ULONG":
-                                            GridView.Rows[UnitRow].Cells[2].Value = point.UInt32Value;
+                                            GridView.Rows[UnitRow].Cells[COLUMN_VALUE].Value = point.UInt32Value;
                                             break;
                                         case "BOOL":
-                                            GridView.Rows[UnitRow].Cells[2].Value = point.ByteValue;
+                                            GridView.Rows[UnitRow].Cells[COLUMN_VALUE].Value = point.ByteValue;
                                             break;
                                         case "STRING":
-                                            GridView.Rows[UnitRow].Cells[2].Value = point.StringValue;
+                                            GridView.Rows[UnitRow].Cells[COLUMN_VALUE].Value = point.StringValue;
                                             break;
                                         case "CMI":
-                                            GridView.Rows[UnitRow].Cells[2].Value = point.CmiValue.ClassId.ToString() + "-" + point.CmiValue.MemberId.ToString() + "-" + point.CmiValue.InstanceId.ToString();
+                                            GridView.Rows[UnitRow].Cells[COLUMN_VALUE].Value = point.CmiValue.ClassId.ToString() + "-" + point.CmiValue.MemberId.ToString() + "-" + point.CmiValue.InstanceId.ToString();
                                             break;
                                         case "ENUM8":
-                                            GridView.Rows[UnitRow].Cells[2].Value = point.ByteValue;
-                                            GridView.Rows[UnitRow].Cells[4].Value = Trans.Device.Enums.Lookup(point.Class, point.Member, point.ByteValue);
-                                            GridView.Rows[UnitRow].Cells[4].ToolTipText = "";
+                                            GridView.Rows[UnitRow].Cells[COLUMN_VALUE].Value = point.ByteValue;
+                                            GridView.Rows[UnitRow].Cells[COLUMN_ENUM_VALUE].Value = Trans.Device.Enums.Lookup(point.Class, point.Member, point.ByteValue);
+                                            GridView.Rows[UnitRow].Cells[COLUMN_ENUM_VALUE].ToolTipText = "";
                                             List<EnumEntry> Enums2 = Trans.Device.Enums.GetList(point.Class, point.Member);
                                             foreach (EnumEntry Entry in Enums2)
                                             {
-                                                GridView.Rows[UnitRow].Cells[4].ToolTipText += Entry.Text + " " + Entry.Value + "\r\n";
+                                                GridView.Rows[UnitRow].Cells[COLUMN_ENUM_VALUE].ToolTipText += Entry.Text + " " + Entry.Value + "\r\n";
                                             }
-                                            GridView.Rows[UnitRow].Cells[2].ToolTipText = GridView.Rows[UnitRow].Cells[4].ToolTipText;
+                                            GridView.Rows[UnitRow].Cells[COLUMN_VALUE].ToolTipText = GridView.Rows[UnitRow].Cells[COLUMN_ENUM_VALUE].ToolTipText;
                                             break;
                                         case "ENUM":
-                                            GridView.Rows[UnitRow].Cells[2].Value = point.UInt16Value;
-                                            GridView.Rows[UnitRow].Cells[4].Value = Trans.Device.Enums.Lookup(point.Class, point.Member, point.UInt16Value);
-                                            GridView.Rows[UnitRow].Cells[4].ToolTipText = "";
+                                            GridView.Rows[UnitRow].Cells[COLUMN_VALUE].Value = point.UInt16Value;
+                                            GridView.Rows[UnitRow].Cells[COLUMN_ENUM_VALUE].Value = Trans.Device.Enums.Lookup(point.Class, point.Member, point.UInt16Value);
+                                            GridView.Rows[UnitRow].Cells[COLUMN_ENUM_VALUE].ToolTipText = "";
                                             List<EnumEntry> Enums3 = Trans.Device.Enums.GetList(point.Class, point.Member);
                                             foreach (EnumEntry Entry in Enums3)
                                             {
-                                                GridView.Rows[UnitRow].Cells[4].ToolTipText += Entry.Text + " " + Entry.Value + "\r\n";
+                                                GridView.Rows[UnitRow].Cells[COLUMN_ENUM_VALUE].ToolTipText += Entry.Text + " " + Entry.Value + "\r\n";
                                             }
-                                            GridView.Rows[UnitRow].Cells[2].ToolTipText = GridView.Rows[UnitRow].Cells[4].ToolTipText;
+                                            GridView.Rows[UnitRow].Cells[COLUMN_VALUE].ToolTipText = GridView.Rows[UnitRow].Cells[COLUMN_ENUM_VALUE].ToolTipText;
                                             break;
                                         default:
                                             break;
