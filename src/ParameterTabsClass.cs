@@ -151,8 +151,7 @@ namespace ModbusEditor
             ParameterTabControlClass PTC = FindTabByName(TabName);
             if (PTC == null)
                 return (null);
-            DataGridView DGV = PTC.Grid;
-            return (DGV);
+            return PTC.Grid;
         }
     }
 }
