@@ -1135,57 +1135,52 @@ namespace ModbusEditor
 
             TItem.PointsList = new List<CmiPoint>();
 
-            
+            point = new CmiPoint();
+
+            point.Class = (Byte)memberAttributes.ClassId;
+            point.Instance = (Byte)memberAttributes.Instance;
+            point.Member = (Byte)memberAttributes.MemberId;
+
+            // The same raw long is written into every typed field, so the consumer can read
+            // whichever field matches DataType. The narrowing casts keep only the low bits;
+            // for example, 0x12345 gives UInt16Value 0x2345 and ByteValue 0x45.
+            point.UInt32Value = (UInt32)memberAttributes.ValueAsLong;
+            point.Int32Value = (Int32)memberAttributes.ValueAsLong;
+            point.Int16Value = (Int16)memberAttributes.ValueAsLong;
+            point.IntValue = (Int32)memberAttributes.ValueAsLong;
+            point.StringValue = memberAttributes.ValueAsString;
+            point.UInt16Value = (UInt16)memberAttributes.ValueAsLong;
+            point.ByteValue = (Byte)memberAttributes.ValueAsLong;
+
+            // Cmi properties (int4) - InstanceId, MemberId, ClassID
+            point.CmiValue.ClassId = (((Int32)memberAttributes.ValueAsLong) & 0x0F);
+            point.CmiValue.MemberId = (((Int32)memberAttributes.ValueAsLong) & 0xF0) >> 4;
+            point.CmiValue.InstanceId = (((Int32)memberAttributes.ValueAsLong) & 0xF00) >> 8;
+            point.FloatValue = memberAttributes.ValueAsFloat;
+
+            point.NameID = memberAttributes.NameID;
+            point.StringValue = memberAttributes.ValueAsString;
+
+            point.Access = memberAttributes.Access.ToString();
+
+            point.DataType = (Byte)memberAttributes.Representation;
+
+            // look up the parameter name
+            try
             {
-                WatbusAttributes keyPair = memberAttributes;
-
-                point = new CmiPoint();
-
-                point.Class = (Byte)keyPair.ClassId;
-                point.Instance = (Byte)keyPair.Instance;
-                point.Member = (Byte)keyPair.MemberId;
-
-                // The same raw long is written into every typed field, so the consumer can read
-                // whichever field matches DataType. The narrowing casts keep only the low bits;
-                // for example, 0x12345 gives UInt16Value 0x2345 and ByteValue 0x45.
-                point.UInt32Value = (UInt32)keyPair.ValueAsLong;
-                point.Int32Value = (Int32)keyPair.ValueAsLong;
-                point.Int16Value = (Int16)keyPair.ValueAsLong;
-                point.IntValue = (Int32)keyPair.ValueAsLong;
-                point.StringValue = keyPair.ValueAsString;
-                point.UInt16Value = (UInt16)keyPair.ValueAsLong;
-                point.ByteValue = (Byte)keyPair.ValueAsLong;
-
-                // Cmi properties (int4) - InstanceId, MemberId, ClassID
-                point.CmiValue.ClassId = (((Int32)keyPair.ValueAsLong) & 0x0F);
-                point.CmiValue.MemberId = (((Int32)keyPair.ValueAsLong) & 0xF0) >> 4;
-                point.CmiValue.InstanceId = (((Int32)keyPair.ValueAsLong) & 0xF00) >> 8;
-                point.FloatValue = keyPair.ValueAsFloat;
-
-                point.NameID = keyPair.NameID;
-                point.StringValue = keyPair.ValueAsString;
-
-                point.Access = keyPair.Access.ToString();
-
-                point.DataType = (Byte)keyPair.Representation;
-
-                // look up the parameter name
-                try
+                // NameID values that are not in the CSV table get "N/Av". The catch covers a
+                // dictionary that was never built.
+                if (!this.ParameterNamesDictionary.TryGetValue(memberAttributes.NameID, out point.NameString))
                 {
-                    // NameID values that are not in the CSV table get "N/Av". The catch covers a
-                    // dictionary that was never built.
-                    if (!this.ParameterNamesDictionary.TryGetValue(keyPair.NameID, out point.NameString))
-                    {
-                        point.NameString = "N/Av";
-                    }
+                    point.NameString = "N/Av";
                 }
-                catch
-                {
-                    point.NameString = "ParameterNames.csv_Missing";
-                }
-
-                TItem.PointsList.Add(point);
             }
+            catch
+            {
+                point.NameString = "ParameterNames.csv_Missing";
+            }
+
+            TItem.PointsList.Add(point);
 
             this.Responses++;
 
@@ -1248,42 +1243,42 @@ namespace ModbusEditor
             TItem.PointsList = new List<CmiPoint>();
 
 
-            foreach (WatbusAttributes keyPair in memberAttributes)
+            foreach (WatbusAttributes attribute in memberAttributes)
             {
                 point = new CmiPoint();
 
-                point.Class = (Byte)keyPair.ClassId;
-                point.Instance = (Byte)keyPair.Instance;
-                point.Member = (Byte)keyPair.MemberId;
+                point.Class = (Byte)attribute.ClassId;
+                point.Instance = (Byte)attribute.Instance;
+                point.Member = (Byte)attribute.MemberId;
 
-                point.UInt32Value = (UInt32)keyPair.ValueAsLong;
-                point.Int32Value = (Int32)keyPair.ValueAsLong;
-                point.Int16Value = (Int16)keyPair.ValueAsLong;
-                point.IntValue = (Int32)keyPair.ValueAsLong;
-                point.StringValue = keyPair.ValueAsString;
-                point.UInt16Value = (UInt16)keyPair.ValueAsLong;
-                point.ByteValue = (Byte)keyPair.ValueAsLong;
+                point.UInt32Value = (UInt32)attribute.ValueAsLong;
+                point.Int32Value = (Int32)attribute.ValueAsLong;
+                point.Int16Value = (Int16)attribute.ValueAsLong;
+                point.IntValue = (Int32)attribute.ValueAsLong;
+                point.StringValue = attribute.ValueAsString;
+                point.UInt16Value = (UInt16)attribute.ValueAsLong;
+                point.ByteValue = (Byte)attribute.ValueAsLong;
 
                 // Cmi properties (int4) - InstanceId, MemberId, ClassID
-                point.CmiValue.ClassId = (((Int32)keyPair.ValueAsLong   ) & 0x0F);
+                point.CmiValue.ClassId = (((Int32)attribute.ValueAsLong   ) & 0x0F);
                 // Shift then mask yields the same nibbles as the mask-then-shift form in
                 // ReadSingleNamesResponse. For example, 0x321 gives 1, 2 and 3.
-                point.CmiValue.MemberId = (((Int32)keyPair.ValueAsLong >> 4 ) & 0x0f);
-                point.CmiValue.InstanceId = (((Int32)keyPair.ValueAsLong >> 8 ) & 0x0f);
+                point.CmiValue.MemberId = (((Int32)attribute.ValueAsLong >> 4 ) & 0x0f);
+                point.CmiValue.InstanceId = (((Int32)attribute.ValueAsLong >> 8 ) & 0x0f);
 
 
-                point.NameID = keyPair.NameID;
-                point.StringValue = keyPair.ValueAsString;
-                point.FloatValue = keyPair.ValueAsFloat;
+                point.NameID = attribute.NameID;
+                point.StringValue = attribute.ValueAsString;
+                point.FloatValue = attribute.ValueAsFloat;
 
-                point.Access = keyPair.Access.ToString();
+                point.Access = attribute.Access.ToString();
 
-                point.DataType = (Byte)keyPair.Representation;
+                point.DataType = (Byte)attribute.Representation;
 
                 // look up the parameter name
                 try
                 {
-                    if (!this.ParameterNamesDictionary.TryGetValue(keyPair.NameID, out point.NameString))
+                    if (!this.ParameterNamesDictionary.TryGetValue(attribute.NameID, out point.NameString))
                     {
                         point.NameString = "N/Av";
                     }
@@ -1354,66 +1349,66 @@ void GetMultipleResponse(List<WatbusAttributes> memberAttributes, CallbackStatus
             TItem.PointsList = new List<CmiPoint>();
 
 
-            foreach (WatbusAttributes keyPair in memberAttributes)
+            foreach (WatbusAttributes attribute in memberAttributes)
             {
                 point = new CmiPoint();
 
-                point.Class = (Byte)keyPair.ClassId;
-                point.Instance = (Byte)keyPair.Instance;
-                point.Member = (Byte)keyPair.MemberId;
+                point.Class = (Byte)attribute.ClassId;
+                point.Instance = (Byte)attribute.Instance;
+                point.Member = (Byte)attribute.MemberId;
 
 
                 // Here DataType codes are set per representation. uint8 is mapped to 2 here,
                 // whereas ParseValue maps it to 1. Representations not listed leave the point with
                 // only class, instance and member filled.
-                switch (keyPair.Representation)
+                switch (attribute.Representation)
                 {
 						case Watlow.EZZone.Watbus.DataRepresentation.uint8:
-                        point.ByteValue = (Byte)keyPair.ValueAsLong;
+                        point.ByteValue = (Byte)attribute.ValueAsLong;
                         point.DataType = 2;  // Char
                         break;
 
 						case Watlow.EZZone.Watbus.DataRepresentation._char:
-                        point.ByteValue = (Byte)keyPair.ValueAsLong;
+                        point.ByteValue = (Byte)attribute.ValueAsLong;
                         point.DataType = 2;  // Char
                         break;
 
 						case Watlow.EZZone.Watbus.DataRepresentation.ushort_:
-                        point.UInt16Value = (UInt16)keyPair.ValueAsLong;
+                        point.UInt16Value = (UInt16)attribute.ValueAsLong;
                         point.DataType = 3;  // UShort
                         break;
 
 						case Watlow.EZZone.Watbus.DataRepresentation.short_:
-                        point.Int16Value = (Int16)keyPair.ValueAsLong;
+                        point.Int16Value = (Int16)attribute.ValueAsLong;
                         point.DataType = 4;  // Short
                         break;
 
 						case Watlow.EZZone.Watbus.DataRepresentation.uint_:
-                        point.UInt32Value = (UInt32)keyPair.ValueAsLong;
+                        point.UInt32Value = (UInt32)attribute.ValueAsLong;
                         point.DataType = 5;  // UInt32
                         break;
 						case Watlow.EZZone.Watbus.DataRepresentation.int_:
-                        point.Int32Value = (Int32)keyPair.ValueAsLong;
+                        point.Int32Value = (Int32)attribute.ValueAsLong;
                         point.DataType = 6;  // Int32
                         break;
 
                         case Watlow.EZZone.Watbus.DataRepresentation.eCmi:
-                        point.CmiValue = keyPair.ValueAsCmi;
+                        point.CmiValue = attribute.ValueAsCmi;
                         point.DataType = 12;  // Cmi
                         break;
 
                         case Watlow.EZZone.Watbus.DataRepresentation.eFloat:
-                        point.FloatValue = keyPair.ValueAsFloat;
+                        point.FloatValue = attribute.ValueAsFloat;
                         point.DataType = 8;  // Float
                         break;
 
                         case Watlow.EZZone.Watbus.DataRepresentation.eWideEnum:
-                        point.UInt16Value = (UInt16)keyPair.ValueAsLong;
+                        point.UInt16Value = (UInt16)attribute.ValueAsLong;
                         point.DataType = 15;  // WideEnum
                         break;
 
                         case Watlow.EZZone.Watbus.DataRepresentation.eStringZ:
-                        point.StringValue = keyPair.ValueAsString;
+                        point.StringValue = attribute.ValueAsString;
                         point.DataType = 9;  // String
                         break;
 
