@@ -33,9 +33,9 @@ namespace ModbusEditor
         public struct RequestInfo
         {
             public int UniqueId;
-            public string	DeviceName;
-            public	string	DeviceLocation;
-            public	int	DeviceZone;
+            public string DeviceName;
+            public string DeviceLocation;
+            public int DeviceZone;
         }
 
         /// <summary>
@@ -221,7 +221,7 @@ namespace ModbusEditor
                             // find which sent queue matches the destination device, if any
                             QueueIndex = this.FindRequestQueue(TItem);
 
-                            // if update item doesn't have a queue or queue is full don't sent
+                            // if update item doesn't have a queue or queue is full don't send
                             if ((QueueIndex != 999) && (this.SentQueueList[QueueIndex].Count < cSENT_QUEUE_MAX))
                             {
                                 this.Client.PriorityTxQueue.TryDequeue(out TItem);
@@ -250,7 +250,7 @@ namespace ModbusEditor
                                 // find which sent queue matches the destination device, if none then create a new queue
                                 QueueIndex = this.FindRequestQueue(TItem);
 
-                                // if update item doesn't have a queue or queue is full don't sent
+                                // if update item doesn't have a queue or queue is full don't send
                                 if ((QueueIndex != 999) && (this.SentQueueList[QueueIndex].Count < cSENT_QUEUE_MAX))
                                 {
                                     this.Client.TxQueue.TryDequeue(out TItem);
@@ -620,35 +620,35 @@ namespace ModbusEditor
                         case "Byte":
                         case "_Byte":
                         case "Enum":
-                                        Connection.SetValue(Args.deviceType, Args.zone, T.Class, T.Instance, T.Member, Format, T.ByteValue, T.TemperatureUnits, new GetSetValueResponse(this.SetValueResponse), T.UniqueId);
+                            Connection.SetValue(Args.deviceType, Args.zone, T.Class, T.Instance, T.Member, Format, T.ByteValue, T.TemperatureUnits, new GetSetValueResponse(this.SetValueResponse), T.UniqueId);
                             break;
 
                         case "UWord":
                         case "WideEnum":
-                                        Connection.SetValue(Args.deviceType, Args.zone, T.Class, T.Instance, T.Member, Format, T.UWordValue, T.TemperatureUnits, new GetSetValueResponse(this.SetValueResponse), T.UniqueId);
+                            Connection.SetValue(Args.deviceType, Args.zone, T.Class, T.Instance, T.Member, Format, T.UWordValue, T.TemperatureUnits, new GetSetValueResponse(this.SetValueResponse), T.UniqueId);
                             break;
 
                         case "ULong":
-                                        Connection.SetValue(Args.deviceType, Args.zone, T.Class, T.Instance, T.Member, Format, T.ULongValue, T.TemperatureUnits, new GetSetValueResponse(this.SetValueResponse), T.UniqueId);
+                            Connection.SetValue(Args.deviceType, Args.zone, T.Class, T.Instance, T.Member, Format, T.ULongValue, T.TemperatureUnits, new GetSetValueResponse(this.SetValueResponse), T.UniqueId);
                             break;
 
                         case "Word":
                         case "Long":
-                                        Connection.SetValue(Args.deviceType, Args.zone, T.Class, T.Instance, T.Member, Format, T.LongValue, T.TemperatureUnits, new GetSetValueResponse(this.SetValueResponse), T.UniqueId);
+                            Connection.SetValue(Args.deviceType, Args.zone, T.Class, T.Instance, T.Member, Format, T.LongValue, T.TemperatureUnits, new GetSetValueResponse(this.SetValueResponse), T.UniqueId);
                             break;
 
                         case "Float":
                         case "REAL":
-                                        Connection.SetValue(Args.deviceType, Args.zone, T.Class, T.Instance, T.Member, T.FloatValue, T.TemperatureUnits, new GetSetValueResponse(this.SetValueResponse), T.UniqueId);
+                            Connection.SetValue(Args.deviceType, Args.zone, T.Class, T.Instance, T.Member, T.FloatValue, T.TemperatureUnits, new GetSetValueResponse(this.SetValueResponse), T.UniqueId);
                             break;
 
 
                         case "String":
-                                        Connection.SetValue(Args.deviceType, Args.zone, T.Class, T.Instance, T.Member, T.StringValue, T.TemperatureUnits, new GetSetValueResponse(this.SetValueResponse), T.UniqueId);
+                            Connection.SetValue(Args.deviceType, Args.zone, T.Class, T.Instance, T.Member, T.StringValue, T.TemperatureUnits, new GetSetValueResponse(this.SetValueResponse), T.UniqueId);
                             break;
 
                         case "CMI":
-                                        Connection.SetValue(Args.deviceType, Args.zone, T.Class, T.Instance, T.Member, T.CmiValue, T.TemperatureUnits, new GetSetValueResponse(this.SetValueResponse), T.UniqueId);
+                            Connection.SetValue(Args.deviceType, Args.zone, T.Class, T.Instance, T.Member, T.CmiValue, T.TemperatureUnits, new GetSetValueResponse(this.SetValueResponse), T.UniqueId);
                             break;
 
                         default:
@@ -1220,7 +1220,7 @@ namespace ModbusEditor
 
             if (TItem == null)
             {
-                this.  Metrics_BadClassReadResponses += 1;
+                this.Metrics_BadClassReadResponses += 1;
 
                 return;
             }
@@ -1302,12 +1302,12 @@ namespace ModbusEditor
         }
 
 
-// GetMultipleResponse
-void GetMultipleResponse(List<WatbusAttributes> memberAttributes, CallbackStatusInfo statusInfo)
-{
-        Int32 queueIndex;
-        Transaction TItem;
-        CmiPoint point;
+        // GetMultipleResponse
+        void GetMultipleResponse(List<WatbusAttributes> memberAttributes, CallbackStatusInfo statusInfo)
+        {
+            Int32 queueIndex;
+            Transaction TItem;
+            CmiPoint point;
 
             lock (this.SentQueueList)
             {
@@ -1363,51 +1363,51 @@ void GetMultipleResponse(List<WatbusAttributes> memberAttributes, CallbackStatus
                 // only class, instance and member filled.
                 switch (attribute.Representation)
                 {
-						case Watlow.EZZone.Watbus.DataRepresentation.uint8:
+                    case Watlow.EZZone.Watbus.DataRepresentation.uint8:
                         point.ByteValue = (Byte)attribute.ValueAsLong;
                         point.DataType = 2;  // Char
                         break;
 
-						case Watlow.EZZone.Watbus.DataRepresentation._char:
+                    case Watlow.EZZone.Watbus.DataRepresentation._char:
                         point.ByteValue = (Byte)attribute.ValueAsLong;
                         point.DataType = 2;  // Char
                         break;
 
-						case Watlow.EZZone.Watbus.DataRepresentation.ushort_:
+                    case Watlow.EZZone.Watbus.DataRepresentation.ushort_:
                         point.UInt16Value = (UInt16)attribute.ValueAsLong;
                         point.DataType = 3;  // UShort
                         break;
 
-						case Watlow.EZZone.Watbus.DataRepresentation.short_:
+                    case Watlow.EZZone.Watbus.DataRepresentation.short_:
                         point.Int16Value = (Int16)attribute.ValueAsLong;
                         point.DataType = 4;  // Short
                         break;
 
-						case Watlow.EZZone.Watbus.DataRepresentation.uint_:
+                    case Watlow.EZZone.Watbus.DataRepresentation.uint_:
                         point.UInt32Value = (UInt32)attribute.ValueAsLong;
                         point.DataType = 5;  // UInt32
                         break;
-						case Watlow.EZZone.Watbus.DataRepresentation.int_:
+                    case Watlow.EZZone.Watbus.DataRepresentation.int_:
                         point.Int32Value = (Int32)attribute.ValueAsLong;
                         point.DataType = 6;  // Int32
                         break;
 
-                        case Watlow.EZZone.Watbus.DataRepresentation.eCmi:
+                    case Watlow.EZZone.Watbus.DataRepresentation.eCmi:
                         point.CmiValue = attribute.ValueAsCmi;
                         point.DataType = 12;  // Cmi
                         break;
 
-                        case Watlow.EZZone.Watbus.DataRepresentation.eFloat:
+                    case Watlow.EZZone.Watbus.DataRepresentation.eFloat:
                         point.FloatValue = attribute.ValueAsFloat;
                         point.DataType = 8;  // Float
                         break;
 
-                        case Watlow.EZZone.Watbus.DataRepresentation.eWideEnum:
+                    case Watlow.EZZone.Watbus.DataRepresentation.eWideEnum:
                         point.UInt16Value = (UInt16)attribute.ValueAsLong;
                         point.DataType = 15;  // WideEnum
                         break;
 
-                        case Watlow.EZZone.Watbus.DataRepresentation.eStringZ:
+                    case Watlow.EZZone.Watbus.DataRepresentation.eStringZ:
                         point.StringValue = attribute.ValueAsString;
                         point.DataType = 9;  // String
                         break;
@@ -1556,7 +1556,7 @@ void GetMultipleResponse(List<WatbusAttributes> memberAttributes, CallbackStatus
                     Point.StringValue = Value.ValueAsString;
                     break;
 
-				case Watlow.EZZone.Watbus.DataRepresentation.enum_:
+                case Watlow.EZZone.Watbus.DataRepresentation.enum_:
                     Point.DataType = 7;
                     Point.ByteValue = (Byte)Value.ValueAsLong;
                     break;
