@@ -88,18 +88,18 @@ namespace ModbusEditor.Services
             // Instances 0 to 3, with the same three writes per instance as the RMG.
             for (byte i = 0; i < 4;i++)
             {
-                Write(Device, 6, 5, (byte)i, 61);
-                Write(Device, 6, 6, (byte)i, 1);
-                Write(Device, 6, 12, (byte)i, 0);
+                Write(Device, 6, 5, i, 61);
+                Write(Device, 6, 6, i, 1);
+                Write(Device, 6, 12, i, 0);
             }
         }
         public void ClearRMG(DeviceClass Device)
         {
             for (byte i = 0; i < 4; i++)
             {
-                Write(Device, 6, 5, (byte)i, 61);
-                Write(Device, 6, 6, (byte)i, 1);
-                Write(Device, 6, 12, (byte)i, 0);
+                Write(Device, 6, 5, i, 61);
+                Write(Device, 6, 6, i, 1);
+                Write(Device, 6, 12, i, 0);
             }
         }
         public void ClearPED(DeviceClass Device)
@@ -127,12 +127,12 @@ namespace ModbusEditor.Services
             // Instances 0 to 23. Each gets the class 6 writes and the class 18 writes.
             for (byte i = 0; i < 24; i++)
             {
-                Write(Device, 6, 5, (byte)i, 61);
-                Write(Device, 6, 6, (byte)i, 1);
-                Write(Device, 6, 12, (byte)i, 0);
-                Write(Device,18, 2, (byte)i, 61);
-                Write(Device,18, 4, (byte)i, 1);
-                Write(Device,18, 19, (byte)i, 0);
+                Write(Device, 6, 5, i, 61);
+                Write(Device, 6, 6, i, 1);
+                Write(Device, 6, 12, i, 0);
+                Write(Device, 18, 2, i, 61);
+                Write(Device, 18, 4, i, 1);
+                Write(Device, 18, 19, i, 0);
             }
         }
 
@@ -140,12 +140,12 @@ namespace ModbusEditor.Services
         {
             for (byte i = 0; i < 24; i++)
             {
-                Write(Device, 6, 5, (byte)i, 61);
-                Write(Device, 6, 6, (byte)i, 1);
-                Write(Device, 6, 12, (byte)i, 0);
-                Write(Device, 18, 2, (byte)i, 61);
-                Write(Device, 18, 4, (byte)i, 1);
-                Write(Device, 18, 19, (byte)i, 0);
+                Write(Device, 6, 5, i, 61);
+                Write(Device, 6, 6, i, 1);
+                Write(Device, 6, 12, i, 0);
+                Write(Device, 18, 2, i, 61);
+                Write(Device, 18, 4, i, 1);
+                Write(Device, 18, 19, i, 0);
             }
         }
 
@@ -153,12 +153,12 @@ namespace ModbusEditor.Services
         {
             for (byte i = 0; i < 24; i++)
             {
-                Write(Device, 6, 5, (byte)i, 61);
-                Write(Device, 6, 6, (byte)i, 1);
-                Write(Device, 6, 12, (byte)i, 0);
-                Write(Device, 18, 2, (byte)i, 61);
-                Write(Device, 18, 4, (byte)i, 1);
-                Write(Device, 18, 19, (byte)i, 0);
+                Write(Device, 6, 5, i, 61);
+                Write(Device, 6, 6, i, 1);
+                Write(Device, 6, 12, i, 0);
+                Write(Device, 18, 2, i, 61);
+                Write(Device, 18, 4, i, 1);
+                Write(Device, 18, 19, i, 0);
             }
         }
 
@@ -166,12 +166,12 @@ namespace ModbusEditor.Services
         {
             for (byte i = 0; i < 24; i++)
             {
-                Write(Device, 6, 5, (byte)i, 61);
-                Write(Device, 6, 6, (byte)i, 1);
-                Write(Device, 6, 12, (byte)i, 0);
-                Write(Device, 18, 2, (byte)i, 61);
-                Write(Device, 18, 4, (byte)i, 1);
-                Write(Device, 18, 19, (byte)i, 0);
+                Write(Device, 6, 5, i, 61);
+                Write(Device, 6, 6, i, 1);
+                Write(Device, 6, 12, i, 0);
+                Write(Device, 18, 2, i, 61);
+                Write(Device, 18, 4, i, 1);
+                Write(Device, 18, 19, i, 0);
             }
         }
         /// <summary>
