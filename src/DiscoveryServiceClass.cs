@@ -129,8 +129,6 @@ namespace ModbusEditor
 
         public void StartDeviceDiscovery(PortSettingsClass Settings, string startingDir)
         {
-            WatbusLocation wlocation;
-
             if (Settings.UseSerial)
             {
                 // The port number is the name with leading 'C', 'O' and 'M' characters stripped,
@@ -152,10 +150,10 @@ namespace ModbusEditor
                             // serial number, paired with the location; descriptions with fewer
                             // than three fields are skipped, yet discovery still runs for that
                             // location.
-                            string[] stuff = w.Description.Split(':');
-                            if (stuff.Count() > 2)
+                            string[] fields = w.Description.Split(':');
+                            if (fields.Count() > 2)
                             {
-                                Tuple<string, string> DeviceLocation = new Tuple<string, string>(stuff[2].Trim(), w.Location);
+                                Tuple<string, string> DeviceLocation = new Tuple<string, string>(fields[2].Trim(), w.Location);
                                 UsbLocationSerialNumbers.Add(DeviceLocation);
                             }
                         }
@@ -175,12 +173,11 @@ namespace ModbusEditor
                 {
                     foreach (WatbusLocation w in NewList)
                     {
-                        wlocation = w;
                         // Blocks the calling thread for 50 ms before each location and 2 s between
                         // passes; if called from the UI thread, the detail timer does not tick
                         // meanwhile.
                         Thread.Sleep(50);
-                        FindAllEtherNetDevices(wlocation);
+                        FindAllEtherNetDevices(w);
                     }
                 }
 
@@ -192,9 +189,8 @@ namespace ModbusEditor
                 {
                     foreach (WatbusLocation w in NewList)
                     {
-                        wlocation = w;
                         Thread.Sleep(50);
-                        FindAllEtherNetDevices(wlocation);
+                        FindAllEtherNetDevices(w);
                     }
                 }
             }
@@ -372,6 +368,9 @@ namespace ModbusEditor
                 }
                 else
                 {
+                    // The model number must be at least three characters for Substring(0, 3), or
+                    // this throws ArgumentOutOfRangeException; prefixes matched above bypass that
+                    // need.
                     device.Type = device.DeviceInfo.ModelNumber.Substring(0, 3);
                 }
 
@@ -395,10 +394,6 @@ namespace ModbusEditor
         }
         private void Usb_DeviceLeftBus(object o, WatbusEventArgs e)
         { }
-        /// <summary>
-        /// The model number must be at least three characters for Substring(0, 3), or this throws
-        /// ArgumentOutOfRangeException; prefixes matched above bypass that need.
-        /// </summary>
         private void Usb_BusClosed(object o, WatbusEventArgs e)
         { }
 
