@@ -30,7 +30,7 @@ namespace ModbusEditor
         private System.Windows.Forms.Timer NotificationTimer;
         private System.Windows.Forms.Timer SendingDoneTimer;
 
-        // contants
+        // constants
         const Byte dImageIndexTalvevan = 3;
         const Byte dImageIndexEtherCat = 4;
         const Byte dImageIndexEthernet = 5;
@@ -220,14 +220,14 @@ namespace ModbusEditor
                     // conditional sub-level node for save operation.
                     if (myDevice.Type == "RMZ")
                         {
-                        TreeNode stan;
-                        stan = tnow.Nodes.Add(SaveToken);
+                        TreeNode saveNode;
+                        saveNode = tnow.Nodes.Add(SaveToken);
                         // Index 100 lies past any likely image list, so these nodes show no image
                         // of their own.
-                        stan.ImageIndex = 100;
-                        stan.SelectedImageIndex = 100;
-                        stan.NodeFont = new System.Drawing.Font("Arial", 10, FontStyle.Underline);
-                        stan.ForeColor = Color.Blue;
+                        saveNode.ImageIndex = 100;
+                        saveNode.SelectedImageIndex = 100;
+                        saveNode.NodeFont = new System.Drawing.Font("Arial", 10, FontStyle.Underline);
+                        saveNode.ForeColor = Color.Blue;
 
                         }
 
@@ -328,12 +328,12 @@ namespace ModbusEditor
                     // conditional sub-level node for save operation.
                     if (myDevice.Type == "RMZ")
                         {
-                        TreeNode stan;
-                        stan = tnow.Nodes.Add(SaveToken);
-                        stan.ImageIndex = 100;
-                        stan.SelectedImageIndex = 100;
-                        stan.NodeFont = new System.Drawing.Font("Arial", 10, FontStyle.Underline);
-                        stan.ForeColor = Color.Blue;
+                        TreeNode saveNode;
+                        saveNode = tnow.Nodes.Add(SaveToken);
+                        saveNode.ImageIndex = 100;
+                        saveNode.SelectedImageIndex = 100;
+                        saveNode.NodeFont = new System.Drawing.Font("Arial", 10, FontStyle.Underline);
+                        saveNode.ForeColor = Color.Blue;
 
                         }
 
@@ -432,12 +432,12 @@ namespace ModbusEditor
                     // conditional sub-level node for save operation.
                     if (myDevice.Type == "RMZ")
                         {
-                        TreeNode stan;
-                        stan = tnow.Nodes.Add(SaveToken);
-                        stan.ImageIndex = 100;
-                        stan.SelectedImageIndex = 100;
-                        stan.NodeFont = new System.Drawing.Font("Arial", 10, FontStyle.Underline);
-                        stan.ForeColor = Color.Blue;
+                        TreeNode saveNode;
+                        saveNode = tnow.Nodes.Add(SaveToken);
+                        saveNode.ImageIndex = 100;
+                        saveNode.SelectedImageIndex = 100;
+                        saveNode.NodeFont = new System.Drawing.Font("Arial", 10, FontStyle.Underline);
+                        saveNode.ForeColor = Color.Blue;
 
                         }
 
@@ -509,7 +509,7 @@ namespace ModbusEditor
                 if (c.InstanceList != null)
                     {
                     String s = "";
-                    // Concatenate ip button list into a single string
+                    // Concatenate the instance list into a single string
                     foreach(Byte b in c.InstanceList)
                         {
                         // For instances 1, 2 and 5 this gives "1,2,5," before the trailing comma
@@ -542,7 +542,7 @@ namespace ModbusEditor
             NotificationTimer.Tag = t;
             }
 
-        private void NotificationTimer_Tick(Object sneder, EventArgs e)
+        private void NotificationTimer_Tick(Object sender, EventArgs e)
             {
             // Runs once: after the first tick the timer stays off, so the notice never comes back
             // and ScanComplete fires only once.
@@ -557,7 +557,7 @@ namespace ModbusEditor
                 }
 
             DeviceScanComplete = true;
-            // time to let anything waiting for the scanint to complete
+            // tell anything waiting for the scan that it is complete
             if (ScanComplete != null)
                 ScanComplete();
             }
