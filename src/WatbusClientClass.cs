@@ -27,12 +27,12 @@ namespace ModbusEditor
 		~WatbusClientClass()
 		{
 			//cleanup after unsent transactions
-			Transaction m_current_transaction;
+			Transaction discarded;
 			while (TxQueue.Count > 0)
-				TxQueue.TryDequeue(out m_current_transaction);
+				TxQueue.TryDequeue(out discarded);
 
 			while (PriorityTxQueue.Count > 0)
-				PriorityTxQueue.TryDequeue(out m_current_transaction);
+				PriorityTxQueue.TryDequeue(out discarded);
 		}
 
 		/// <summary>
