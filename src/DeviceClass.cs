@@ -437,7 +437,7 @@ namespace ModbusEditor
         {
             // A null list leaves ClassesKnown false, so the caller can request again.
             if (Trans.ListOfIntegers == null) return;
-            //  Loop throught the Classes
+            //  Loop through the Classes
             foreach (int ClassId in Trans.ListOfIntegers)
             {
                 //  Lookup this class in our class info list if it isnt found
@@ -477,7 +477,7 @@ namespace ModbusEditor
         public void FunctionListResponse(Transaction Trans)
         {
             if (Trans.ListOfIntegers == null) return;
-            //  Loop throught the Functions
+            //  Loop through the Functions
             foreach (int FunctionCode in Trans.ListOfIntegers)
             {
                 // Repeated function list responses add duplicates, unlike classes.
@@ -527,7 +527,7 @@ namespace ModbusEditor
         public void ClassInstancesResponse(Transaction Trans)
         {
             if (Trans.ListOfIntegers == null) return;
-            //  Find And udate class
+            //  Find and update class
             ClassInfoClass C = DiscoveredClasses.Find(C1 => C1.ClassId == Trans.Class);
 
             //  Loop through instances
@@ -542,7 +542,7 @@ namespace ModbusEditor
         public void ClassMemberListResponse(Transaction Trans)
         {
             if (Trans.ListOfIntegers == null) return;
-            //  Find And udate class
+            //  Find and update class
             ClassInfoClass C = DiscoveredClasses.Find(C1 => C1.ClassId == Trans.Class);
             //  Loop through members
             foreach (int MemberId in Trans.ListOfIntegers)

@@ -12,7 +12,7 @@ namespace ModbusEditor
     public class Transaction
     {
         
-        #region Publically Available Variables
+        #region Publicly Available Variables
         /// <summary>
         /// Command and State are free-form strings. The values set here are "None", "New" and
         /// "InQueue", so checks against them must match the exact spelling.
@@ -68,12 +68,12 @@ namespace ModbusEditor
         /// </summary>
         public ushort UWordValue;
         /// <summary>
-        /// reprsents the type in a byte. This only useful when reading a particular type
+        /// represents the type in a byte. This only useful when reading a particular type
         /// </summary>
         public byte ByteValue;
         /// <summary>
         /// represents the type in a string. This only useful when reading a particular type
-        /// The string is echedded in a CMI. This string will be populated upon reading and CMI<Action> return type
+        /// The string is embedded in a CMI. This string will be populated upon reading and CMI<Action> return type
         /// </summary>
         public string StringValue;
         /// <summary>
@@ -122,7 +122,7 @@ namespace ModbusEditor
             set { connection = value; }
         }
         /// <summary>
-        /// The WatbusEventArgs class, contains the Addres, DisruptedSend, payload, Error string and MessageType
+        /// The WatbusEventArgs class, contains the Address, DisruptedSend, payload, Error string and MessageType
         /// </summary>
         public WatbusEventArgs WatbusDevice
         {
