@@ -593,13 +593,13 @@ namespace ModbusEditor
                     break;
 
                 case "GetFunctionList":
-                    // DeviceClasses
+                    // DeviceFunctions
                     //TYPE_FUNCTION_INFO = 0x0506,    // void DiscoverFunctions(byte timeToLive, byte destZone, DiscoverFunctionsResponse responseCallback)
                     Connection.DiscoverFunctions( Args.deviceType, Args.zone, new DiscoverFunctionsResponse(this.GetFunctionsListResponse), T.UniqueId);
                     break;
 
                 case "GetFunctionsList":
-                    // DeviceClasses
+                    // DeviceFunctions
                     //TYPE_FUNCTION_INFO = 0x0506,    // void DiscoverFunctions(byte timeToLive, byte destZone, DiscoverFunctionsResponse responseCallback)
                     Connection.DiscoverFunctions(Args.deviceType, Args.zone, new DiscoverFunctionsResponse(this.GetFunctionsListResponse), T.UniqueId);
                     break;
