@@ -75,15 +75,15 @@ namespace ModbusEditor
                         }
 
                         // A disk belongs to this controller when both serials give the same
-                        // quotient after integer division by ZONE_COL, so one controller can claim
+                        // quotient after integer division by 10, so one controller can claim
                         // several drives whose serials fall in the same block. The fallback
                         // serials 8888, 2222 and 4444 take part in the same comparison.
-                        if (model.ToString() == "Talvevan NOR FLASH USB Device" && mySerial / ZONE_COL == thisSerial / ZONE_COL)
+                        if (model.ToString() == "Talvevan NOR FLASH USB Device" && mySerial / 10 == thisSerial / 10)
                         {
                             NorDriveGood = true;
                         }
 
-                        if (model.ToString() == "Talvevan RAM DISK USB Device" && mySerial / ZONE_COL == thisSerial / ZONE_COL)
+                        if (model.ToString() == "Talvevan RAM DISK USB Device" && mySerial / 10 == thisSerial / 10)
                         {
                             RamDriveGood = true;
                         }
@@ -214,19 +214,19 @@ namespace ModbusEditor
                         NorDriveGood = false;
                         SDDriveGood = false;
                         RamDriveGood = false;
-                        // The drive is matched by its exact WMI Model string plus the ZONE_COL
-                        // serial block. A model that is close but not equal never sets a flag.
-                        if (model.ToString() == "Talvevan MICRO SD USB Device" && mySerial / ZONE_COL == thisSerial / ZONE_COL)
+                        // The drive is matched by its exact WMI Model string plus the
+                        // serial block of ten. A model that is close but not equal never sets a flag.
+                        if (model.ToString() == "Talvevan MICRO SD USB Device" && mySerial / 10 == thisSerial / 10)
                         {
                             SDDriveGood = true;
                         }
 
-                        if (model.ToString() == "Talvevan NOR FLASH USB Device" && mySerial/ZONE_COL == thisSerial/ZONE_COL)
+                        if (model.ToString() == "Talvevan NOR FLASH USB Device" && mySerial/10 == thisSerial/10)
                         {
                             NorDriveGood = true;
                         }
 
-                        if (model.ToString() == "Talvevan RAM DISK USB Device" && mySerial / ZONE_COL == thisSerial / ZONE_COL)
+                        if (model.ToString() == "Talvevan RAM DISK USB Device" && mySerial / 10 == thisSerial / 10)
                         {
                             RamDriveGood = true;
                         }
@@ -398,9 +398,9 @@ namespace ModbusEditor
             devBut.Click += new System.EventHandler(this.mount3Button_Click);
             devBut.Name = "ram";
             devBut.BackColor = Color.LightBlue;
-            // All four buttons in a row share the height REPR_COL. The Reset button also fills its
+            // All four buttons in a row share the height 23. The Reset button also fills its
             // cell.
-            devBut.Height = REPR_COL;
+            devBut.Height = 23;
             devBut.Width = 152;
             if (ramName != "")
             {
@@ -418,7 +418,7 @@ namespace ModbusEditor
             devBut1.Click += new System.EventHandler(this.mount1Button_Click);
             devBut1.Name = "sd";
             devBut1.BackColor = Color.LightBlue;
-            devBut1.Height = REPR_COL;
+            devBut1.Height = 23;
             devBut1.Width = 152;
             if (sdName != "")
             {
@@ -449,7 +449,7 @@ namespace ModbusEditor
                 norBut.Text = "Mount NOR " + bDevice.DeviceInfo.SerialNumber.ToString();
                 norBut.BackColor = Color.LightBlue;
             }
-            norBut.Height = REPR_COL;
+            norBut.Height = 23;
             norBut.Width = 152;
 
 
@@ -458,7 +458,7 @@ namespace ModbusEditor
             devBut2.Click += new System.EventHandler(this.resetButton_Click);
 
             devBut2.BackColor = Color.LightBlue;
-            devBut2.Height = REPR_COL;
+            devBut2.Height = 23;
             devBut2.Width = 152;
             devBut2.Text = "Reset " + bDevice.DeviceInfo.SerialNumber;
             devBut2.Dock = DockStyle.Fill;
@@ -474,7 +474,7 @@ namespace ModbusEditor
                 devBut.Tag = pDevice;
                 devBut.Click += new System.EventHandler(this.mountPGRamButton_Click);
                 devBut.Name = "pgram";
-                devBut.Height = REPR_COL;
+                devBut.Height = 23;
                 devBut.Width = 252;
                 if (ramName != "")
                 {
@@ -492,7 +492,7 @@ namespace ModbusEditor
                 devBut1.Click += new System.EventHandler(this.mountPGNORButton_Click);
                 devBut1.Name = "pgnor";
                 devBut1.Dock = DockStyle.Fill;
-                devBut1.Height = REPR_COL;
+                devBut1.Height = 23;
                 devBut1.Width = 252;
                 if (norName != "")
                 {

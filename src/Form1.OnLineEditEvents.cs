@@ -112,13 +112,13 @@ namespace ModbusEditor
                             }
                         }
                         // if Model = Talvevan NOR FLASH USB Device, then that's the POWERGLIDE NOR Drive
-                        if (Model.ToString() == "Talvevan NOR FLASH USB Device" && (serNum / ZONE_COL == deviceSerNum / ZONE_COL))
+                        if (Model.ToString() == "Talvevan NOR FLASH USB Device" && (serNum / 10 == deviceSerNum / 10))
                             foundNorDrive = true;
                         // Serials are compared by integer division, so a disk belongs to a
-                        // controller when both serials fall in the same ZONE_COL-sized block. For
+                        // controller when both serials fall in the same block of ten. For
                         // example, with a divisor of 10, 1234 and 1237 both give 123 and match,
                         // while 1234 and 1241 do not.
-                        if (Model.ToString() == "Talvevan RAM DISK USB Device" && (serNum / ZONE_COL == deviceSerNum / ZONE_COL))
+                        if (Model.ToString() == "Talvevan RAM DISK USB Device" && (serNum / 10 == deviceSerNum / 10))
                             foundRamDrive = true;
 
                         // if foundNorDrive is true, then we need to discover the logical drive letter 
@@ -286,11 +286,11 @@ namespace ModbusEditor
                         foundRamDrive = false;
                         foundSDDrive = false;
                         // if Model = Talvevan NOR FLASH USB Device, then that's the RMA NOR Drive
-                        if (Model.ToString() == "Talvevan MICRO SD USB Device" && (serNum / ZONE_COL == deviceSerNum / ZONE_COL))
+                        if (Model.ToString() == "Talvevan MICRO SD USB Device" && (serNum / 10 == deviceSerNum / 10))
                             foundSDDrive = true;
-                        if (Model.ToString() == "Talvevan NOR FLASH USB Device" && (serNum / ZONE_COL == deviceSerNum / ZONE_COL))
+                        if (Model.ToString() == "Talvevan NOR FLASH USB Device" && (serNum / 10 == deviceSerNum / 10))
                             foundNorDrive = true;
-                        if (Model.ToString() == "Talvevan RAM DISK USB Device" && (serNum / ZONE_COL == deviceSerNum / ZONE_COL))
+                        if (Model.ToString() == "Talvevan RAM DISK USB Device" && (serNum / 10 == deviceSerNum / 10))
                             foundRamDrive = true;
                         // if foundNorDrive is true, then we need to discover the logical drive letter 
                         // and we know that both the RAM drive and the NOR drive are mounted in Windoze
@@ -478,7 +478,7 @@ namespace ModbusEditor
             // them stops their labels from updating.
             mountRAMBtn.Name = "ram";
             mountRAMBtn.BackColor = Color.LightBlue;
-            mountRAMBtn.Height = REPR_COL;
+            mountRAMBtn.Height = 23;
             mountRAMBtn.Width = 152;
             if (ramName != "")
             {
@@ -495,7 +495,7 @@ namespace ModbusEditor
             mountSDBtn.Click += new System.EventHandler(mount1Button_Click);
             mountSDBtn.Name = "sd";
             mountSDBtn.BackColor = Color.LightBlue;
-            mountSDBtn.Height = REPR_COL;
+            mountSDBtn.Height = 23;
             mountSDBtn.Width = 152;
             if (sdName != "")
             {
@@ -518,7 +518,7 @@ namespace ModbusEditor
             tt.SetToolTip(mountNORBtn, "Mount this drive and select location to write CSV files to the RMAP device.");
             mountNORBtn.Tag = bDevice;
             mountNORBtn.BackColor = Color.CornflowerBlue;
-            mountNORBtn.Height = REPR_COL;
+            mountNORBtn.Height = 23;
             mountNORBtn.Width = 152;
 
             if (norName != "")
@@ -538,7 +538,7 @@ namespace ModbusEditor
             resetButton.Click += new System.EventHandler(resetButton_Click);
 
             resetButton.BackColor = Color.LightBlue;
-            resetButton.Height = REPR_COL;
+            resetButton.Height = 23;
             resetButton.Width = 152;
             resetButton.Text = "Reset " + bDevice.DeviceInfo.SerialNumber;
             resetButton.Dock = DockStyle.Fill;
@@ -561,7 +561,7 @@ namespace ModbusEditor
             mountRAMBtn.Tag = pDevice;
             mountRAMBtn.Click += new System.EventHandler(mountPGRamButton_Click);
             mountRAMBtn.Name = "pgram";
-            mountRAMBtn.Height = REPR_COL;
+            mountRAMBtn.Height = 23;
             mountRAMBtn.Width = 252;
             if (ramName != "")
             {
@@ -579,7 +579,7 @@ namespace ModbusEditor
             mountNORBtn.Click += new System.EventHandler(mountPGNORButton_Click);
             mountNORBtn.Name = "pgnor";
             mountNORBtn.Dock = DockStyle.Fill;
-            mountNORBtn.Height = REPR_COL;
+            mountNORBtn.Height = 23;
             mountNORBtn.Width = 252;
             if (norName != "")
             {
@@ -812,9 +812,9 @@ namespace ModbusEditor
                 System.Threading.Thread.Sleep(500);
             }
             int count = 0;
-            // After the tree is ready, this waits at most ZONE_COL polls of 500 ms for Modbus
+            // After the tree is ready, this waits at most 10 polls of 500 ms for Modbus
             // discovery. It then appends the tree whether or not discovery completed.
-            while (!myDeviceClass.ModbusDiscoveryComplete && count < ZONE_COL)
+            while (!myDeviceClass.ModbusDiscoveryComplete && count < 10)
             {
                 System.Threading.Thread.Sleep(500);
                 count++;
