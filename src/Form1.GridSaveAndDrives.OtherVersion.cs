@@ -582,14 +582,14 @@ namespace ModbusEditor
                 // Each mounted drive kind (1, 2, 3) gets its own unmount write. A NOR unmount also
                 // asks for a drive path rebuild.
                 if (DeviceToReset.RMAFlashDriveMounted)
-                    DeviceToReset.GoWriteEnum(102, DEVICE_NAME_COL, 1, 106);
+                    DeviceToReset.GoWriteEnum(102, 17, 1, 106);
                 if (DeviceToReset.RMANorDriveMounted)
                 {
-                    DeviceToReset.GoWriteEnum(102, DEVICE_NAME_COL, 2, 106);
+                    DeviceToReset.GoWriteEnum(102, 17, 2, 106);
                     cbResetDrivePath.Checked = true;
                 }
                 if (DeviceToReset.RMARAMDriveMounted)
-                    DeviceToReset.GoWriteEnum(102, DEVICE_NAME_COL, 3, 106);
+                    DeviceToReset.GoWriteEnum(102, 17, 3, 106);
             }
             int retry = 0;
             if (DeviceToReset != null)
@@ -598,9 +598,9 @@ namespace ModbusEditor
                 // drive reports as mounted.
                 while ((DeviceToReset.RMAFlashDriveMounted || DeviceToReset.RMANorDriveMounted || DeviceToReset.RMARAMDriveMounted) && retry < 5)
                 {
-                    DeviceToReset.GoReadEnum(102, CLASS_COL, 1); // "RMA Flash Drive"
-                    DeviceToReset.GoReadEnum(102, CLASS_COL, 2); //"RMA Nor Flash Drive"
-                    DeviceToReset.GoReadEnum(102, CLASS_COL, 3); //"RMA RAM Disk Drive"
+                    DeviceToReset.GoReadEnum(102, 11, 1); // "RMA Flash Drive"
+                    DeviceToReset.GoReadEnum(102, 11, 2); //"RMA Nor Flash Drive"
+                    DeviceToReset.GoReadEnum(102, 11, 3); //"RMA RAM Disk Drive"
                     Thread.Sleep(2000);
                     retry++;
                 }
