@@ -4,7 +4,7 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using System.IO;
-using WatbusApi;
+using Watlow.EZZone.Watbus;
 using System.Threading;
 using System.Management;
 using System.Security.Cryptography;
