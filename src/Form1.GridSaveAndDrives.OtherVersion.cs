@@ -45,11 +45,11 @@ namespace ModbusEditor
                         // A blank Class cell falls back to 100, so after the offset it adds
                         // nothing to the key. A null cell value throws here, and the catch below
                         // sets the key to 0.
-                        if (!int.TryParse((string)dgvr.Cells[0].Value.ToString(), out intClass))
+                        if (!int.TryParse(dgvr.Cells[0].Value.ToString(), out intClass))
                             intClass = 100;
-                        if (!int.TryParse((string)dgvr.Cells[1].Value.ToString(), out intInstance))
+                        if (!int.TryParse(dgvr.Cells[1].Value.ToString(), out intInstance))
                             intInstance = 0;
-                        if (!int.TryParse((string)dgvr.Cells[2].Value.ToString(), out intMember))
+                        if (!int.TryParse(dgvr.Cells[2].Value.ToString(), out intMember))
                             intMember = 0;
                         // Sort key for the CIP formats, with Class offset by 100 so Class 100
                         // sorts first. Example: Class 101, Instance 2, Member 3 gives 1*65536 +
