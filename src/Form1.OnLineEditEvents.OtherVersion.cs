@@ -395,7 +395,7 @@ namespace ModbusEditor
         {
             Button devBut = new Button();
             devBut.Tag = bDevice;
-            devBut.Click += new System.EventHandler(this.mount3Button_Click);
+            devBut.Click += new System.EventHandler(this.mountRAMButton_Click);
             devBut.Name = "ram";
             devBut.BackColor = Color.LightBlue;
             // All four buttons in a row share the height 23. The Reset button also fills its
@@ -415,7 +415,7 @@ namespace ModbusEditor
 
             Button devBut1 = new Button();
             devBut1.Tag = bDevice;
-            devBut1.Click += new System.EventHandler(this.mount1Button_Click);
+            devBut1.Click += new System.EventHandler(this.mountSDButton_Click);
             devBut1.Name = "sd";
             devBut1.BackColor = Color.LightBlue;
             devBut1.Height = 23;
@@ -433,7 +433,7 @@ namespace ModbusEditor
 
 
             Button norBut = new Button();
-            norBut.Click += new System.EventHandler(this.mount2Button_Click);
+            norBut.Click += new System.EventHandler(this.mountNORButton_Click);
             norBut.Name = "nor";
             ToolTip toolTip1 = new ToolTip();
             // Set up the ToolTip text for the Button.
@@ -521,17 +521,17 @@ namespace ModbusEditor
             Button btn = (Button)sender;
             MountRMADrive(btn, 1);
         }
-        private void mount1Button_Click(object sender, EventArgs e)
+        private void mountSDButton_Click(object sender, EventArgs e)
         {
             Button btn = (Button)sender;
             MountRMADrive(btn, 1);
         }
-        private void mount3Button_Click(object sender, EventArgs e)
+        private void mountRAMButton_Click(object sender, EventArgs e)
         {
             Button btn = (Button)sender;
             MountRMADrive(btn, 3);
         }
-        private void mount2Button_Click(object sender, EventArgs e)
+        private void mountNORButton_Click(object sender, EventArgs e)
         {
             Button btn = (Button)sender;
             MountRMADrive(btn, 2);

@@ -473,7 +473,7 @@ namespace ModbusEditor
         {
             Button mountRAMBtn = new Button();
             mountRAMBtn.Tag = bDevice;
-            mountRAMBtn.Click += new System.EventHandler(mount3Button_Click);
+            mountRAMBtn.Click += new System.EventHandler(mountRAMButton_Click);
             // populateRMAPButtons finds buttons by the names "ram", "nor" and "sd", so renaming
             // them stops their labels from updating.
             mountRAMBtn.Name = "ram";
@@ -492,7 +492,7 @@ namespace ModbusEditor
             }
             Button mountSDBtn = new Button();
             mountSDBtn.Tag = bDevice;
-            mountSDBtn.Click += new System.EventHandler(mount1Button_Click);
+            mountSDBtn.Click += new System.EventHandler(mountSDButton_Click);
             mountSDBtn.Name = "sd";
             mountSDBtn.BackColor = Color.LightBlue;
             mountSDBtn.Height = 23;
@@ -511,7 +511,7 @@ namespace ModbusEditor
             }
             Button mountNORBtn = new Button();
 
-            mountNORBtn.Click += new System.EventHandler(mount2Button_Click);
+            mountNORBtn.Click += new System.EventHandler(mountNORButton_Click);
             mountNORBtn.Name = "nor";
 
             ToolTip tt = new ToolTip();
@@ -613,19 +613,19 @@ namespace ModbusEditor
 
 
         }
-        void mount1Button_Click(object sender, EventArgs e)
+        void mountSDButton_Click(object sender, EventArgs e)
         {
             Button btn = (Button)sender;
             MountRMADrive(btn, 1);
 
         }
-        void mount3Button_Click(object sender, EventArgs e)
+        void mountRAMButton_Click(object sender, EventArgs e)
         {
             Button btn = (Button)sender;
             MountRMADrive(btn, 3);
 
         }
-        void mount2Button_Click(object sender, EventArgs e)
+        void mountNORButton_Click(object sender, EventArgs e)
         {
             Button btn = (Button)sender;
             MountRMADrive(btn, 2);
