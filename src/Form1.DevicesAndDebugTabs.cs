@@ -266,7 +266,7 @@ namespace ModbusEditor
         /// Rows are queued, not updated directly, so the grid is touched later from whatever drains
         /// ParameterSetQueue. This lets a caller hand over a row without being on the UI thread.
         /// </summary>
-        public void UpdateParamterSetGrid(DataGridViewRow RowToUpdate)
+        public void UpdateParameterSetGrid(DataGridViewRow RowToUpdate)
         {
             ParameterSetQueue.Enqueue(RowToUpdate);
         }
