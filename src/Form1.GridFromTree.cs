@@ -99,10 +99,10 @@ namespace ModbusEditor
                         // RowCount - 1 is usually the blank new row, whose address cell is empty,
                         // so the row before it is tried next. If neither address parses, numbering
                         // restarts from -2, which gives 0.
-                        if (dataGridOnLineEdit.Rows[dataGridOnLineEdit.RowCount - 1].Cells[4].Value != null &&
-                            dataGridOnLineEdit.Rows[dataGridOnLineEdit.RowCount - 1].Cells[4].Value.ToString() != "")
+                        if (dataGridOnLineEdit.Rows[dataGridOnLineEdit.RowCount - 1].Cells[REGISTER_COL].Value != null &&
+                            dataGridOnLineEdit.Rows[dataGridOnLineEdit.RowCount - 1].Cells[REGISTER_COL].Value.ToString() != "")
                         {         
-                            if (!int.TryParse(dataGridOnLineEdit.Rows[dataGridOnLineEdit.RowCount - 1].Cells[4].Value.ToString(), out ModbusOffset))
+                            if (!int.TryParse(dataGridOnLineEdit.Rows[dataGridOnLineEdit.RowCount - 1].Cells[REGISTER_COL].Value.ToString(), out ModbusOffset))
                             {
                                 ModbusOffset = -2;
                             }
@@ -110,10 +110,10 @@ namespace ModbusEditor
                         else
                         {
                             if (dataGridOnLineEdit.RowCount >= 2 &&
-                                dataGridOnLineEdit.Rows[dataGridOnLineEdit.RowCount - 2].Cells[4].Value != null &&
-                            dataGridOnLineEdit.Rows[dataGridOnLineEdit.RowCount - 2].Cells[4].Value.ToString() != "")
+                                dataGridOnLineEdit.Rows[dataGridOnLineEdit.RowCount - 2].Cells[REGISTER_COL].Value != null &&
+                            dataGridOnLineEdit.Rows[dataGridOnLineEdit.RowCount - 2].Cells[REGISTER_COL].Value.ToString() != "")
                             {
-                                if (!int.TryParse(dataGridOnLineEdit.Rows[dataGridOnLineEdit.RowCount - 2].Cells[4].Value.ToString(), out ModbusOffset))
+                                if (!int.TryParse(dataGridOnLineEdit.Rows[dataGridOnLineEdit.RowCount - 2].Cells[REGISTER_COL].Value.ToString(), out ModbusOffset))
                                 {
                                     ModbusOffset = -2;
                                 }
@@ -165,15 +165,15 @@ namespace ModbusEditor
                             // 999999 marks a parameter with no device register, so it falls back
                             // to the computed address even when device addresses are requested.
                             if (cbUseDeviceAddresses.Checked && ((ModbusGridInfo)classNode.Nodes[chIndex2].Tag).Register != 999999)
-                                dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[4].Value = ((ModbusGridInfo)classNode.Nodes[chIndex2].Tag).Register;
+                                dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[REGISTER_COL].Value = ((ModbusGridInfo)classNode.Nodes[chIndex2].Tag).Register;
                             else
-                                dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[4].Value = ModbusOffset + (RowOffset * 2);
+                                dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[REGISTER_COL].Value = ModbusOffset + (RowOffset * 2);
 
 
 
-                            dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[6].Value = ((ModbusGridInfo)classNode.Tag).MemberInfo + " " + Inst.ToString();
-                            dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[8].Value= ((ModbusGridInfo)classNode.Tag).Bus.ToString();
-                            dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[9].Value= ((ModbusGridInfo)classNode.Tag).Segment.ToString();
+                            dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[HEADER_COL].Value = ((ModbusGridInfo)classNode.Tag).MemberInfo + " " + Inst.ToString();
+                            dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[BUS_COL].Value= ((ModbusGridInfo)classNode.Tag).Bus.ToString();
+                            dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[SEGMENT_COL].Value= ((ModbusGridInfo)classNode.Tag).Segment.ToString();
                             // RMAP devices always get zone "0", whatever zone the tree data holds.
                             if (DevObj.Type == "RMAP")
                                 dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[ZONE_COL].Value = "0";
@@ -192,12 +192,12 @@ namespace ModbusEditor
                             // port. Otherwise the port defaults to "100".
                             int PortIndex = DraggedTreeNode.Text.IndexOf("CIP:") + 4;
                             if (PortIndex > 3) //we found the CIP port!
-                                dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[0].Value = DraggedTreeNode.Text.Substring(PortIndex, DraggedTreeNode.Text.Length - PortIndex);
+                                dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[CIP_CLASS_COL].Value = DraggedTreeNode.Text.Substring(PortIndex, DraggedTreeNode.Text.Length - PortIndex);
                             else
-                                dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[0].Value = "100";
-                            dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[1].Value = Inst.ToString();
-                            dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[2].Value = ((ModbusGridInfo)classNode.Tag).Member.ToString();
-                            dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[3].Value = "";
+                                dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[CIP_CLASS_COL].Value = "100";
+                            dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[CIP_INSTANCE_COL].Value = Inst.ToString();
+                            dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[CIP_ATTRIBUTE_COL].Value = ((ModbusGridInfo)classNode.Tag).Member.ToString();
+                            dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[CIP_IMPLICIT_COL].Value = "";
                             dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[CLASS_COL].Value = ((ModbusGridInfo)classNode.Tag).Class.ToString();
                             dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[INSTANCE_COL].Value = Inst.ToString();
                             dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[MEMBER_COL].Value = ((ModbusGridInfo)classNode.Tag).Member.ToString();
@@ -205,9 +205,9 @@ namespace ModbusEditor
                           
                                 dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[DESCRIPTION_COL].Value = ((ModbusGridInfo)classNode.Tag).MemberInfo + " " + Inst.ToString();
                           
-                            dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[16].Value = Stuff[0];
+                            dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[CLASS_NAME_COL].Value = Stuff[0];
                             dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[DEVICE_NAME_COL].Value = ((ModbusGridInfo)classNode.Tag).DeviceInfo;
-                            dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[7].Value = ((ModbusGridInfo)classNode.Tag).FormatInfo;
+                            dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[FORMAT_COL].Value = ((ModbusGridInfo)classNode.Tag).FormatInfo;
                             if (((ModbusGridInfo)classNode.Tag).DataType == "Unknown")
                                 dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[DATA_TYPE_COL].Value = ((ModbusGridInfo)classNode.Tag).DataType;
                             dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[DATA_TYPE_COL].Value = ((ModbusGridInfo)classNode.Tag).DataType;
@@ -233,7 +233,7 @@ namespace ModbusEditor
                                          Inst.ToString();
                             // Slashes and spaces are stripped so the id is a single token.
                             UDID = UDID.Replace("/", "");
-                            dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[5].Value = UDID.Replace(" ", "");
+                            dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[TOKEN_COL].Value = UDID.Replace(" ", "");
                             RowOffset++;
                             chIndex2++;
                         }
@@ -255,13 +255,13 @@ namespace ModbusEditor
 
                             dataGridOnLineEdit.Rows.Add();
                             if (cbUseDeviceAddresses.Checked && ((ModbusGridInfo)DraggedTreeNode.Nodes[chIndex2].Tag).Register != 999999)
-                                dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[4].Value = ((ModbusGridInfo)DraggedTreeNode.Nodes[chIndex2].Tag).Register;
+                                dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[REGISTER_COL].Value = ((ModbusGridInfo)DraggedTreeNode.Nodes[chIndex2].Tag).Register;
                             else
-                                dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[4].Value = ModbusOffset + (RowOffset * 2);
+                                dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[REGISTER_COL].Value = ModbusOffset + (RowOffset * 2);
 
-                            dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[6].Value = ((ModbusGridInfo)DraggedTreeNode.Tag).MemberInfo + " " + Inst.ToString();
-                            dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[8].Value = ((ModbusGridInfo)DraggedTreeNode.Tag).Bus.ToString();
-                            dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[9].Value = ((ModbusGridInfo)DraggedTreeNode.Tag).Segment.ToString();
+                            dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[HEADER_COL].Value = ((ModbusGridInfo)DraggedTreeNode.Tag).MemberInfo + " " + Inst.ToString();
+                            dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[BUS_COL].Value = ((ModbusGridInfo)DraggedTreeNode.Tag).Bus.ToString();
+                            dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[SEGMENT_COL].Value = ((ModbusGridInfo)DraggedTreeNode.Tag).Segment.ToString();
                             if (DevObj.Type == "RMAP")
                                 dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[ZONE_COL].Value = "0";
                             else
@@ -276,21 +276,21 @@ namespace ModbusEditor
                             }
                             int PortIndex = DraggedTreeNode.Parent.Text.IndexOf("CIP:") + 4;
                             if (PortIndex > 3) //we found the CIP port!
-                                dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[0].Value = DraggedTreeNode.Parent.Text.Substring(PortIndex, DraggedTreeNode.Parent.Text.Length - PortIndex);
+                                dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[CIP_CLASS_COL].Value = DraggedTreeNode.Parent.Text.Substring(PortIndex, DraggedTreeNode.Parent.Text.Length - PortIndex);
                             else
-                                dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[0].Value = "100";
-                            dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[1].Value = Inst.ToString();
-                            dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[2].Value = ((ModbusGridInfo)DraggedTreeNode.Tag).Member.ToString();
-                            dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[3].Value = "";
+                                dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[CIP_CLASS_COL].Value = "100";
+                            dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[CIP_INSTANCE_COL].Value = Inst.ToString();
+                            dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[CIP_ATTRIBUTE_COL].Value = ((ModbusGridInfo)DraggedTreeNode.Tag).Member.ToString();
+                            dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[CIP_IMPLICIT_COL].Value = "";
                             dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[CLASS_COL].Value = ((ModbusGridInfo)DraggedTreeNode.Tag).Class.ToString();
                             dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[INSTANCE_COL].Value = Inst.ToString();
                             dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[MEMBER_COL].Value = ((ModbusGridInfo)DraggedTreeNode.Tag).Member.ToString();
                             dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[REFRESH_COL].Value = ((ModbusGridInfo)DraggedTreeNode.Tag).RefreshCount.ToString();
                                 dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[DESCRIPTION_COL].Value = ((ModbusGridInfo)DraggedTreeNode.Tag).MemberInfo + " " + Inst.ToString();
                           
-                            dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[16].Value = Stuff[0];
+                            dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[CLASS_NAME_COL].Value = Stuff[0];
                             dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[DEVICE_NAME_COL].Value = ((ModbusGridInfo)DraggedTreeNode.Tag).DeviceInfo;
-                            dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[7].Value = ((ModbusGridInfo)DraggedTreeNode.Tag).FormatInfo;
+                            dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[FORMAT_COL].Value = ((ModbusGridInfo)DraggedTreeNode.Tag).FormatInfo;
                             dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[DATA_TYPE_COL].Value = ((ModbusGridInfo)DraggedTreeNode.Tag).DataType;
                             dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[ACCESS_COL].Value = ((ModbusGridInfo)DraggedTreeNode.Tag).Access;
                             dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[REGISTER_COUNT_COL].Value = ((ModbusGridInfo)DraggedTreeNode.Tag).WordCount;
@@ -306,7 +306,7 @@ namespace ModbusEditor
                                          ((ModbusGridInfo)DraggedTreeNode.Tag).Member.ToString() + "I" +
                                          Inst.ToString();
                             UDID = UDID.Replace("/", "");
-                            dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[5].Value = UDID.Replace(" ", "");
+                            dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[TOKEN_COL].Value = UDID.Replace(" ", "");
                             RowOffset++;
                             chIndex2++;
                         }
@@ -322,13 +322,13 @@ namespace ModbusEditor
 
                         dataGridOnLineEdit.Rows.Add();
                         if (cbUseDeviceAddresses.Checked && ((ModbusGridInfo)DraggedTreeNode.Tag).Register != 999999)
-                            dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[4].Value = ((ModbusGridInfo)DraggedTreeNode.Tag).Register;
+                            dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[REGISTER_COL].Value = ((ModbusGridInfo)DraggedTreeNode.Tag).Register;
                         else
-                            dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[4].Value = ModbusOffset + (RowOffset * 2);
+                            dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[REGISTER_COL].Value = ModbusOffset + (RowOffset * 2);
 
-                        dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[6].Value = ((ModbusGridInfo)DraggedTreeNode.Parent.Tag).MemberInfo + " " + ((ModbusGridInfo)DraggedTreeNode.Tag).Instance.ToString();
-                        dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[8].Value = ((ModbusGridInfo)DraggedTreeNode.Parent.Tag).Bus.ToString();
-                        dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[9].Value = ((ModbusGridInfo)DraggedTreeNode.Parent.Tag).Segment.ToString();
+                        dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[HEADER_COL].Value = ((ModbusGridInfo)DraggedTreeNode.Parent.Tag).MemberInfo + " " + ((ModbusGridInfo)DraggedTreeNode.Tag).Instance.ToString();
+                        dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[BUS_COL].Value = ((ModbusGridInfo)DraggedTreeNode.Parent.Tag).Bus.ToString();
+                        dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[SEGMENT_COL].Value = ((ModbusGridInfo)DraggedTreeNode.Parent.Tag).Segment.ToString();
                         if (DevObj.Type == "RMAP")
                             dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[ZONE_COL].Value = "0";
                         else
@@ -345,21 +345,21 @@ namespace ModbusEditor
                         // drop levels.
                         int PortIndex = DraggedTreeNode.Parent.Parent.Text.IndexOf("CIP:") + 4;
                         if (PortIndex > 3) //we found the CIP port!
-                            dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[0].Value = DraggedTreeNode.Parent.Parent.Text.Substring(PortIndex, DraggedTreeNode.Parent.Parent.Text.Length - PortIndex);
+                            dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[CIP_CLASS_COL].Value = DraggedTreeNode.Parent.Parent.Text.Substring(PortIndex, DraggedTreeNode.Parent.Parent.Text.Length - PortIndex);
                         else
-                            dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[0].Value = "100";
+                            dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[CIP_CLASS_COL].Value = "100";
 
-                        dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[1].Value = ((ModbusGridInfo)DraggedTreeNode.Tag).Instance.ToString();
-                        dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[2].Value = ((ModbusGridInfo)DraggedTreeNode.Parent.Tag).Member.ToString();
-                        dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[3].Value = "";
+                        dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[CIP_INSTANCE_COL].Value = ((ModbusGridInfo)DraggedTreeNode.Tag).Instance.ToString();
+                        dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[CIP_ATTRIBUTE_COL].Value = ((ModbusGridInfo)DraggedTreeNode.Parent.Tag).Member.ToString();
+                        dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[CIP_IMPLICIT_COL].Value = "";
                         dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[CLASS_COL].Value = ((ModbusGridInfo)DraggedTreeNode.Parent.Tag).Class.ToString();
                         dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[INSTANCE_COL].Value = ((ModbusGridInfo)DraggedTreeNode.Tag).Instance.ToString();
                         dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[MEMBER_COL].Value = ((ModbusGridInfo)DraggedTreeNode.Parent.Tag).Member.ToString();
                         dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[REFRESH_COL].Value = ((ModbusGridInfo)DraggedTreeNode.Parent.Tag).RefreshCount.ToString();
                             dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[DESCRIPTION_COL].Value = ((ModbusGridInfo)DraggedTreeNode.Parent.Tag).MemberInfo + " " + ((ModbusGridInfo)DraggedTreeNode.Tag).Instance.ToString();
-                        dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[16].Value = Stuff[0];
+                        dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[CLASS_NAME_COL].Value = Stuff[0];
                         dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[DEVICE_NAME_COL].Value = ((ModbusGridInfo)DraggedTreeNode.Parent.Tag).DeviceInfo;
-                        dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[7].Value = ((ModbusGridInfo)DraggedTreeNode.Parent.Tag).FormatInfo;
+                        dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[FORMAT_COL].Value = ((ModbusGridInfo)DraggedTreeNode.Parent.Tag).FormatInfo;
                         dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[DATA_TYPE_COL].Value = ((ModbusGridInfo)DraggedTreeNode.Parent.Tag).DataType;
                         dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[ACCESS_COL].Value = ((ModbusGridInfo)DraggedTreeNode.Parent.Tag).Access;
                         dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[REGISTER_COUNT_COL].Value = ((ModbusGridInfo)DraggedTreeNode.Parent.Tag).WordCount;
@@ -373,7 +373,7 @@ namespace ModbusEditor
                                       ((ModbusGridInfo)DraggedTreeNode.Parent.Tag).Member.ToString() + "I" +
                                       ((ModbusGridInfo)DraggedTreeNode.Tag).Instance.ToString();
                         UDID = UDID.Replace("/", "");
-                        dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[5].Value = UDID.Replace(" ", "");
+                        dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[TOKEN_COL].Value = UDID.Replace(" ", "");
                         // RowOffset is still advanced here, although only one row is added per
                         // level 3 drop.
                         RowOffset++;
