@@ -132,11 +132,11 @@ namespace ModbusEditor
                     {
                         // Value.ToString() throws on an empty cell, and the catch below turns that
                         // into key 0 for the row.
-                        if (!Int32.TryParse(dgvr.Cells[0].Value.ToString(), out higherCip))
+                        if (!Int32.TryParse(dgvr.Cells[CIP_CLASS_COL].Value.ToString(), out higherCip))
                             higherCip = 100;
-                        if (!Int32.TryParse(dgvr.Cells[1].Value.ToString(), out mediumCip))
+                        if (!Int32.TryParse(dgvr.Cells[CIP_INSTANCE_COL].Value.ToString(), out mediumCip))
                             mediumCip = 0;
-                        if (!Int32.TryParse(dgvr.Cells[2].Value.ToString(), out lowerCip))
+                        if (!Int32.TryParse(dgvr.Cells[CIP_ATTRIBUTE_COL].Value.ToString(), out lowerCip))
                             lowerCip = 0;
                         // Packs the three CIP cells into one sortable key, giving the first cell
                         // 16 bits of room and the other two 8 bits each. Example: 101, 2, 3 gives
@@ -162,7 +162,7 @@ namespace ModbusEditor
                 // Modbus lists sort on column 4, which the file loader fills with an int parsed
                 // from the first field. Cells typed into the grid may not be ints, so their order
                 // against loaded rows isn't guaranteed.
-                DataGridViewColumn column = dataGridOnLineEdit.Columns[4];   //register
+                DataGridViewColumn column = dataGridOnLineEdit.Columns[REGISTER_COL];   //register
                 dataGridOnLineEdit.Sort(column, ListSortDirection.Ascending);
             }
         }
@@ -173,7 +173,7 @@ namespace ModbusEditor
         /// </summary>
         private void dataGridOnLineEdit_SortCompare(object sender, DataGridViewSortCompareEventArgs e)
         {
-            if (e.Column.Index == 0)
+            if (e.Column.Index == CIP_CLASS_COL)
             {
                 try
                 {
@@ -578,8 +578,8 @@ namespace ModbusEditor
                     // class, instance, member, representation, value.
                     if (cbCsvFormatSelect.Text == "Sys Config")
                     {
-                        dataGridOnLineEdit.Rows[row].Cells[8].Value = values[cellcounter++]; //bus
-                        dataGridOnLineEdit.Rows[row].Cells[9].Value = values[cellcounter++]; //seg
+                        dataGridOnLineEdit.Rows[row].Cells[BUS_COL].Value = values[cellcounter++]; //bus
+                        dataGridOnLineEdit.Rows[row].Cells[SEGMENT_COL].Value = values[cellcounter++]; //seg
                         dataGridOnLineEdit.Rows[row].Cells[ZONE_COL].Value = values[cellcounter++];
                         dataGridOnLineEdit.Rows[row].Cells[CLASS_COL].Value = values[cellcounter++];
                         dataGridOnLineEdit.Rows[row].Cells[INSTANCE_COL].Value = values[cellcounter++];
@@ -595,18 +595,18 @@ namespace ModbusEditor
                     }
                     else if (cbCsvFormatSelect.Text == "Data Log")
                     {
-                        dataGridOnLineEdit.Rows[row].Cells[6].Value = values[cellcounter++];
-                        dataGridOnLineEdit.Rows[row].Cells[7].Value = values[cellcounter++];
+                        dataGridOnLineEdit.Rows[row].Cells[HEADER_COL].Value = values[cellcounter++];
+                        dataGridOnLineEdit.Rows[row].Cells[FORMAT_COL].Value = values[cellcounter++];
                     }
                     else if (cbCsvFormatSelect.Text == "Https")
                     {
-                        dataGridOnLineEdit.Rows[row].Cells[5].Value = values[cellcounter++];
+                        dataGridOnLineEdit.Rows[row].Cells[TOKEN_COL].Value = values[cellcounter++];
                     }
                     else if (cbCsvFormatSelect.Text.ToUpper().Contains("MODBUS"))
                     {
                         // The Modbus register is stored as an int so the sort on column 4 orders
                         // by number. A value that isn't a number throws, and the line is not loaded.
-                        dataGridOnLineEdit.Rows[row].Cells[4].Value = int.Parse(values[cellcounter++]);
+                        dataGridOnLineEdit.Rows[row].Cells[REGISTER_COL].Value = int.Parse(values[cellcounter++]);
                     }
 
                     // The fields for the chosen format come first in each line, then the shared
@@ -616,20 +616,20 @@ namespace ModbusEditor
                     {
                         if (cbCsvFormatSelect.Text == "DeviceNet" || cbCsvFormatSelect.Text == "Ethernet IP")
                         {
-                            dataGridOnLineEdit.Rows[row].Cells[0].Value = values[cellcounter++];
-                            dataGridOnLineEdit.Rows[row].Cells[1].Value = values[cellcounter++];
-                            dataGridOnLineEdit.Rows[row].Cells[2].Value = values[cellcounter++];
-                            dataGridOnLineEdit.Rows[row].Cells[3].Value = values[cellcounter++];
+                            dataGridOnLineEdit.Rows[row].Cells[CIP_CLASS_COL].Value = values[cellcounter++];
+                            dataGridOnLineEdit.Rows[row].Cells[CIP_INSTANCE_COL].Value = values[cellcounter++];
+                            dataGridOnLineEdit.Rows[row].Cells[CIP_ATTRIBUTE_COL].Value = values[cellcounter++];
+                            dataGridOnLineEdit.Rows[row].Cells[CIP_IMPLICIT_COL].Value = values[cellcounter++];
                         }
-                        dataGridOnLineEdit.Rows[row].Cells[8].Value = values[cellcounter++]; //bus
-                        dataGridOnLineEdit.Rows[row].Cells[9].Value = values[cellcounter++]; //seg
+                        dataGridOnLineEdit.Rows[row].Cells[BUS_COL].Value = values[cellcounter++]; //bus
+                        dataGridOnLineEdit.Rows[row].Cells[SEGMENT_COL].Value = values[cellcounter++]; //seg
                         dataGridOnLineEdit.Rows[row].Cells[ZONE_COL].Value = values[cellcounter++];
                         dataGridOnLineEdit.Rows[row].Cells[CLASS_COL].Value = values[cellcounter++];
                         dataGridOnLineEdit.Rows[row].Cells[INSTANCE_COL].Value = values[cellcounter++];
                         dataGridOnLineEdit.Rows[row].Cells[MEMBER_COL].Value = values[cellcounter++];
                         dataGridOnLineEdit.Rows[row].Cells[REFRESH_COL].Value = values[cellcounter++];
                         dataGridOnLineEdit.Rows[row].Cells[DESCRIPTION_COL].Value = values[cellcounter++];
-                        dataGridOnLineEdit.Rows[row].Cells[16].Value = values[cellcounter++];
+                        dataGridOnLineEdit.Rows[row].Cells[CLASS_NAME_COL].Value = values[cellcounter++];
                         dataGridOnLineEdit.Rows[row].Cells[DEVICE_NAME_COL].Value = values[cellcounter++];
                         dataGridOnLineEdit.Rows[row].Cells[DATA_TYPE_COL].Value = values[cellcounter++];
                         dataGridOnLineEdit.Rows[row].Cells[REGISTER_COUNT_COL].Value = values[cellcounter++];
