@@ -57,7 +57,7 @@ namespace ModbusEditor
                         tn = TreeNodeFindNode(reportRow, true);
                         // A row fails only when it has no match and a non-blank first cell, so the
                         // blank last row never blocks the reports.
-                        if (tn == null && reportRow.Cells[0].Value != null && reportRow.Cells[0].Value.ToString().Trim() != "") //last row is null
+                        if (tn == null && reportRow.Cells[CIP_CLASS_COL].Value != null && reportRow.Cells[CIP_CLASS_COL].Value.ToString().Trim() != "") //last row is null
                             result1 = false;
                     }
                     if (result1)
@@ -124,7 +124,7 @@ namespace ModbusEditor
                         }
                         if ((classInfoArray != null) && (classInfoArray.Count() > 0))
                         {
-                            dataGridOnLineEdit.Rows[reportRow.Index].Cells[16].Value = classInfoArray[0];
+                            dataGridOnLineEdit.Rows[reportRow.Index].Cells[CLASS_NAME_COL].Value = classInfoArray[0];
                         }
                         // The device details are written into the row before it is serialized, so
                         // both report files include them.
