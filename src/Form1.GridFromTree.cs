@@ -19,7 +19,7 @@ namespace ModbusEditor
         {
           
             DeviceClass DevObj;
-            string[] Stuff = null;
+            string[] classInfoArray = null;
             int ModbusOffset;
 
             int RowOffset = 1;
@@ -181,11 +181,11 @@ namespace ModbusEditor
                                 dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[ZONE_COL].Value = ((ModbusGridInfo)classNode.Tag).Zone.ToString();
                             try
                             {
-                                Stuff = ((ModbusGridInfo)classNode.Tag).ClassInfo.Split(new char[] { ':' });
+                                classInfoArray = ((ModbusGridInfo)classNode.Tag).ClassInfo.Split(new char[] { ':' });
                             }
                             catch
                             {
-                                Stuff[0] = ((ModbusGridInfo)classNode.Tag).ClassInfo;
+                                classInfoArray[0] = ((ModbusGridInfo)classNode.Tag).ClassInfo;
                             }
                             // IndexOf returns -1 when "CIP:" is missing, which makes PortIndex 3.
                             // Only a value above 3 means the text after "CIP:" can be used as the
@@ -205,7 +205,7 @@ namespace ModbusEditor
                           
                                 dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[DESCRIPTION_COL].Value = ((ModbusGridInfo)classNode.Tag).MemberInfo + " " + Inst.ToString();
                           
-                            dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[CLASS_NAME_COL].Value = Stuff[0];
+                            dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[CLASS_NAME_COL].Value = classInfoArray[0];
                             dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[DEVICE_NAME_COL].Value = ((ModbusGridInfo)classNode.Tag).DeviceInfo;
                             dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[FORMAT_COL].Value = ((ModbusGridInfo)classNode.Tag).FormatInfo;
                             if (((ModbusGridInfo)classNode.Tag).DataType == "Unknown")
@@ -219,7 +219,7 @@ namespace ModbusEditor
                             dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[VALUE_COL].Value = ((ModbusGridInfo)classNode.Nodes[chIndex2].Tag).ValueString;
                             // Only the first three characters of the text before the first ':' in
                             // ClassInfo go into the id.
-                            string ClassName = Stuff[0].Length > 3 ? Stuff[0].Substring(0, 3) : Stuff[0];
+                            string ClassName = classInfoArray[0].Length > 3 ? classInfoArray[0].Substring(0, 3) : classInfoArray[0];
                             // The unique id is built only from these fields, so dropping the same
                             // parameter twice gives the same id twice. Example: Zone 1, ClassInfo
                             // "Analog:x", Class 5, MemberInfo "Set Point", Member 3 and instance 2
@@ -268,11 +268,11 @@ namespace ModbusEditor
                                 dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[ZONE_COL].Value = ((ModbusGridInfo)DraggedTreeNode.Tag).Zone.ToString();
                             try
                             {
-                                Stuff = ((ModbusGridInfo)DraggedTreeNode.Tag).ClassInfo.Split(new char[] { ':' });
+                                classInfoArray = ((ModbusGridInfo)DraggedTreeNode.Tag).ClassInfo.Split(new char[] { ':' });
                             }
                             catch
                             {
-                                Stuff[0] = ((ModbusGridInfo)DraggedTreeNode.Tag).ClassInfo;
+                                classInfoArray[0] = ((ModbusGridInfo)DraggedTreeNode.Tag).ClassInfo;
                             }
                             int PortIndex = DraggedTreeNode.Parent.Text.IndexOf("CIP:") + 4;
                             if (PortIndex > 3) //we found the CIP port!
@@ -288,7 +288,7 @@ namespace ModbusEditor
                             dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[REFRESH_COL].Value = ((ModbusGridInfo)DraggedTreeNode.Tag).RefreshCount.ToString();
                                 dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[DESCRIPTION_COL].Value = ((ModbusGridInfo)DraggedTreeNode.Tag).MemberInfo + " " + Inst.ToString();
                           
-                            dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[CLASS_NAME_COL].Value = Stuff[0];
+                            dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[CLASS_NAME_COL].Value = classInfoArray[0];
                             dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[DEVICE_NAME_COL].Value = ((ModbusGridInfo)DraggedTreeNode.Tag).DeviceInfo;
                             dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[FORMAT_COL].Value = ((ModbusGridInfo)DraggedTreeNode.Tag).FormatInfo;
                             dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[DATA_TYPE_COL].Value = ((ModbusGridInfo)DraggedTreeNode.Tag).DataType;
@@ -298,7 +298,7 @@ namespace ModbusEditor
                             // class node, not the instance child.
                             dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[REPR_COL].Value = ((ModbusGridInfo)DraggedTreeNode.Tag).Representation.ToString();
                             dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[VALUE_COL].Value = ((ModbusGridInfo)DraggedTreeNode.Nodes[chIndex2].Tag).ValueString;
-                            string ClassName = Stuff[0].Length > 3 ? Stuff[0].Substring(0, 3) : Stuff[0];
+                            string ClassName = classInfoArray[0].Length > 3 ? classInfoArray[0].Substring(0, 3) : classInfoArray[0];
                             string UDID = "Z" + ((ModbusGridInfo)DraggedTreeNode.Tag).Zone.ToString() +
                                          ClassName +
                                          ((ModbusGridInfo)DraggedTreeNode.Tag).Class.ToString() +
@@ -335,11 +335,11 @@ namespace ModbusEditor
                             dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[ZONE_COL].Value = ((ModbusGridInfo)DraggedTreeNode.Parent.Tag).Zone.ToString();
                         try
                         {
-                            Stuff = ((ModbusGridInfo)DraggedTreeNode.Parent.Tag).ClassInfo.Split(new char[] { ':' });
+                            classInfoArray = ((ModbusGridInfo)DraggedTreeNode.Parent.Tag).ClassInfo.Split(new char[] { ':' });
                         }
                         catch
                         {
-                            Stuff[0] = ((ModbusGridInfo)DraggedTreeNode.Parent.Tag).ClassInfo;
+                            classInfoArray[0] = ((ModbusGridInfo)DraggedTreeNode.Parent.Tag).ClassInfo;
                         }
                         // The port text is read from the level 1 ancestor, just as for the other
                         // drop levels.
@@ -357,7 +357,7 @@ namespace ModbusEditor
                         dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[MEMBER_COL].Value = ((ModbusGridInfo)DraggedTreeNode.Parent.Tag).Member.ToString();
                         dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[REFRESH_COL].Value = ((ModbusGridInfo)DraggedTreeNode.Parent.Tag).RefreshCount.ToString();
                             dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[DESCRIPTION_COL].Value = ((ModbusGridInfo)DraggedTreeNode.Parent.Tag).MemberInfo + " " + ((ModbusGridInfo)DraggedTreeNode.Tag).Instance.ToString();
-                        dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[CLASS_NAME_COL].Value = Stuff[0];
+                        dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[CLASS_NAME_COL].Value = classInfoArray[0];
                         dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[DEVICE_NAME_COL].Value = ((ModbusGridInfo)DraggedTreeNode.Parent.Tag).DeviceInfo;
                         dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[FORMAT_COL].Value = ((ModbusGridInfo)DraggedTreeNode.Parent.Tag).FormatInfo;
                         dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[DATA_TYPE_COL].Value = ((ModbusGridInfo)DraggedTreeNode.Parent.Tag).DataType;
@@ -365,7 +365,7 @@ namespace ModbusEditor
                         dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[REGISTER_COUNT_COL].Value = ((ModbusGridInfo)DraggedTreeNode.Parent.Tag).WordCount;
                         dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[REPR_COL].Value = ((ModbusGridInfo)DraggedTreeNode.Parent.Tag).Representation.ToString();
                         dataGridOnLineEdit.Rows[dataGridOnLineEdit.Rows.Count - 2].Cells[VALUE_COL].Value = ((ModbusGridInfo)DraggedTreeNode.Tag).ValueString;
-                        string ClassName = Stuff[0].Length > 3 ? Stuff[0].Substring(0, 3) : Stuff[0];
+                        string ClassName = classInfoArray[0].Length > 3 ? classInfoArray[0].Substring(0, 3) : classInfoArray[0];
                         string UDID = "Z" + ((ModbusGridInfo)DraggedTreeNode.Parent.Tag).Zone.ToString() +
                                       ClassName +
                                       ((ModbusGridInfo)DraggedTreeNode.Parent.Tag).Class.ToString() +
