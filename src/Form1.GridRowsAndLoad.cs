@@ -268,13 +268,13 @@ namespace ModbusEditor
                 treeViewOnLineEdit.BeginUpdate();
                 // Three node levels are walked. Only the third level holds ModbusGridInfo tags,
                 // and the cast throws if any node at that level has a different tag.
-                foreach (TreeNode xyTreeNode in treeViewOnLineEdit.Nodes)
-                    foreach (TreeNode yzTreeNode in xyTreeNode.Nodes)
-                        foreach (TreeNode zxTreeNode in yzTreeNode.Nodes)
-                            if (((ModbusGridInfo) zxTreeNode.Tag).DataType.ToUpper() == "STRING")
+                foreach (TreeNode deviceNode in treeViewOnLineEdit.Nodes)
+                    foreach (TreeNode classNode in deviceNode.Nodes)
+                        foreach (TreeNode memberNode in classNode.Nodes)
+                            if (((ModbusGridInfo) memberNode.Tag).DataType.ToUpper() == "STRING")
                             {
                                 // Greys out string parameters for register-based formats.
-                                zxTreeNode.ForeColor = Color.LightGray;
+                                memberNode.ForeColor = Color.LightGray;
                             }
                 treeViewOnLineEdit.EndUpdate();
             }
@@ -283,12 +283,12 @@ namespace ModbusEditor
                 BtnSortOnLineEdit.Enabled = false;
                 ttCbCsv.SetToolTip(btnExportToFile, "Save the parameter list to a file on the RMA PLUS or PC.");
                 treeViewOnLineEdit.BeginUpdate();
-                foreach (TreeNode xyTreeNode in treeViewOnLineEdit.Nodes)
-                    foreach (TreeNode yzTreeNode in xyTreeNode.Nodes)
-                        foreach (TreeNode zxTreeNode in yzTreeNode.Nodes)
-                            if (((ModbusGridInfo) zxTreeNode.Tag).DataType.ToUpper() == "STRING")
+                foreach (TreeNode deviceNode in treeViewOnLineEdit.Nodes)
+                    foreach (TreeNode classNode in deviceNode.Nodes)
+                        foreach (TreeNode memberNode in classNode.Nodes)
+                            if (((ModbusGridInfo) memberNode.Tag).DataType.ToUpper() == "STRING")
                             {
-                                zxTreeNode.ForeColor = Color.Black;
+                                memberNode.ForeColor = Color.Black;
                             }
                 treeViewOnLineEdit.EndUpdate();
             }
