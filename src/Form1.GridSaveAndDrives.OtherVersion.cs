@@ -4,7 +4,7 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using System.IO;
-using WatbusApi;
+using Watlow.EZZone.Watbus;
 using System.Threading;
 using System.Management;
 using System.Security.Cryptography;
@@ -45,11 +45,11 @@ namespace ModbusEditor
                         // A blank Class cell falls back to 100, so after the offset it adds
                         // nothing to the key. A null cell value throws here, and the catch below
                         // sets the key to 0.
-                        if (!int.TryParse((string)dgvr.Cells[0].Value.ToString(), out intClass))
+                        if (!int.TryParse(dgvr.Cells[0].Value.ToString(), out intClass))
                             intClass = 100;
-                        if (!int.TryParse((string)dgvr.Cells[1].Value.ToString(), out intInstance))
+                        if (!int.TryParse(dgvr.Cells[1].Value.ToString(), out intInstance))
                             intInstance = 0;
-                        if (!int.TryParse((string)dgvr.Cells[2].Value.ToString(), out intMember))
+                        if (!int.TryParse(dgvr.Cells[2].Value.ToString(), out intMember))
                             intMember = 0;
                         // Sort key for the CIP formats, with Class offset by 100 so Class 100
                         // sorts first. Example: Class 101, Instance 2, Member 3 gives 1*65536 +
@@ -582,14 +582,14 @@ namespace ModbusEditor
                 // Each mounted drive kind (1, 2, 3) gets its own unmount write. A NOR unmount also
                 // asks for a drive path rebuild.
                 if (DeviceToReset.RMAFlashDriveMounted)
-                    DeviceToReset.GoWriteEnum(102, DEVICE_NAME_COL, 1, 106);
+                    DeviceToReset.GoWriteEnum(102, 17, 1, 106);
                 if (DeviceToReset.RMANorDriveMounted)
                 {
-                    DeviceToReset.GoWriteEnum(102, DEVICE_NAME_COL, 2, 106);
+                    DeviceToReset.GoWriteEnum(102, 17, 2, 106);
                     cbResetDrivePath.Checked = true;
                 }
                 if (DeviceToReset.RMARAMDriveMounted)
-                    DeviceToReset.GoWriteEnum(102, DEVICE_NAME_COL, 3, 106);
+                    DeviceToReset.GoWriteEnum(102, 17, 3, 106);
             }
             int retry = 0;
             if (DeviceToReset != null)
@@ -598,9 +598,9 @@ namespace ModbusEditor
                 // drive reports as mounted.
                 while ((DeviceToReset.RMAFlashDriveMounted || DeviceToReset.RMANorDriveMounted || DeviceToReset.RMARAMDriveMounted) && retry < 5)
                 {
-                    DeviceToReset.GoReadEnum(102, CLASS_COL, 1); // "RMA Flash Drive"
-                    DeviceToReset.GoReadEnum(102, CLASS_COL, 2); //"RMA Nor Flash Drive"
-                    DeviceToReset.GoReadEnum(102, CLASS_COL, 3); //"RMA RAM Disk Drive"
+                    DeviceToReset.GoReadEnum(102, 11, 1); // "RMA Flash Drive"
+                    DeviceToReset.GoReadEnum(102, 11, 2); //"RMA Nor Flash Drive"
+                    DeviceToReset.GoReadEnum(102, 11, 3); //"RMA RAM Disk Drive"
                     Thread.Sleep(2000);
                     retry++;
                 }

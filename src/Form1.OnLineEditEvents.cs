@@ -112,13 +112,13 @@ namespace ModbusEditor
                             }
                         }
                         // if Model = Talvevan NOR FLASH USB Device, then that's the POWERGLIDE NOR Drive
-                        if (Model.ToString() == "Talvevan NOR FLASH USB Device" && (serNum / ZONE_COL == deviceSerNum / ZONE_COL))
+                        if (Model.ToString() == "Talvevan NOR FLASH USB Device" && (serNum / 10 == deviceSerNum / 10))
                             foundNorDrive = true;
                         // Serials are compared by integer division, so a disk belongs to a
-                        // controller when both serials fall in the same ZONE_COL-sized block. For
+                        // controller when both serials fall in the same block of ten. For
                         // example, with a divisor of 10, 1234 and 1237 both give 123 and match,
                         // while 1234 and 1241 do not.
-                        if (Model.ToString() == "Talvevan RAM DISK USB Device" && (serNum / ZONE_COL == deviceSerNum / ZONE_COL))
+                        if (Model.ToString() == "Talvevan RAM DISK USB Device" && (serNum / 10 == deviceSerNum / 10))
                             foundRamDrive = true;
 
                         // if foundNorDrive is true, then we need to discover the logical drive letter 
@@ -286,11 +286,11 @@ namespace ModbusEditor
                         foundRamDrive = false;
                         foundSDDrive = false;
                         // if Model = Talvevan NOR FLASH USB Device, then that's the RMA NOR Drive
-                        if (Model.ToString() == "Talvevan MICRO SD USB Device" && (serNum / ZONE_COL == deviceSerNum / ZONE_COL))
+                        if (Model.ToString() == "Talvevan MICRO SD USB Device" && (serNum / 10 == deviceSerNum / 10))
                             foundSDDrive = true;
-                        if (Model.ToString() == "Talvevan NOR FLASH USB Device" && (serNum / ZONE_COL == deviceSerNum / ZONE_COL))
+                        if (Model.ToString() == "Talvevan NOR FLASH USB Device" && (serNum / 10 == deviceSerNum / 10))
                             foundNorDrive = true;
-                        if (Model.ToString() == "Talvevan RAM DISK USB Device" && (serNum / ZONE_COL == deviceSerNum / ZONE_COL))
+                        if (Model.ToString() == "Talvevan RAM DISK USB Device" && (serNum / 10 == deviceSerNum / 10))
                             foundRamDrive = true;
                         // if foundNorDrive is true, then we need to discover the logical drive letter 
                         // and we know that both the RAM drive and the NOR drive are mounted in Windoze
@@ -416,10 +416,10 @@ namespace ModbusEditor
             foreach (TreeNode deviceNode in treeViewOnLineEdit.Nodes)
             {
                 // This selects tree nodes for USB-connected PG controllers that are not yet in
-                // PGUSBDevice and that have discovered the tree class.
+                // PGUSBDevice and that have discovered class 102, which marks drive volumes.
                 if (deviceNode.Text.StartsWith("PG") && deviceNode.Text.Contains("USB")
                     && PGUSBDevice.Find(delegate(DeviceClass d) { return d == ((DeviceClass)deviceNode.Tag); }) == null
-                    && ((DeviceClass)deviceNode.Tag).DiscoveredClasses.Find(delegate(ClassInfoClass C) { return C.ClassId == (int)TreeGridIdType.TreeId_ClassId; }) != null)
+                    && ((DeviceClass)deviceNode.Tag).DiscoveredClasses.Find(delegate(ClassInfoClass C) { return C.ClassId == 102; }) != null)
                 {
                     DeviceClass myDeviceClass = (DeviceClass)deviceNode.Tag;
                     try
@@ -433,7 +433,7 @@ namespace ModbusEditor
                         // buttons.
                         serNum = 8888;
                     }
-                    ClassInfoClass formInfoClass = myDeviceClass.DiscoveredClasses.Find(delegate(ClassInfoClass C) { return C.ClassId == (int)TreeGridIdType.TreeId_ClassId; });
+                    ClassInfoClass formInfoClass = myDeviceClass.DiscoveredClasses.Find(delegate(ClassInfoClass C) { return C.ClassId == 102; });
 
 
                     if (formInfoClass != null && !deviceNode.ToolTipText.Contains("Volumes"))
@@ -473,12 +473,12 @@ namespace ModbusEditor
         {
             Button mountRAMBtn = new Button();
             mountRAMBtn.Tag = bDevice;
-            mountRAMBtn.Click += new System.EventHandler(mount3Button_Click);
+            mountRAMBtn.Click += new System.EventHandler(mountRAMButton_Click);
             // populateRMAPButtons finds buttons by the names "ram", "nor" and "sd", so renaming
             // them stops their labels from updating.
             mountRAMBtn.Name = "ram";
             mountRAMBtn.BackColor = Color.LightBlue;
-            mountRAMBtn.Height = REPR_COL;
+            mountRAMBtn.Height = 23;
             mountRAMBtn.Width = 152;
             if (ramName != "")
             {
@@ -492,10 +492,10 @@ namespace ModbusEditor
             }
             Button mountSDBtn = new Button();
             mountSDBtn.Tag = bDevice;
-            mountSDBtn.Click += new System.EventHandler(mount1Button_Click);
+            mountSDBtn.Click += new System.EventHandler(mountSDButton_Click);
             mountSDBtn.Name = "sd";
             mountSDBtn.BackColor = Color.LightBlue;
-            mountSDBtn.Height = REPR_COL;
+            mountSDBtn.Height = 23;
             mountSDBtn.Width = 152;
             if (sdName != "")
             {
@@ -511,14 +511,14 @@ namespace ModbusEditor
             }
             Button mountNORBtn = new Button();
 
-            mountNORBtn.Click += new System.EventHandler(mount2Button_Click);
+            mountNORBtn.Click += new System.EventHandler(mountNORButton_Click);
             mountNORBtn.Name = "nor";
 
             ToolTip tt = new ToolTip();
             tt.SetToolTip(mountNORBtn, "Mount this drive and select location to write CSV files to the RMAP device.");
             mountNORBtn.Tag = bDevice;
             mountNORBtn.BackColor = Color.CornflowerBlue;
-            mountNORBtn.Height = REPR_COL;
+            mountNORBtn.Height = 23;
             mountNORBtn.Width = 152;
 
             if (norName != "")
@@ -538,7 +538,7 @@ namespace ModbusEditor
             resetButton.Click += new System.EventHandler(resetButton_Click);
 
             resetButton.BackColor = Color.LightBlue;
-            resetButton.Height = REPR_COL;
+            resetButton.Height = 23;
             resetButton.Width = 152;
             resetButton.Text = "Reset " + bDevice.DeviceInfo.SerialNumber;
             resetButton.Dock = DockStyle.Fill;
@@ -561,7 +561,7 @@ namespace ModbusEditor
             mountRAMBtn.Tag = pDevice;
             mountRAMBtn.Click += new System.EventHandler(mountPGRamButton_Click);
             mountRAMBtn.Name = "pgram";
-            mountRAMBtn.Height = REPR_COL;
+            mountRAMBtn.Height = 23;
             mountRAMBtn.Width = 252;
             if (ramName != "")
             {
@@ -579,7 +579,7 @@ namespace ModbusEditor
             mountNORBtn.Click += new System.EventHandler(mountPGNORButton_Click);
             mountNORBtn.Name = "pgnor";
             mountNORBtn.Dock = DockStyle.Fill;
-            mountNORBtn.Height = REPR_COL;
+            mountNORBtn.Height = 23;
             mountNORBtn.Width = 252;
             if (norName != "")
             {
@@ -613,19 +613,19 @@ namespace ModbusEditor
 
 
         }
-        void mount1Button_Click(object sender, EventArgs e)
+        void mountSDButton_Click(object sender, EventArgs e)
         {
             Button btn = (Button)sender;
             MountRMADrive(btn, 1);
 
         }
-        void mount3Button_Click(object sender, EventArgs e)
+        void mountRAMButton_Click(object sender, EventArgs e)
         {
             Button btn = (Button)sender;
             MountRMADrive(btn, 3);
 
         }
-        void mount2Button_Click(object sender, EventArgs e)
+        void mountNORButton_Click(object sender, EventArgs e)
         {
             Button btn = (Button)sender;
             MountRMADrive(btn, 2);
@@ -812,9 +812,9 @@ namespace ModbusEditor
                 System.Threading.Thread.Sleep(500);
             }
             int count = 0;
-            // After the tree is ready, this waits at most ZONE_COL polls of 500 ms for Modbus
+            // After the tree is ready, this waits at most 10 polls of 500 ms for Modbus
             // discovery. It then appends the tree whether or not discovery completed.
-            while (!myDeviceClass.ModbusDiscoveryComplete && count < ZONE_COL)
+            while (!myDeviceClass.ModbusDiscoveryComplete && count < 10)
             {
                 System.Threading.Thread.Sleep(500);
                 count++;
@@ -913,7 +913,7 @@ namespace ModbusEditor
 
         private void treeViewOnLineEdit_NodeMouseHover(object sender, TreeNodeMouseHoverEventArgs e)
         {
-            if(e.Node.Level == (int)TreeGridIdType.TreeId_Property)
+            if(e.Node.Level == 3)
             {
                 // The label shows whatever ToolTipText holds after GetNodeCurrentValue runs, until
                 // TimerGuiRefresh_Tick shows the value read.
@@ -941,7 +941,7 @@ namespace ModbusEditor
                 // A right click does not change the TreeView selection, so the clicked node is
                 // selected here; the grid is filled from the selection.
                 treeViewOnLineEdit.SelectedNode = e.Node;
-                if (treeViewOnLineEdit.SelectedNode.Level >= (int)TreeGridIdType.TreeId_Device && e.Button == MouseButtons.Right)
+                if (treeViewOnLineEdit.SelectedNode.Level >= 1 && e.Button == MouseButtons.Right)
                 {
                     SuperPopulateGridFromTree(treeViewOnLineEdit.SelectedNode);
 
