@@ -416,10 +416,10 @@ namespace ModbusEditor
             foreach (TreeNode deviceNode in treeViewOnLineEdit.Nodes)
             {
                 // This selects tree nodes for USB-connected PG controllers that are not yet in
-                // PGUSBDevice and that have discovered class 102, which marks drive volumes.
+                // PGUSBDevice and that have discovered the tree class.
                 if (deviceNode.Text.StartsWith("PG") && deviceNode.Text.Contains("USB")
                     && PGUSBDevice.Find(delegate(DeviceClass d) { return d == ((DeviceClass)deviceNode.Tag); }) == null
-                    && ((DeviceClass)deviceNode.Tag).DiscoveredClasses.Find(delegate(ClassInfoClass C) { return C.ClassId == 102; }) != null)
+                    && ((DeviceClass)deviceNode.Tag).DiscoveredClasses.Find(delegate(ClassInfoClass C) { return C.ClassId == (int)TreeGridIdType.TreeId_ClassId; }) != null)
                 {
                     DeviceClass myDeviceClass = (DeviceClass)deviceNode.Tag;
                     try
@@ -433,7 +433,7 @@ namespace ModbusEditor
                         // buttons.
                         serNum = 8888;
                     }
-                    ClassInfoClass formInfoClass = myDeviceClass.DiscoveredClasses.Find(delegate(ClassInfoClass C) { return C.ClassId == 102; });
+                    ClassInfoClass formInfoClass = myDeviceClass.DiscoveredClasses.Find(delegate(ClassInfoClass C) { return C.ClassId == (int)TreeGridIdType.TreeId_ClassId; });
 
 
                     if (formInfoClass != null && !deviceNode.ToolTipText.Contains("Volumes"))
@@ -913,7 +913,7 @@ namespace ModbusEditor
 
         private void treeViewOnLineEdit_NodeMouseHover(object sender, TreeNodeMouseHoverEventArgs e)
         {
-            if(e.Node.Level == 3)
+            if(e.Node.Level == (int)TreeGridIdType.TreeId_Property)
             {
                 // The label shows whatever ToolTipText holds after GetNodeCurrentValue runs, until
                 // TimerGuiRefresh_Tick shows the value read.
@@ -941,7 +941,7 @@ namespace ModbusEditor
                 // A right click does not change the TreeView selection, so the clicked node is
                 // selected here; the grid is filled from the selection.
                 treeViewOnLineEdit.SelectedNode = e.Node;
-                if (treeViewOnLineEdit.SelectedNode.Level >= 1 && e.Button == MouseButtons.Right)
+                if (treeViewOnLineEdit.SelectedNode.Level >= (int)TreeGridIdType.TreeId_Device && e.Button == MouseButtons.Right)
                 {
                     SuperPopulateGridFromTree(treeViewOnLineEdit.SelectedNode);
 
