@@ -59,9 +59,7 @@ namespace ModbusEditor
             while (ScanLoops < (25 + 20) || SerialFoundSecondPass)
             {
                 SuperReloadDeviceTree();
-                // ZONE_COL is used here as a sleep time in milliseconds, and further down as a
-                // loop bound and a batch size. Changing it changes all of these at once.
-                Thread.Sleep(ZONE_COL);
+                Thread.Sleep(10);
                 if (SerialFoundFirstPass)
                 {
                     SerialReadActive = 0;
@@ -256,8 +254,8 @@ namespace ModbusEditor
         }
 
         /// <summary>
-        /// Blocks the UI thread. Each class is polled at most KEY_COL times with a ZONE_COL ms
-        /// sleep between polls, so the worst case is classes x KEY_COL x ZONE_COL ms.
+        /// Blocks the UI thread. Each class is polled at most 20 times with a 10 ms
+        /// sleep between polls, so the worst case is classes x 20 x 10 ms.
         /// </summary>
         private void SuperGetSerialMemberInstances(DeviceClass Device)
         {
@@ -265,7 +263,7 @@ namespace ModbusEditor
             foreach (ClassInfoClass DiscoveredClass in Device.DiscoveredClasses)
             {
                 int FindCounts = 0;
-                while ((DiscoveredClass.InstancesFound == false || DiscoveredClass.MembersFound == false) && FindCounts < KEY_COL)
+                while ((DiscoveredClass.InstancesFound == false || DiscoveredClass.MembersFound == false) && FindCounts < 20)
                 {
                     if (DiscoveredClass.InstancesRequested == false)
                     {
@@ -282,7 +280,7 @@ namespace ModbusEditor
                         DiscoveredClass.MemberList = new List<byte>();
                         Device.RequestMemberList(DiscoveredClass.ClassId);
                     }
-                    Thread.Sleep(ZONE_COL);
+                    Thread.Sleep(10);
                     FindCounts++;
                 }
             }
@@ -345,15 +343,15 @@ namespace ModbusEditor
                     {
                         // Both flags are set to true at the start of each round and cleared by any
                         // class still missing, so the loop keeps going until every class has
-                        // answered or ZONE_COL rounds have run.
-                        while ((!MyDevice.AllInstancesKnown || !MyDevice.AllMembersKnown) && ScanScanInstanceCount < ZONE_COL)
+                        // answered or 10 rounds have run.
+                        while ((!MyDevice.AllInstancesKnown || !MyDevice.AllMembersKnown) && ScanScanInstanceCount < 10)
                         {
                             MyDevice.AllMembersKnown = true;
                             MyDevice.AllInstancesKnown = true;
                             foreach (ClassInfoClass DiscoveredClass in MyDevice.DiscoveredClasses)
                             {
                                 int Find = 0;
-                                while ((!DiscoveredClass.InstancesFound || !DiscoveredClass.MembersFound) && Find < KEY_COL)
+                                while ((!DiscoveredClass.InstancesFound || !DiscoveredClass.MembersFound) && Find < 20)
                                 {
                                     if (DiscoveredClass.InstancesRequested == false)
                                     {
@@ -367,7 +365,7 @@ namespace ModbusEditor
                                         DiscoveredClass.MemberList = new List<byte>();
                                         MyDevice.RequestMemberList(DiscoveredClass.ClassId);
                                     }
-                                    Thread.Sleep(ZONE_COL);
+                                    Thread.Sleep(10);
                                     Find++;
                                 }
 
@@ -527,10 +525,10 @@ namespace ModbusEditor
                         Cmis.Add(MyCmi);    //Very first values in the list
                         Nodes.Add(node);
                     }
-                    // A batch is sent once ZONE_COL requests have been collected or the last
+                    // A batch is sent once 10 requests have been collected or the last
                     // member has been reached. For example, with 10 members the check passes when
                     // counter reaches 9.
-                    while (Cmis.Count >= ZONE_COL || counter >= treeViewOnLineEdit.SelectedNode.Nodes.Count-1) //Last node = number of nodes - 1 
+                    while (Cmis.Count >= 10 || counter >= treeViewOnLineEdit.SelectedNode.Nodes.Count-1) //Last node = number of nodes - 1 
                     {
                         ParameterClass MyParameterCmi = new ParameterClass();
 
@@ -555,7 +553,7 @@ namespace ModbusEditor
                                 }
                                 else
                                 {
-                                    Thread.Sleep(ZONE_COL);
+                                    Thread.Sleep(10);
                                     Cmis.Clear();
                                     Nodes.Clear();
                                 }
@@ -573,7 +571,7 @@ namespace ModbusEditor
                                     }
                                     else
                                     {
-                                        Thread.Sleep(ZONE_COL);
+                                        Thread.Sleep(10);
                                     }
                                 }
                                 treeViewOnLineEdit.EndUpdate();
@@ -694,7 +692,7 @@ namespace ModbusEditor
                     }
                     // This uses the same batching rule and the same failure handling as in the
                     // mouse-down handler.
-                    while (Cmis.Count >= ZONE_COL || counter >= treeViewOnLineEdit.SelectedNode.Nodes.Count-1) //Last node = number of nodes - 1 
+                    while (Cmis.Count >= 10 || counter >= treeViewOnLineEdit.SelectedNode.Nodes.Count-1) //Last node = number of nodes - 1 
                     {
                         ParameterClass MyCmi = new ParameterClass();
 
@@ -715,7 +713,7 @@ namespace ModbusEditor
                                 }
                                 else
                                 {
-                                    Thread.Sleep(ZONE_COL);
+                                    Thread.Sleep(10);
                                     Cmis.Clear();
                                     Nodes.Clear();
                                 }
@@ -731,7 +729,7 @@ namespace ModbusEditor
                                     }
                                     else
                                     {
-                                        Thread.Sleep(ZONE_COL);
+                                        Thread.Sleep(10);
                                     }
                                 }
                                 treeViewOnLineEdit.EndUpdate();

@@ -74,13 +74,13 @@ namespace ModbusEditor
             //*************************find serial devices
             DelayCounter = 30;
             // This runs exactly 45 passes. The first pass sets DelayCounter to 0, so passes 1 to
-            // 30 each add a 300 ms sleep, about 9 s in all, on top of the ZONE_COL sleep. Boolean1
+            // 30 each add a 300 ms sleep, about 9 s in all, on top of the 10 ms sleep. Boolean1
             // goes false on pass 31 and never keeps the loop past Counter 45. The UI thread is
             // blocked throughout, so labels are repainted with Refresh.
             while (Counter < 45 || Boolean1)
             {
                 SuperReloadDeviceTree();
-                Thread.Sleep(ZONE_COL);
+                Thread.Sleep(10);
                 if (FirstTime)
                 {
                     DelayCounter = 0;
@@ -285,9 +285,9 @@ namespace ModbusEditor
             {
                 IRetries = 0;
 
-                // This blocks the UI thread for up to KEY_COL × ZONE_COL ms per class. Each list
+                // This blocks the UI thread for up to 20 × 10 ms per class. Each list
                 // is requested at most once per class.
-                while ((!C.InstancesFound || !C.MembersFound) && IRetries < KEY_COL)
+                while ((!C.InstancesFound || !C.MembersFound) && IRetries < 20)
                 {
                     if (!C.InstancesRequested)
                     {
@@ -302,7 +302,7 @@ namespace ModbusEditor
                         C.MemberList = new List<byte>();
                         Device.RequestMemberList(C.ClassId);
                     }
-                    Thread.Sleep(ZONE_COL);
+                    Thread.Sleep(10);
                     IRetries++;
                 }
             }
@@ -381,16 +381,16 @@ namespace ModbusEditor
 
                         // Each round first assumes everything is known, then clears the flags for
                         // any class still missing its lists. The Requested flags stop requests
-                        // from being resent, so later rounds only wait. The worst case is ZONE_COL
-                        // rounds × classes × KEY_COL × ZONE_COL ms.
-                        while ((!Device.AllInstancesKnown || !Device.AllMembersKnown) && SubRetries < ZONE_COL)
+                        // from being resent, so later rounds only wait. The worst case is 10
+                        // rounds × classes × 20 × 10 ms.
+                        while ((!Device.AllInstancesKnown || !Device.AllMembersKnown) && SubRetries < 10)
                         {
                             Device.AllMembersKnown = true;
                             Device.AllInstancesKnown = true;
                             foreach (ClassInfoClass C in Device.DiscoveredClasses)
                             {
                                 int nStopCounter = 0;
-                                while ((!C.InstancesFound || !C.MembersFound) && nStopCounter < KEY_COL)
+                                while ((!C.InstancesFound || !C.MembersFound) && nStopCounter < 20)
                                 {
                                     if (!C.InstancesRequested)
                                     {
@@ -406,7 +406,7 @@ namespace ModbusEditor
                                         Device.RequestMemberList(C.ClassId);
                                     }
 
-                                    Thread.Sleep(ZONE_COL);
+                                    Thread.Sleep(10);
                                     nStopCounter++;
                                 }
                                 if (!C.InstancesFound)
@@ -596,11 +596,11 @@ namespace ModbusEditor
                             PullSubNodes.Add(InstanceNode);
                         }
 
-                        // A batch is read when ZONE_COL entries are queued, or on the last child,
+                        // A batch is read when 10 entries are queued, or on the last child,
                         // when Ctr equals Nodes.Count - 1. With 5 children, that is when Ctr
                         // reaches 4. An empty list breaks out, and that is the only exit once the
                         // condition holds.
-                        while (GenericWatbusCmiList.Count >= ZONE_COL || Ctr >= treeViewOnLineEdit.SelectedNode.Nodes.Count - 1)
+                        while (GenericWatbusCmiList.Count >= 10 || Ctr >= treeViewOnLineEdit.SelectedNode.Nodes.Count - 1)
                         {
                             ParameterClass Parameter = new ParameterClass();
                             // Parameter is filled from the child that triggered the read, not from
@@ -616,7 +616,7 @@ namespace ModbusEditor
                                 if (Device1.DiscoveredFunctionsNames.Contains("ReadRandomAny"))
                                 {
                                     treeViewOnLineEdit.BeginUpdate();
-                                    // A failed batch read waits ZONE_COL ms and, like the single
+                                    // A failed batch read waits 10 ms and, like the single
                                     // reads, is cleared; its children keep "---" and are read
                                     // again on the next click.
                                     if (OnLineEditor.GetRandomNames(Device1, GenericWatbusCmiList, GenericWatbusCmiAttributeList, Parameter
@@ -627,7 +627,7 @@ namespace ModbusEditor
                                     }
                                     else
                                     {
-                                        Thread.Sleep(ZONE_COL);
+                                        Thread.Sleep(10);
                                         GenericWatbusCmiList.Clear();
                                         PullSubNodes.Clear();
                                     }
@@ -638,7 +638,7 @@ namespace ModbusEditor
                                     treeViewOnLineEdit.BeginUpdate();
 
                                     // Single reads are not retried. A failed read only waits
-                                    // ZONE_COL ms, and the list is cleared afterwards whatever the
+                                    // 10 ms, and the list is cleared afterwards whatever the
                                     // results were.
                                     for (int k = 0; k < GenericWatbusCmiList.Count; k++)
                                     {
@@ -649,7 +649,7 @@ namespace ModbusEditor
                                         }
                                         else
                                         {
-                                            Thread.Sleep(ZONE_COL);
+                                            Thread.Sleep(10);
                                         }
                                     }
                                     treeViewOnLineEdit.EndUpdate();
@@ -786,7 +786,7 @@ namespace ModbusEditor
                         PullSubNodes.Add(InstanceNode);
                     }
 
-                    while (GenericWatbusCmiList.Count >= ZONE_COL || Ctr >= treeViewOnLineEdit.SelectedNode.Nodes.Count - 1)
+                    while (GenericWatbusCmiList.Count >= 10 || Ctr >= treeViewOnLineEdit.SelectedNode.Nodes.Count - 1)
                     {
                         ParameterClass Parameter = new ParameterClass();
                         Parameter.Class = ((ModbusGridInfo)InstanceNode.Tag).Class;
@@ -806,7 +806,7 @@ namespace ModbusEditor
                                 }
                                 else
                                 {
-                                    Thread.Sleep(ZONE_COL);
+                                    Thread.Sleep(10);
                                     GenericWatbusCmiList.Clear();
                                     PullSubNodes.Clear();
                                 }
@@ -824,7 +824,7 @@ namespace ModbusEditor
                                     }
                                     else
                                     {
-                                        Thread.Sleep(ZONE_COL);
+                                        Thread.Sleep(10);
                                     }
                                 }
                                 treeViewOnLineEdit.EndUpdate();
