@@ -338,13 +338,13 @@ namespace ModbusEditor
                         TimeOutCountInstance --;
                     }
 
-                    int ScanScanInstanceCount = 0;
+                    int ScanInstanceCount = 0;
                     if (MyDevice.ClassesKnown && MyDevice.ConnectionType != "Serial")
                     {
                         // Both flags are set to true at the start of each round and cleared by any
                         // class still missing, so the loop keeps going until every class has
                         // answered or 10 rounds have run.
-                        while ((!MyDevice.AllInstancesKnown || !MyDevice.AllMembersKnown) && ScanScanInstanceCount < 10)
+                        while ((!MyDevice.AllInstancesKnown || !MyDevice.AllMembersKnown) && ScanInstanceCount < 10)
                         {
                             MyDevice.AllMembersKnown = true;
                             MyDevice.AllInstancesKnown = true;
@@ -372,7 +372,7 @@ namespace ModbusEditor
                                 if (DiscoveredClass.InstancesFound == false) MyDevice.AllInstancesKnown = false;
                                 if (DiscoveredClass.MembersFound == false) MyDevice.AllMembersKnown = false;
                             }
-                            ScanScanInstanceCount++;
+                            ScanInstanceCount++;
                         }
                     }
                     // AllDiscovered together with AddedToTree stops a device from being built into
@@ -495,11 +495,11 @@ namespace ModbusEditor
             List<Talvevan.EZZone.Watbus.Cmi> Cmis = new List<Talvevan.EZZone.Watbus.Cmi>();
             List<TreeNode> Nodes = new List<TreeNode>();
 
-            List<AttributeId> MyAttributmCollection = new List<AttributeId>();
-            MyAttributmCollection.Add(AttributeId.Value);
-            MyAttributmCollection.Add(AttributeId.TsmId);
-            MyAttributmCollection.Add(AttributeId.IdType);
-            MyAttributmCollection.Add(AttributeId.IdName);
+            List<AttributeId> MyAttributeCollection = new List<AttributeId>();
+            MyAttributeCollection.Add(AttributeId.Value);
+            MyAttributeCollection.Add(AttributeId.TsmId);
+            MyAttributeCollection.Add(AttributeId.IdType);
+            MyAttributeCollection.Add(AttributeId.IdName);
 
             //Get names for specific level instance nodes Can give detailed info. that a regular drag misses
             if (treeViewOnLineEdit.SelectedNode.Level == 1)
@@ -546,7 +546,7 @@ namespace ModbusEditor
                                 // When the call fails, the batch is cleared after a sleep, as
                                 // for single reads; its members keep "---" and are read again on
                                 // the next click.
-                                if (OnLineEditor.GetRandomNames(MyDevice, Cmis, MyAttributmCollection, MyParameterCmi, Nodes))
+                                if (OnLineEditor.GetRandomNames(MyDevice, Cmis, MyAttributeCollection, MyParameterCmi, Nodes))
                                 {
                                     Cmis.Clear();
                                     Nodes.Clear();
@@ -566,7 +566,7 @@ namespace ModbusEditor
                                 {
                                     // A failed single read is not retried. The batch is cleared
                                     // either way.
-                                    if (OnLineEditor.GetSingleNames(MyDevice, Cmis[i], MyAttributmCollection, MyParameterCmi, Nodes[i], false)) //For onLine tab
+                                    if (OnLineEditor.GetSingleNames(MyDevice, Cmis[i], MyAttributeCollection, MyParameterCmi, Nodes[i], false)) //For onLine tab
                                     {
                                     }
                                     else
@@ -664,11 +664,11 @@ namespace ModbusEditor
             List<Talvevan.EZZone.Watbus.Cmi> Cmis = new List<Talvevan.EZZone.Watbus.Cmi>();
             List<TreeNode> Nodes = new List<TreeNode>();
 
-            List<AttributeId> MyAttributmCollection = new List<AttributeId>();
-            MyAttributmCollection.Add(AttributeId.Value);
-            MyAttributmCollection.Add(AttributeId.TsmId);
-            MyAttributmCollection.Add(AttributeId.IdType);
-            MyAttributmCollection.Add(AttributeId.IdName);
+            List<AttributeId> MyAttributeCollection = new List<AttributeId>();
+            MyAttributeCollection.Add(AttributeId.Value);
+            MyAttributeCollection.Add(AttributeId.TsmId);
+            MyAttributeCollection.Add(AttributeId.IdType);
+            MyAttributeCollection.Add(AttributeId.IdName);
 
             //Get names for specific level instance nodes Can give detailed info. that a regular drag misses
             if (treeViewOnLineEdit.SelectedNode.Level == 1)
@@ -694,11 +694,11 @@ namespace ModbusEditor
                     // mouse-down handler.
                     while (Cmis.Count >= 10 || counter >= treeViewOnLineEdit.SelectedNode.Nodes.Count-1) //Last node = number of nodes - 1 
                     {
-                        ParameterClass MyCmi = new ParameterClass();
+                        ParameterClass MyParameterCmi = new ParameterClass();
 
-                        MyCmi.Class = ((ModbusGridInfo)node.Tag).Class;
-                        MyCmi.Member = ((ModbusGridInfo)node.Tag).Member;
-                        MyCmi.Instance = ((ModbusGridInfo)node.Nodes[0].Tag).Instance;
+                        MyParameterCmi.Class = ((ModbusGridInfo)node.Tag).Class;
+                        MyParameterCmi.Member = ((ModbusGridInfo)node.Tag).Member;
+                        MyParameterCmi.Instance = ((ModbusGridInfo)node.Nodes[0].Tag).Instance;
 
                         if (Cmis.Count > 0)
                         {
@@ -706,7 +706,7 @@ namespace ModbusEditor
                             if (MyDevice.DiscoveredFunctionsNames.Contains("ReadRandomAny"))   //If random Is available we can ignore the next code segment
                             {
                                 treeViewOnLineEdit.BeginUpdate();
-                                if (OnLineEditor.GetRandomNames(MyDevice, Cmis, MyAttributmCollection, MyCmi, Nodes)) //For onLine tab
+                                if (OnLineEditor.GetRandomNames(MyDevice, Cmis, MyAttributeCollection, MyParameterCmi, Nodes)) //For onLine tab
                                 {
                                     Cmis.Clear();
                                     Nodes.Clear();
@@ -724,7 +724,7 @@ namespace ModbusEditor
                                 treeViewOnLineEdit.BeginUpdate();
                                 for (int i = 0; i < Cmis.Count; i++)
                                 {
-                                    if (OnLineEditor.GetSingleNames(MyDevice, Cmis[i], MyAttributmCollection, MyCmi, Nodes[i], false)) //For onLine tab
+                                    if (OnLineEditor.GetSingleNames(MyDevice, Cmis[i], MyAttributeCollection, MyParameterCmi, Nodes[i], false)) //For onLine tab
                                     {
                                     }
                                     else
@@ -814,11 +814,11 @@ namespace ModbusEditor
             List<Talvevan.EZZone.Watbus.Cmi> Cmis = new List<Talvevan.EZZone.Watbus.Cmi>();
             List<TreeNode> Nodes = new List<TreeNode>();
 
-            List<AttributeId> MyAttributmCollection = new List<AttributeId>();
-            MyAttributmCollection.Add(AttributeId.Value);
-            MyAttributmCollection.Add(AttributeId.TsmId);
-            MyAttributmCollection.Add(AttributeId.IdType);
-            MyAttributmCollection.Add(AttributeId.IdName);
+            List<AttributeId> MyAttributeCollection = new List<AttributeId>();
+            MyAttributeCollection.Add(AttributeId.Value);
+            MyAttributeCollection.Add(AttributeId.TsmId);
+            MyAttributeCollection.Add(AttributeId.IdType);
+            MyAttributeCollection.Add(AttributeId.IdName);
 
             Talvevan.EZZone.Watbus.Cmi MyCmi = new Talvevan.EZZone.Watbus.Cmi();
             MyCmi.ClassId = ((ModbusGridInfo)InstanceNode.Tag).Class;
@@ -827,16 +827,16 @@ namespace ModbusEditor
             Cmis.Add(MyCmi);    //Very first values in the list
             Nodes.Add(InstanceNode);
 
-            ParameterClass MyCmi2 = new ParameterClass();
-            MyCmi2.Class = ((ModbusGridInfo)InstanceNode.Tag).Class;
-            MyCmi2.Member = ((ModbusGridInfo)InstanceNode.Tag).Member;
-            MyCmi2.Instance = ((ModbusGridInfo)InstanceNode.Tag).Instance;
+            ParameterClass MyParameterCmi = new ParameterClass();
+            MyParameterCmi.Class = ((ModbusGridInfo)InstanceNode.Tag).Class;
+            MyParameterCmi.Member = ((ModbusGridInfo)InstanceNode.Tag).Member;
+            MyParameterCmi.Instance = ((ModbusGridInfo)InstanceNode.Tag).Instance;
 
             if (Cmis.Count > 0)
             {
                 // From an instance node, Parent.Parent.Parent is the device node.
                 DeviceClass MyDevice = (DeviceClass)InstanceNode.Parent.Parent.Parent.Tag;
-                OnLineEditor.GetSingleNames(MyDevice, Cmis[0], MyAttributmCollection, MyCmi2, Nodes[0], true);    //For wfsCsvMaker
+                OnLineEditor.GetSingleNames(MyDevice, Cmis[0], MyAttributeCollection, MyParameterCmi, Nodes[0], true);    //For wfsCsvMaker
                 Cmis.Clear();
             }
         }

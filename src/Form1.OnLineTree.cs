@@ -39,7 +39,7 @@ namespace ModbusEditor
         {
             bool FirstTime = true;
             int DelayCounter = 0;
-            bool Boolean1 = false;
+            bool ExtendingScan = false;
             int Counter = 0; 
             //add device names to device list
             if (Devices.Count < 1)
@@ -74,10 +74,10 @@ namespace ModbusEditor
             //*************************find serial devices
             DelayCounter = 30;
             // This runs exactly 45 passes. The first pass sets DelayCounter to 0, so passes 1 to
-            // 30 each add a 300 ms sleep, about 9 s in all, on top of the 10 ms sleep. Boolean1
+            // 30 each add a 300 ms sleep, about 9 s in all, on top of the 10 ms sleep. ExtendingScan
             // goes false on pass 31 and never keeps the loop past Counter 45. The UI thread is
             // blocked throughout, so labels are repainted with Refresh.
-            while (Counter < 45 || Boolean1)
+            while (Counter < 45 || ExtendingScan)
             {
                 SuperReloadDeviceTree();
                 Thread.Sleep(10);
@@ -94,12 +94,12 @@ namespace ModbusEditor
                 }
                 if (DelayCounter < 30)
                 {
-                    Boolean1 = true;
+                    ExtendingScan = true;
                     DelayCounter++;
                     Thread.Sleep(300);
                 }
                 else
-                    Boolean1 = false;
+                    ExtendingScan = false;
 
                 SuperFindSerialClasses();
                 Counter++;
@@ -144,7 +144,7 @@ namespace ModbusEditor
 
 
             //********************************************device location combo box setup
-            Boolean Boolean2 = false;
+            Boolean WatbusPresent = false;
             foreach (TreeNode DeviceNode in treeViewOnLineEdit.Nodes)
             {
                 DeviceClass Device = (DeviceClass)DeviceNode.Tag;
@@ -161,7 +161,7 @@ namespace ModbusEditor
                         cbLocationSelector.Items.Add(Device.Type + " SN " + Device.DeviceInfo.SerialNumber + " IP " + Device.DeviceInfo.Location);
                 }
 
-                Boolean Boolean3 = false;
+                Boolean IsUsbFound = false;
                 // A USB entry requires a DiscoveryService pair whose location equals this device's
                 // location and whose serial string contains this device's serial number. It is a
                 // substring match, not an equality test.
@@ -170,14 +170,14 @@ namespace ModbusEditor
                     if (DiscoveryService.UsbLocationSerialNumbers[i].Item2.Equals(Device.DeviceInfo.Location)
                         && DiscoveryService.UsbLocationSerialNumbers[i].Item1.Contains(Device.DeviceInfo.SerialNumber))//USB
                     {
-                        Boolean3 = true;
+                        IsUsbFound = true;
                         break;
                     }
                 }
 
 
                 // CustomDeviceName must have at least three characters, or Substring throws here.
-                if (((Device.Type == "RMAP" || Device.Type == CustomDeviceName.Substring(0, 3)) && Device.ConnectionType == "WatbusUSB") && Boolean3 == true)
+                if (((Device.Type == "RMAP" || Device.Type == CustomDeviceName.Substring(0, 3)) && Device.ConnectionType == "WatbusUSB") && IsUsbFound == true)
                 {
                     if (Device.DeviceInfo.ModelNumber.StartsWith("AT"))
                     {
@@ -188,13 +188,13 @@ namespace ModbusEditor
                 }
                 //add to serial locations
                 if (Device.ConnectionType == "Watbus")
-                    Boolean2 = true;
+                    WatbusPresent = true;
                 // Every device node is greyed, whether or not it produced an entry.
                 DeviceNode.ForeColor = Color.LightGray;
                 
             }
             //***************************end add node locations to dropdown list
-            if (Boolean2)
+            if (WatbusPresent)
             {
                 // One "Serial" entry is added however many serial devices were found, after all IP
                 // and USB entries.
@@ -612,14 +612,14 @@ namespace ModbusEditor
                             {
                                 // The device is the grandparent of the child, which is the parent
                                 // of the selected level-1 node.
-                                DeviceClass Device1 = (DeviceClass)InstanceNode.Parent.Parent.Tag;
-                                if (Device1.DiscoveredFunctionsNames.Contains("ReadRandomAny"))
+                                DeviceClass Device = (DeviceClass)InstanceNode.Parent.Parent.Tag;
+                                if (Device.DiscoveredFunctionsNames.Contains("ReadRandomAny"))
                                 {
                                     treeViewOnLineEdit.BeginUpdate();
                                     // A failed batch read waits 10 ms and, like the single
                                     // reads, is cleared; its children keep "---" and are read
                                     // again on the next click.
-                                    if (OnLineEditor.GetRandomNames(Device1, GenericWatbusCmiList, GenericWatbusCmiAttributeList, Parameter
+                                    if (OnLineEditor.GetRandomNames(Device, GenericWatbusCmiList, GenericWatbusCmiAttributeList, Parameter
                                         , PullSubNodes, cbDisplayUnitsC.Checked))
                                     {
                                         GenericWatbusCmiList.Clear();
@@ -642,7 +642,7 @@ namespace ModbusEditor
                                     // results were.
                                     for (int k = 0; k < GenericWatbusCmiList.Count; k++)
                                     {
-                                        if (OnLineEditor.GetSingleNames(Device1, GenericWatbusCmiList[k], GenericWatbusCmiAttributeList,
+                                        if (OnLineEditor.GetSingleNames(Device, GenericWatbusCmiList[k], GenericWatbusCmiAttributeList,
                                             Parameter, PullSubNodes[k], false, cbDisplayUnitsC.Checked))
                                         {
 
@@ -794,11 +794,11 @@ namespace ModbusEditor
                         Parameter.Instance = ((ModbusGridInfo)InstanceNode.Nodes[0].Tag).Instance;
                         if (GenericWatbusCmiList.Count > 0)
                         {
-                            DeviceClass Device1 = (DeviceClass)InstanceNode.Parent.Parent.Tag;
-                            if (Device1.DiscoveredFunctionsNames.Contains("ReadRandomAny"))
+                            DeviceClass Device = (DeviceClass)InstanceNode.Parent.Parent.Tag;
+                            if (Device.DiscoveredFunctionsNames.Contains("ReadRandomAny"))
                             {
                                 treeViewOnLineEdit.BeginUpdate();
-                                if (OnLineEditor.GetRandomNames(Device1, GenericWatbusCmiList, GenericWatbusCmiAttributeList, Parameter
+                                if (OnLineEditor.GetRandomNames(Device, GenericWatbusCmiList, GenericWatbusCmiAttributeList, Parameter
                                 , PullSubNodes, cbDisplayUnitsC.Checked))
                                 {
                                     GenericWatbusCmiList.Clear();
@@ -817,7 +817,7 @@ namespace ModbusEditor
                                 treeViewOnLineEdit.BeginUpdate();
                                 for (int k = 0; k < GenericWatbusCmiList.Count; k++)
                                 {
-                                    if (OnLineEditor.GetSingleNames(Device1, GenericWatbusCmiList[k], GenericWatbusCmiAttributeList,
+                                    if (OnLineEditor.GetSingleNames(Device, GenericWatbusCmiList[k], GenericWatbusCmiAttributeList,
                                         Parameter, PullSubNodes[k], false, cbDisplayUnitsC.Checked))
                                     {
 
@@ -944,8 +944,8 @@ namespace ModbusEditor
 
                 if (GenericWatbusCmiList.Count > 0)
             {
-                DeviceClass Device1 = (DeviceClass)InstanceNode.Parent.Parent.Parent.Tag;
-                OnLineEditor.GetSingleNames(Device1, GenericWatbusCmiList[0], GenericWatbusCmiAttributeList,
+                DeviceClass Device = (DeviceClass)InstanceNode.Parent.Parent.Parent.Tag;
+                OnLineEditor.GetSingleNames(Device, GenericWatbusCmiList[0], GenericWatbusCmiAttributeList,
                                         Parameter, PullSubNodes[0], true, cbDisplayUnitsC.Checked);
                 GenericWatbusCmiList.Clear();
             }
@@ -1000,9 +1000,9 @@ namespace ModbusEditor
                         foreach (TreeNode LevelOneNode in treeViewOnLineEdit.Nodes)
                         {
                             LevelOneNode.BackColor = Color.White;
-                            foreach (TreeNode LeveTwoNode in LevelOneNode.Nodes)
+                            foreach (TreeNode LevelTwoNode in LevelOneNode.Nodes)
                             {
-                                LeveTwoNode.BackColor = Color.White;
+                                LevelTwoNode.BackColor = Color.White;
                             }
                         }
                     }
@@ -1042,9 +1042,9 @@ namespace ModbusEditor
                     foreach (TreeNode LevelOneNode in treeViewOnLineEdit.Nodes)
                     {
                         LevelOneNode.BackColor = Color.White;
-                        foreach (TreeNode LeveTwoNode in LevelOneNode.Nodes)
+                        foreach (TreeNode LevelTwoNode in LevelOneNode.Nodes)
                         {
-                            LeveTwoNode.BackColor = Color.White;
+                            LevelTwoNode.BackColor = Color.White;
                         }
                     }
                 }
