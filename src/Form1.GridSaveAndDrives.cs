@@ -14,11 +14,11 @@ namespace ModbusEditor
     {
         private void btnExportToFile_Click(object sender, EventArgs e)
         {
-            int C;
-            int D;
-            int I;
+            int cipClass;
+            int cipInstance;
+            int cipAttribute;
             int numLines = 0;
-            DataGridViewColumn newColumn;
+            DataGridViewColumn sortColumn;
 
             if(cbCsvFormatSelect.SelectedItem.ToString().ToUpper().Contains("MODBUS"))
             {
@@ -26,9 +26,9 @@ namespace ModbusEditor
                 {
                     // A sort failure is reported, and the export goes on with the rows in their
                     // current order.
-                    dataGridOnLineEdit.Columns[4].ValueType = typeof(Int32);
-                    newColumn = dataGridOnLineEdit.Columns[4];
-                    dataGridOnLineEdit.Sort(newColumn, ListSortDirection.Ascending);
+                    dataGridOnLineEdit.Columns[REGISTER_COL].ValueType = typeof(Int32);
+                    sortColumn = dataGridOnLineEdit.Columns[REGISTER_COL];
+                    dataGridOnLineEdit.Sort(sortColumn, ListSortDirection.Ascending);
                 }
                 catch (Exception)
                 {
@@ -42,10 +42,10 @@ namespace ModbusEditor
                 {
                     try
                     {
-                        if (!Int32.TryParse(Row.Cells[0].Value.ToString(), out C)) C = 100;
-                        if (!Int32.TryParse(Row.Cells[1].Value.ToString(), out D)) D = 0;
-                        if (!Int32.TryParse(Row.Cells[2].Value.ToString(), out I)) I = 0;
-                        Row.Cells[CIP_SORTER_COL].Value = ((C - 100) * 65536 + D * 256 + I);
+                        if (!Int32.TryParse(Row.Cells[CIP_CLASS_COL].Value.ToString(), out cipClass)) cipClass = 100;
+                        if (!Int32.TryParse(Row.Cells[CIP_INSTANCE_COL].Value.ToString(), out cipInstance)) cipInstance = 0;
+                        if (!Int32.TryParse(Row.Cells[CIP_ATTRIBUTE_COL].Value.ToString(), out cipAttribute)) cipAttribute = 0;
+                        Row.Cells[CIP_SORTER_COL].Value = ((cipClass - 100) * 65536 + cipInstance * 256 + cipAttribute);
                     }
                     catch
                     {
@@ -55,8 +55,8 @@ namespace ModbusEditor
                     }
                 }
 
-                newColumn = dataGridOnLineEdit.Columns[CIP_SORTER_COL];
-                dataGridOnLineEdit.Sort(newColumn, ListSortDirection.Ascending);
+                sortColumn = dataGridOnLineEdit.Columns[CIP_SORTER_COL];
+                dataGridOnLineEdit.Sort(sortColumn, ListSortDirection.Ascending);
             }
 
             Thread.Sleep(500);//We give it a second just to make sure the drive is updated before the operation starts.
@@ -202,7 +202,7 @@ namespace ModbusEditor
                 {
                     string fileNameOnly = String.Empty;
                     String directory = String.Empty;
-                    String saveFileName;
+                    String csvLine;
                     String filePath;
                     saveFileDialog.ShowHelp = true;
                     saveFileDialog.CheckFileExists = false;
@@ -231,7 +231,7 @@ namespace ModbusEditor
                         dataGridOnLineEdit.SelectionMode = DataGridViewSelectionMode.RowHeaderSelect;
                         return;
                     }
-                    saveFileName = "";
+                    csvLine = "";
                     
                     // With false, any existing file is overwritten instead of appended to.
                     using (StreamWriter file = new System.IO.StreamWriter(saveFileDialog.FileName, false))
@@ -243,18 +243,18 @@ namespace ModbusEditor
                         {
                             if (col.Selected)
                             {
-                                saveFileName = saveFileName + col.Name + ",";
+                                csvLine = csvLine + col.Name + ",";
                             }
                         }
-                        file.WriteLine(saveFileName.TrimEnd(','));
+                        file.WriteLine(csvLine.TrimEnd(','));
                         foreach (DataGridViewRow row in dataGridOnLineEdit.Rows)
                         {
                             // Stays true while every selected cell in the row is null, and a
                             // non-null value clears it. Only rows where it was cleared are
                             // written, so a row with no values in the selected columns produces no
                             // line.
-                            bool AtLeastOneCellNotNull = true;
-                            saveFileName = "";
+                            bool AllCellsNull = true;
+                            csvLine = "";
                             foreach (DataGridViewCell cell in row.Cells)
                             {
                                 // Only columns whose Selected flag was set above are written.
@@ -264,17 +264,17 @@ namespace ModbusEditor
                                 {
                                     if (cell.Value == null)
                                     {
-                                        saveFileName = saveFileName + ",";
+                                        csvLine = csvLine + ",";
                                     }
                                     else
                                     {
-                                        AtLeastOneCellNotNull = false;
-                                        saveFileName = saveFileName + CsvText.Field(cell.Value) + ",";
+                                        AllCellsNull = false;
+                                        csvLine = csvLine + CsvText.Field(cell.Value) + ",";
                                     }
 
                                 }
                             }
-                            if(!AtLeastOneCellNotNull)file.WriteLine(saveFileName.TrimEnd(','));
+                            if(!AllCellsNull)file.WriteLine(csvLine.TrimEnd(','));
 
                         }
                         file.Flush();
