@@ -65,7 +65,7 @@ namespace ModbusEditor
            // Data in the TreeView
             TreeNode node;
             TabControl tab;
-            TabPage tabPage1;
+            TabPage selectedPage;
 
             if (e.Data.GetDataPresent(typeof(System.Windows.Forms.TreeNode)))
             {
@@ -86,7 +86,7 @@ namespace ModbusEditor
             else if (e.Data.GetDataPresent(typeof(System.Windows.Forms.TabControl)))
             {
                 tab = (TabControl)e.Data.GetData(typeof(System.Windows.Forms.TabControl));
-                tabPage1 = (TabPage)tab.SelectedTab;
+                selectedPage = tab.SelectedTab;
 
                 // The grid takes no tab control: its DragDrop reads Copy as a tree node.
                 e.Effect = DragDropEffects.None;
