@@ -393,8 +393,7 @@ namespace ModbusEditor
                 // The path is relative, so it is resolved against the current working directory,
                 // which need not be the startup folder. A missing or unreadable file gives an
                 // empty producer list.
-                var producers = File.ReadAllLines("Producers.csv");
-                Producers = new List<string>(producers);
+                Producers = new List<string>(File.ReadAllLines("Producers.csv"));
             }
             catch
             {

@@ -343,8 +343,7 @@ namespace ModbusEditor
                 // Relative path: this is resolved against the current working directory, not
                 // startingDir. A missing or unreadable file leaves Producers empty rather than
                 // failing startup.
-                string[] strLines = System.IO.File.ReadAllLines("Producers.csv");
-                Producers = new List<string>(strLines);
+                Producers = new List<string>(System.IO.File.ReadAllLines("Producers.csv"));
             } catch {
                 Producers = new List<string>();
             }
