@@ -59,9 +59,7 @@ namespace ModbusEditor
             while (ScanLoops < (25 + 20) || SerialFoundSecondPass)
             {
                 SuperReloadDeviceTree();
-                // ZONE_COL is used here as a sleep time in milliseconds, and further down as a
-                // loop bound and a batch size. Changing it changes all of these at once.
-                Thread.Sleep(ZONE_COL);
+                Thread.Sleep(10);
                 if (SerialFoundFirstPass)
                 {
                     SerialReadActive = 0;
@@ -256,8 +254,8 @@ namespace ModbusEditor
         }
 
         /// <summary>
-        /// Blocks the UI thread. Each class is polled at most KEY_COL times with a ZONE_COL ms
-        /// sleep between polls, so the worst case is classes x KEY_COL x ZONE_COL ms.
+        /// Blocks the UI thread. Each class is polled at most 20 times with a 10 ms
+        /// sleep between polls, so the worst case is classes x 20 x 10 ms.
         /// </summary>
         private void SuperGetSerialMemberInstances(DeviceClass Device)
         {
@@ -265,7 +263,7 @@ namespace ModbusEditor
             foreach (ClassInfoClass DiscoveredClass in Device.DiscoveredClasses)
             {
                 int FindCounts = 0;
-                while ((DiscoveredClass.InstancesFound == false || DiscoveredClass.MembersFound == false) && FindCounts < KEY_COL)
+                while ((DiscoveredClass.InstancesFound == false || DiscoveredClass.MembersFound == false) && FindCounts < 20)
                 {
                     if (DiscoveredClass.InstancesRequested == false)
                     {
@@ -282,7 +280,7 @@ namespace ModbusEditor
                         DiscoveredClass.MemberList = new List<byte>();
                         Device.RequestMemberList(DiscoveredClass.ClassId);
                     }
-                    Thread.Sleep(ZONE_COL);
+                    Thread.Sleep(10);
                     FindCounts++;
                 }
             }
@@ -340,20 +338,20 @@ namespace ModbusEditor
                         TimeOutCountInstance --;
                     }
 
-                    int ScanScanInstanceCount = 0;
+                    int ScanInstanceCount = 0;
                     if (MyDevice.ClassesKnown && MyDevice.ConnectionType != "Serial")
                     {
                         // Both flags are set to true at the start of each round and cleared by any
                         // class still missing, so the loop keeps going until every class has
-                        // answered or ZONE_COL rounds have run.
-                        while ((!MyDevice.AllInstancesKnown || !MyDevice.AllMembersKnown) && ScanScanInstanceCount < ZONE_COL)
+                        // answered or 10 rounds have run.
+                        while ((!MyDevice.AllInstancesKnown || !MyDevice.AllMembersKnown) && ScanInstanceCount < 10)
                         {
                             MyDevice.AllMembersKnown = true;
                             MyDevice.AllInstancesKnown = true;
                             foreach (ClassInfoClass DiscoveredClass in MyDevice.DiscoveredClasses)
                             {
                                 int Find = 0;
-                                while ((!DiscoveredClass.InstancesFound || !DiscoveredClass.MembersFound) && Find < KEY_COL)
+                                while ((!DiscoveredClass.InstancesFound || !DiscoveredClass.MembersFound) && Find < 20)
                                 {
                                     if (DiscoveredClass.InstancesRequested == false)
                                     {
@@ -367,14 +365,14 @@ namespace ModbusEditor
                                         DiscoveredClass.MemberList = new List<byte>();
                                         MyDevice.RequestMemberList(DiscoveredClass.ClassId);
                                     }
-                                    Thread.Sleep(ZONE_COL);
+                                    Thread.Sleep(10);
                                     Find++;
                                 }
 
                                 if (DiscoveredClass.InstancesFound == false) MyDevice.AllInstancesKnown = false;
                                 if (DiscoveredClass.MembersFound == false) MyDevice.AllMembersKnown = false;
                             }
-                            ScanScanInstanceCount++;
+                            ScanInstanceCount++;
                         }
                     }
                     // AllDiscovered together with AddedToTree stops a device from being built into
@@ -497,11 +495,11 @@ namespace ModbusEditor
             List<Talvevan.EZZone.Watbus.Cmi> Cmis = new List<Talvevan.EZZone.Watbus.Cmi>();
             List<TreeNode> Nodes = new List<TreeNode>();
 
-            List<AttributeId> MyAttributmCollection = new List<AttributeId>();
-            MyAttributmCollection.Add(AttributeId.Value);
-            MyAttributmCollection.Add(AttributeId.TsmId);
-            MyAttributmCollection.Add(AttributeId.IdType);
-            MyAttributmCollection.Add(AttributeId.IdName);
+            List<AttributeId> MyAttributeCollection = new List<AttributeId>();
+            MyAttributeCollection.Add(AttributeId.Value);
+            MyAttributeCollection.Add(AttributeId.TsmId);
+            MyAttributeCollection.Add(AttributeId.IdType);
+            MyAttributeCollection.Add(AttributeId.IdName);
 
             //Get names for specific level instance nodes Can give detailed info. that a regular drag misses
             if (treeViewOnLineEdit.SelectedNode.Level == 1)
@@ -527,10 +525,10 @@ namespace ModbusEditor
                         Cmis.Add(MyCmi);    //Very first values in the list
                         Nodes.Add(node);
                     }
-                    // A batch is sent once ZONE_COL requests have been collected or the last
+                    // A batch is sent once 10 requests have been collected or the last
                     // member has been reached. For example, with 10 members the check passes when
                     // counter reaches 9.
-                    while (Cmis.Count >= ZONE_COL || counter >= treeViewOnLineEdit.SelectedNode.Nodes.Count-1) //Last node = number of nodes - 1 
+                    while (Cmis.Count >= 10 || counter >= treeViewOnLineEdit.SelectedNode.Nodes.Count-1) //Last node = number of nodes - 1 
                     {
                         ParameterClass MyParameterCmi = new ParameterClass();
 
@@ -548,14 +546,14 @@ namespace ModbusEditor
                                 // When the call fails, the batch is cleared after a sleep, as
                                 // for single reads; its members keep "---" and are read again on
                                 // the next click.
-                                if (OnLineEditor.GetRandomNames(MyDevice, Cmis, MyAttributmCollection, MyParameterCmi, Nodes))
+                                if (OnLineEditor.GetRandomNames(MyDevice, Cmis, MyAttributeCollection, MyParameterCmi, Nodes))
                                 {
                                     Cmis.Clear();
                                     Nodes.Clear();
                                 }
                                 else
                                 {
-                                    Thread.Sleep(ZONE_COL);
+                                    Thread.Sleep(10);
                                     Cmis.Clear();
                                     Nodes.Clear();
                                 }
@@ -568,12 +566,12 @@ namespace ModbusEditor
                                 {
                                     // A failed single read is not retried. The batch is cleared
                                     // either way.
-                                    if (OnLineEditor.GetSingleNames(MyDevice, Cmis[i], MyAttributmCollection, MyParameterCmi, Nodes[i], false)) //For onLine tab
+                                    if (OnLineEditor.GetSingleNames(MyDevice, Cmis[i], MyAttributeCollection, MyParameterCmi, Nodes[i], false)) //For onLine tab
                                     {
                                     }
                                     else
                                     {
-                                        Thread.Sleep(ZONE_COL);
+                                        Thread.Sleep(10);
                                     }
                                 }
                                 treeViewOnLineEdit.EndUpdate();
@@ -666,11 +664,11 @@ namespace ModbusEditor
             List<Talvevan.EZZone.Watbus.Cmi> Cmis = new List<Talvevan.EZZone.Watbus.Cmi>();
             List<TreeNode> Nodes = new List<TreeNode>();
 
-            List<AttributeId> MyAttributmCollection = new List<AttributeId>();
-            MyAttributmCollection.Add(AttributeId.Value);
-            MyAttributmCollection.Add(AttributeId.TsmId);
-            MyAttributmCollection.Add(AttributeId.IdType);
-            MyAttributmCollection.Add(AttributeId.IdName);
+            List<AttributeId> MyAttributeCollection = new List<AttributeId>();
+            MyAttributeCollection.Add(AttributeId.Value);
+            MyAttributeCollection.Add(AttributeId.TsmId);
+            MyAttributeCollection.Add(AttributeId.IdType);
+            MyAttributeCollection.Add(AttributeId.IdName);
 
             //Get names for specific level instance nodes Can give detailed info. that a regular drag misses
             if (treeViewOnLineEdit.SelectedNode.Level == 1)
@@ -694,13 +692,13 @@ namespace ModbusEditor
                     }
                     // This uses the same batching rule and the same failure handling as in the
                     // mouse-down handler.
-                    while (Cmis.Count >= ZONE_COL || counter >= treeViewOnLineEdit.SelectedNode.Nodes.Count-1) //Last node = number of nodes - 1 
+                    while (Cmis.Count >= 10 || counter >= treeViewOnLineEdit.SelectedNode.Nodes.Count-1) //Last node = number of nodes - 1 
                     {
-                        ParameterClass MyCmi = new ParameterClass();
+                        ParameterClass MyParameterCmi = new ParameterClass();
 
-                        MyCmi.Class = ((ModbusGridInfo)node.Tag).Class;
-                        MyCmi.Member = ((ModbusGridInfo)node.Tag).Member;
-                        MyCmi.Instance = ((ModbusGridInfo)node.Nodes[0].Tag).Instance;
+                        MyParameterCmi.Class = ((ModbusGridInfo)node.Tag).Class;
+                        MyParameterCmi.Member = ((ModbusGridInfo)node.Tag).Member;
+                        MyParameterCmi.Instance = ((ModbusGridInfo)node.Nodes[0].Tag).Instance;
 
                         if (Cmis.Count > 0)
                         {
@@ -708,14 +706,14 @@ namespace ModbusEditor
                             if (MyDevice.DiscoveredFunctionsNames.Contains("ReadRandomAny"))   //If random Is available we can ignore the next code segment
                             {
                                 treeViewOnLineEdit.BeginUpdate();
-                                if (OnLineEditor.GetRandomNames(MyDevice, Cmis, MyAttributmCollection, MyCmi, Nodes)) //For onLine tab
+                                if (OnLineEditor.GetRandomNames(MyDevice, Cmis, MyAttributeCollection, MyParameterCmi, Nodes)) //For onLine tab
                                 {
                                     Cmis.Clear();
                                     Nodes.Clear();
                                 }
                                 else
                                 {
-                                    Thread.Sleep(ZONE_COL);
+                                    Thread.Sleep(10);
                                     Cmis.Clear();
                                     Nodes.Clear();
                                 }
@@ -726,12 +724,12 @@ namespace ModbusEditor
                                 treeViewOnLineEdit.BeginUpdate();
                                 for (int i = 0; i < Cmis.Count; i++)
                                 {
-                                    if (OnLineEditor.GetSingleNames(MyDevice, Cmis[i], MyAttributmCollection, MyCmi, Nodes[i], false)) //For onLine tab
+                                    if (OnLineEditor.GetSingleNames(MyDevice, Cmis[i], MyAttributeCollection, MyParameterCmi, Nodes[i], false)) //For onLine tab
                                     {
                                     }
                                     else
                                     {
-                                        Thread.Sleep(ZONE_COL);
+                                        Thread.Sleep(10);
                                     }
                                 }
                                 treeViewOnLineEdit.EndUpdate();
@@ -816,11 +814,11 @@ namespace ModbusEditor
             List<Talvevan.EZZone.Watbus.Cmi> Cmis = new List<Talvevan.EZZone.Watbus.Cmi>();
             List<TreeNode> Nodes = new List<TreeNode>();
 
-            List<AttributeId> MyAttributmCollection = new List<AttributeId>();
-            MyAttributmCollection.Add(AttributeId.Value);
-            MyAttributmCollection.Add(AttributeId.TsmId);
-            MyAttributmCollection.Add(AttributeId.IdType);
-            MyAttributmCollection.Add(AttributeId.IdName);
+            List<AttributeId> MyAttributeCollection = new List<AttributeId>();
+            MyAttributeCollection.Add(AttributeId.Value);
+            MyAttributeCollection.Add(AttributeId.TsmId);
+            MyAttributeCollection.Add(AttributeId.IdType);
+            MyAttributeCollection.Add(AttributeId.IdName);
 
             Talvevan.EZZone.Watbus.Cmi MyCmi = new Talvevan.EZZone.Watbus.Cmi();
             MyCmi.ClassId = ((ModbusGridInfo)InstanceNode.Tag).Class;
@@ -829,16 +827,16 @@ namespace ModbusEditor
             Cmis.Add(MyCmi);    //Very first values in the list
             Nodes.Add(InstanceNode);
 
-            ParameterClass MyCmi2 = new ParameterClass();
-            MyCmi2.Class = ((ModbusGridInfo)InstanceNode.Tag).Class;
-            MyCmi2.Member = ((ModbusGridInfo)InstanceNode.Tag).Member;
-            MyCmi2.Instance = ((ModbusGridInfo)InstanceNode.Tag).Instance;
+            ParameterClass MyParameterCmi = new ParameterClass();
+            MyParameterCmi.Class = ((ModbusGridInfo)InstanceNode.Tag).Class;
+            MyParameterCmi.Member = ((ModbusGridInfo)InstanceNode.Tag).Member;
+            MyParameterCmi.Instance = ((ModbusGridInfo)InstanceNode.Tag).Instance;
 
             if (Cmis.Count > 0)
             {
                 // From an instance node, Parent.Parent.Parent is the device node.
                 DeviceClass MyDevice = (DeviceClass)InstanceNode.Parent.Parent.Parent.Tag;
-                OnLineEditor.GetSingleNames(MyDevice, Cmis[0], MyAttributmCollection, MyCmi2, Nodes[0], true);    //For wfsCsvMaker
+                OnLineEditor.GetSingleNames(MyDevice, Cmis[0], MyAttributeCollection, MyParameterCmi, Nodes[0], true);    //For wfsCsvMaker
                 Cmis.Clear();
             }
         }

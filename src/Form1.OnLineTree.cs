@@ -39,7 +39,7 @@ namespace ModbusEditor
         {
             bool FirstTime = true;
             int DelayCounter = 0;
-            bool Boolean1 = false;
+            bool ExtendingScan = false;
             int Counter = 0; 
             //add device names to device list
             if (Devices.Count < 1)
@@ -74,13 +74,13 @@ namespace ModbusEditor
             //*************************find serial devices
             DelayCounter = 30;
             // This runs exactly 45 passes. The first pass sets DelayCounter to 0, so passes 1 to
-            // 30 each add a 300 ms sleep, about 9 s in all, on top of the ZONE_COL sleep. Boolean1
+            // 30 each add a 300 ms sleep, about 9 s in all, on top of the 10 ms sleep. ExtendingScan
             // goes false on pass 31 and never keeps the loop past Counter 45. The UI thread is
             // blocked throughout, so labels are repainted with Refresh.
-            while (Counter < 45 || Boolean1)
+            while (Counter < 45 || ExtendingScan)
             {
                 SuperReloadDeviceTree();
-                Thread.Sleep(ZONE_COL);
+                Thread.Sleep(10);
                 if (FirstTime)
                 {
                     DelayCounter = 0;
@@ -94,12 +94,12 @@ namespace ModbusEditor
                 }
                 if (DelayCounter < 30)
                 {
-                    Boolean1 = true;
+                    ExtendingScan = true;
                     DelayCounter++;
                     Thread.Sleep(300);
                 }
                 else
-                    Boolean1 = false;
+                    ExtendingScan = false;
 
                 SuperFindSerialClasses();
                 Counter++;
@@ -144,7 +144,7 @@ namespace ModbusEditor
 
 
             //********************************************device location combo box setup
-            Boolean Boolean2 = false;
+            Boolean WatbusPresent = false;
             foreach (TreeNode DeviceNode in treeViewOnLineEdit.Nodes)
             {
                 DeviceClass Device = (DeviceClass)DeviceNode.Tag;
@@ -161,7 +161,7 @@ namespace ModbusEditor
                         cbLocationSelector.Items.Add(Device.Type + " SN " + Device.DeviceInfo.SerialNumber + " IP " + Device.DeviceInfo.Location);
                 }
 
-                Boolean Boolean3 = false;
+                Boolean IsUsbFound = false;
                 // A USB entry requires a DiscoveryService pair whose location equals this device's
                 // location and whose serial string contains this device's serial number. It is a
                 // substring match, not an equality test.
@@ -170,14 +170,14 @@ namespace ModbusEditor
                     if (DiscoveryService.UsbLocationSerialNumbers[i].Item2.Equals(Device.DeviceInfo.Location)
                         && DiscoveryService.UsbLocationSerialNumbers[i].Item1.Contains(Device.DeviceInfo.SerialNumber))//USB
                     {
-                        Boolean3 = true;
+                        IsUsbFound = true;
                         break;
                     }
                 }
 
 
                 // CustomDeviceName must have at least three characters, or Substring throws here.
-                if (((Device.Type == "RMAP" || Device.Type == CustomDeviceName.Substring(0, 3)) && Device.ConnectionType == "WatbusUSB") && Boolean3 == true)
+                if (((Device.Type == "RMAP" || Device.Type == CustomDeviceName.Substring(0, 3)) && Device.ConnectionType == "WatbusUSB") && IsUsbFound == true)
                 {
                     if (Device.DeviceInfo.ModelNumber.StartsWith("AT"))
                     {
@@ -188,13 +188,13 @@ namespace ModbusEditor
                 }
                 //add to serial locations
                 if (Device.ConnectionType == "Watbus")
-                    Boolean2 = true;
+                    WatbusPresent = true;
                 // Every device node is greyed, whether or not it produced an entry.
                 DeviceNode.ForeColor = Color.LightGray;
                 
             }
             //***************************end add node locations to dropdown list
-            if (Boolean2)
+            if (WatbusPresent)
             {
                 // One "Serial" entry is added however many serial devices were found, after all IP
                 // and USB entries.
@@ -285,9 +285,9 @@ namespace ModbusEditor
             {
                 IRetries = 0;
 
-                // This blocks the UI thread for up to KEY_COL × ZONE_COL ms per class. Each list
+                // This blocks the UI thread for up to 20 × 10 ms per class. Each list
                 // is requested at most once per class.
-                while ((!C.InstancesFound || !C.MembersFound) && IRetries < KEY_COL)
+                while ((!C.InstancesFound || !C.MembersFound) && IRetries < 20)
                 {
                     if (!C.InstancesRequested)
                     {
@@ -302,7 +302,7 @@ namespace ModbusEditor
                         C.MemberList = new List<byte>();
                         Device.RequestMemberList(C.ClassId);
                     }
-                    Thread.Sleep(ZONE_COL);
+                    Thread.Sleep(10);
                     IRetries++;
                 }
             }
@@ -381,16 +381,16 @@ namespace ModbusEditor
 
                         // Each round first assumes everything is known, then clears the flags for
                         // any class still missing its lists. The Requested flags stop requests
-                        // from being resent, so later rounds only wait. The worst case is ZONE_COL
-                        // rounds × classes × KEY_COL × ZONE_COL ms.
-                        while ((!Device.AllInstancesKnown || !Device.AllMembersKnown) && SubRetries < ZONE_COL)
+                        // from being resent, so later rounds only wait. The worst case is 10
+                        // rounds × classes × 20 × 10 ms.
+                        while ((!Device.AllInstancesKnown || !Device.AllMembersKnown) && SubRetries < 10)
                         {
                             Device.AllMembersKnown = true;
                             Device.AllInstancesKnown = true;
                             foreach (ClassInfoClass C in Device.DiscoveredClasses)
                             {
                                 int nStopCounter = 0;
-                                while ((!C.InstancesFound || !C.MembersFound) && nStopCounter < KEY_COL)
+                                while ((!C.InstancesFound || !C.MembersFound) && nStopCounter < 20)
                                 {
                                     if (!C.InstancesRequested)
                                     {
@@ -406,7 +406,7 @@ namespace ModbusEditor
                                         Device.RequestMemberList(C.ClassId);
                                     }
 
-                                    Thread.Sleep(ZONE_COL);
+                                    Thread.Sleep(10);
                                     nStopCounter++;
                                 }
                                 if (!C.InstancesFound)
@@ -596,11 +596,11 @@ namespace ModbusEditor
                             PullSubNodes.Add(InstanceNode);
                         }
 
-                        // A batch is read when ZONE_COL entries are queued, or on the last child,
+                        // A batch is read when 10 entries are queued, or on the last child,
                         // when Ctr equals Nodes.Count - 1. With 5 children, that is when Ctr
                         // reaches 4. An empty list breaks out, and that is the only exit once the
                         // condition holds.
-                        while (GenericWatbusCmiList.Count >= ZONE_COL || Ctr >= treeViewOnLineEdit.SelectedNode.Nodes.Count - 1)
+                        while (GenericWatbusCmiList.Count >= 10 || Ctr >= treeViewOnLineEdit.SelectedNode.Nodes.Count - 1)
                         {
                             ParameterClass Parameter = new ParameterClass();
                             // Parameter is filled from the child that triggered the read, not from
@@ -612,14 +612,14 @@ namespace ModbusEditor
                             {
                                 // The device is the grandparent of the child, which is the parent
                                 // of the selected level-1 node.
-                                DeviceClass Device1 = (DeviceClass)InstanceNode.Parent.Parent.Tag;
-                                if (Device1.DiscoveredFunctionsNames.Contains("ReadRandomAny"))
+                                DeviceClass Device = (DeviceClass)InstanceNode.Parent.Parent.Tag;
+                                if (Device.DiscoveredFunctionsNames.Contains("ReadRandomAny"))
                                 {
                                     treeViewOnLineEdit.BeginUpdate();
-                                    // A failed batch read waits ZONE_COL ms and, like the single
+                                    // A failed batch read waits 10 ms and, like the single
                                     // reads, is cleared; its children keep "---" and are read
                                     // again on the next click.
-                                    if (OnLineEditor.GetRandomNames(Device1, GenericWatbusCmiList, GenericWatbusCmiAttributeList, Parameter
+                                    if (OnLineEditor.GetRandomNames(Device, GenericWatbusCmiList, GenericWatbusCmiAttributeList, Parameter
                                         , PullSubNodes, cbDisplayUnitsC.Checked))
                                     {
                                         GenericWatbusCmiList.Clear();
@@ -627,7 +627,7 @@ namespace ModbusEditor
                                     }
                                     else
                                     {
-                                        Thread.Sleep(ZONE_COL);
+                                        Thread.Sleep(10);
                                         GenericWatbusCmiList.Clear();
                                         PullSubNodes.Clear();
                                     }
@@ -638,18 +638,18 @@ namespace ModbusEditor
                                     treeViewOnLineEdit.BeginUpdate();
 
                                     // Single reads are not retried. A failed read only waits
-                                    // ZONE_COL ms, and the list is cleared afterwards whatever the
+                                    // 10 ms, and the list is cleared afterwards whatever the
                                     // results were.
                                     for (int k = 0; k < GenericWatbusCmiList.Count; k++)
                                     {
-                                        if (OnLineEditor.GetSingleNames(Device1, GenericWatbusCmiList[k], GenericWatbusCmiAttributeList,
+                                        if (OnLineEditor.GetSingleNames(Device, GenericWatbusCmiList[k], GenericWatbusCmiAttributeList,
                                             Parameter, PullSubNodes[k], false, cbDisplayUnitsC.Checked))
                                         {
 
                                         }
                                         else
                                         {
-                                            Thread.Sleep(ZONE_COL);
+                                            Thread.Sleep(10);
                                         }
                                     }
                                     treeViewOnLineEdit.EndUpdate();
@@ -786,7 +786,7 @@ namespace ModbusEditor
                         PullSubNodes.Add(InstanceNode);
                     }
 
-                    while (GenericWatbusCmiList.Count >= ZONE_COL || Ctr >= treeViewOnLineEdit.SelectedNode.Nodes.Count - 1)
+                    while (GenericWatbusCmiList.Count >= 10 || Ctr >= treeViewOnLineEdit.SelectedNode.Nodes.Count - 1)
                     {
                         ParameterClass Parameter = new ParameterClass();
                         Parameter.Class = ((ModbusGridInfo)InstanceNode.Tag).Class;
@@ -794,11 +794,11 @@ namespace ModbusEditor
                         Parameter.Instance = ((ModbusGridInfo)InstanceNode.Nodes[0].Tag).Instance;
                         if (GenericWatbusCmiList.Count > 0)
                         {
-                            DeviceClass Device1 = (DeviceClass)InstanceNode.Parent.Parent.Tag;
-                            if (Device1.DiscoveredFunctionsNames.Contains("ReadRandomAny"))
+                            DeviceClass Device = (DeviceClass)InstanceNode.Parent.Parent.Tag;
+                            if (Device.DiscoveredFunctionsNames.Contains("ReadRandomAny"))
                             {
                                 treeViewOnLineEdit.BeginUpdate();
-                                if (OnLineEditor.GetRandomNames(Device1, GenericWatbusCmiList, GenericWatbusCmiAttributeList, Parameter
+                                if (OnLineEditor.GetRandomNames(Device, GenericWatbusCmiList, GenericWatbusCmiAttributeList, Parameter
                                 , PullSubNodes, cbDisplayUnitsC.Checked))
                                 {
                                     GenericWatbusCmiList.Clear();
@@ -806,7 +806,7 @@ namespace ModbusEditor
                                 }
                                 else
                                 {
-                                    Thread.Sleep(ZONE_COL);
+                                    Thread.Sleep(10);
                                     GenericWatbusCmiList.Clear();
                                     PullSubNodes.Clear();
                                 }
@@ -817,14 +817,14 @@ namespace ModbusEditor
                                 treeViewOnLineEdit.BeginUpdate();
                                 for (int k = 0; k < GenericWatbusCmiList.Count; k++)
                                 {
-                                    if (OnLineEditor.GetSingleNames(Device1, GenericWatbusCmiList[k], GenericWatbusCmiAttributeList,
+                                    if (OnLineEditor.GetSingleNames(Device, GenericWatbusCmiList[k], GenericWatbusCmiAttributeList,
                                         Parameter, PullSubNodes[k], false, cbDisplayUnitsC.Checked))
                                     {
 
                                     }
                                     else
                                     {
-                                        Thread.Sleep(ZONE_COL);
+                                        Thread.Sleep(10);
                                     }
                                 }
                                 treeViewOnLineEdit.EndUpdate();
@@ -944,8 +944,8 @@ namespace ModbusEditor
 
                 if (GenericWatbusCmiList.Count > 0)
             {
-                DeviceClass Device1 = (DeviceClass)InstanceNode.Parent.Parent.Parent.Tag;
-                OnLineEditor.GetSingleNames(Device1, GenericWatbusCmiList[0], GenericWatbusCmiAttributeList,
+                DeviceClass Device = (DeviceClass)InstanceNode.Parent.Parent.Parent.Tag;
+                OnLineEditor.GetSingleNames(Device, GenericWatbusCmiList[0], GenericWatbusCmiAttributeList,
                                         Parameter, PullSubNodes[0], true, cbDisplayUnitsC.Checked);
                 GenericWatbusCmiList.Clear();
             }
@@ -1000,9 +1000,9 @@ namespace ModbusEditor
                         foreach (TreeNode LevelOneNode in treeViewOnLineEdit.Nodes)
                         {
                             LevelOneNode.BackColor = Color.White;
-                            foreach (TreeNode LeveTwoNode in LevelOneNode.Nodes)
+                            foreach (TreeNode LevelTwoNode in LevelOneNode.Nodes)
                             {
-                                LeveTwoNode.BackColor = Color.White;
+                                LevelTwoNode.BackColor = Color.White;
                             }
                         }
                     }
@@ -1042,9 +1042,9 @@ namespace ModbusEditor
                     foreach (TreeNode LevelOneNode in treeViewOnLineEdit.Nodes)
                     {
                         LevelOneNode.BackColor = Color.White;
-                        foreach (TreeNode LeveTwoNode in LevelOneNode.Nodes)
+                        foreach (TreeNode LevelTwoNode in LevelOneNode.Nodes)
                         {
-                            LeveTwoNode.BackColor = Color.White;
+                            LevelTwoNode.BackColor = Color.White;
                         }
                     }
                 }
